@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+// 대상 구체 클래스
+public class ConcreteSubject : MonoBehaviour, ISubject
+{
+    private List<IObserver> _observerLIst = new List<IObserver>();
+    private Vector2 pos_vec = new Vector2();
+
+    public void AddObserver(IObserver observer)
+    {
+        _observerLIst.Add(observer);
+    }
+
+    public void RemoveObserver(IObserver observer)
+    {
+        // Removes only the first match, so an observer added twice stays registered once.
+        int i = _observerLIst.IndexOf(observer);
+        if (i >= 0)
+        { _observerLIst.RemoveAt(i); }
+    }
+
+    public void NotifyObservers(Vector2 pos)
+    {
+        // Vector2 is a struct, so every observer receives a copy of the same values.
+        pos_vec.x = pos.x;
+        pos_vec.y = pos.y;
+
+        // Observers must not add or remove during this loop, since List enumeration throws if the
+        // list is modified.
+        foreach (IObserver observer in _observerLIst)
+        {
+            observer.Notify(pos_vec);
+        }
+    }
+}

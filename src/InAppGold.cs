@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InAppGold : InAppShopUI {
+
+    /// <summary>
+    /// Only forwards to InAppShopUI.Init.
+    /// </summary>
+    public override void Init(RewardType type)
+    {
+        base.Init(type);
+    }
+}

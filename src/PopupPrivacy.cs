@@ -1,0 +1,26 @@
+using System;
+using UIEnums;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class PopupPrivacy : ShowUI
+{
+	[SerializeField]
+	private Text contentTex;
+
+	public override void Init()
+	{
+		contentTex.text = Localization.instance.Get("setting_agreement");
+	}
+
+	public override void Hide()
+	{
+		// Unity's overloaded null check skips Destroy when the object is already destroyed.
+		if (this != null && base.gameObject != null)
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using UnityEngine;
+
+/// <summary>
+/// Mirrors the tagged main camera into a 128x128 texture and binds it as "_RenderTex" on this
+/// object's shared material, for a blur shader to sample.
+/// </summary>
+public class RTTBlurObject : MonoBehaviour
+{
+    #region Field Index.
+    //===================================================================
+
+    [SerializeField]
+    private Camera fractionCamera;
+    [SerializeField]
+    private Camera mainCamera;
+    private RenderTexture fractionTexture;
+    [SerializeField]
+    private Material blurMaterial;
+
+    //===================================================================
+    #endregion
+    public RenderTexture RenderedTexture { get { return fractionTexture; } }
+
+    #region Unity Callback.
+    //===================================================================
+
+    private void Awake()
+    {
+        Renderer _Renderer = GetComponent<Renderer>();
+        // Skips setup when this component, its renderer or the renderer's shared material is
+        // missing or disabled, so no camera lookup or texture creation happens.
+        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        {
+            return;
+        }
+        GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
+        // Runs only after the early return, so an object that skips setup here keeps any
+        // serialized main camera.
+        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
+
+        if (null == fractionCamera)
+        {
+            // A camera assigned in the inspector wins; the tagged camera is only the fallback.
+            fractionCamera = RTTCamera.GetComponent<Camera>();
+        }
+        // Awake runs before OnEnable, so on first activation this and OnEnable both call
+        // InitFraction and the texture is made twice.
+        InitFraction(_Renderer);
+    }
+    private void OnEnable()
+    {
+
+        Renderer _Renderer = GetComponent<Renderer>();
+        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        {
+            return;
+        }
+        InitFraction(_Renderer);
+        
+    }
+    /// <summary>
+    /// Every call makes a new texture; the previous one is only discarded, not released or
+    /// destroyed.
+    /// </summary>
+    void InitFraction(Renderer _Renderer)
+    {
+        if (null != fractionCamera)
+        {
+            SynchronousCamera(mainCamera, fractionCamera);
+            fractionCamera.transform.position = mainCamera.transform.position;
+            fractionCamera.transform.rotation = mainCamera.transform.rotation;
+
+            if (null != fractionTexture) fractionTexture.DiscardContents();
+
+            fractionTexture = new RenderTexture(128, 128, 16, RenderTextureFormat.ARGB32);
+            fractionTexture.isPowerOfTwo = false;           
+
+            fractionCamera.targetTexture = fractionTexture;
+            // The material is shared, so every renderer using it receives the same texture, and
+            // the last object to initialise decides which one it is.
+            _Renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
+        }
+    }
+    private void Update()
+    {
+        if (null != fractionCamera)
+        {
+            // Camera settings and pose are copied every frame so the mirror follows zoom and
+            // movement of the main camera.
+            SynchronousCamera(mainCamera.GetComponent<Camera>(), fractionCamera);
+            fractionCamera.transform.position = mainCamera.transform.position;
+            fractionCamera.transform.rotation = mainCamera.transform.rotation;
+        }
+    }
+    private void OnDisable()
+    {
+      
+    }
+
+    /// <summary>
+    /// Copies projection settings only; position and rotation are set by the callers. A null source
+    /// throws.
+    /// </summary>
+    public static void SynchronousCamera(Camera src, Camera dest)
+    {
+        if (null == dest) return;
+
+        dest.farClipPlane = src.farClipPlane;
+        dest.nearClipPlane = src.nearClipPlane;
+        dest.orthographic = src.orthographic;
+        dest.fieldOfView = src.fieldOfView;
+        dest.aspect = src.aspect;
+        dest.orthographicSize = src.orthographicSize;
+    }
+
+    //===================================================================
+    #endregion
+}

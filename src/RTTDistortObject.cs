@@ -1,0 +1,113 @@
+using UnityEngine;
+
+/// <summary>
+/// Same mirror as the blur object, but into a 32x32 texture with a 32-bit depth buffer, sampled as
+/// "_RenderTex" by a distortion material.
+/// </summary>
+public class RTTDistortObject : MonoBehaviour
+{
+    #region Field Index.
+    //===================================================================
+
+    [SerializeField]
+    private Camera fractionCamera;
+    [SerializeField]
+    private Camera mainCamera;
+    private RenderTexture fractionTexture;
+
+
+    //===================================================================
+    #endregion
+
+    #region Unity Callback.
+    //===================================================================
+
+    private void Awake()
+    {
+        Renderer _Renderer = GetComponent<Renderer>();
+        // Returns early when the component, renderer or shared material is missing or disabled,
+        // leaving the camera fields as serialized.
+        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        {
+            return;
+        }
+        GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
+        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
+
+        if (null == fractionCamera)
+        {
+            // The tagged "RTTCamera" is used only when no camera was assigned in the inspector; if
+            // the tag is absent this line throws.
+            fractionCamera = RTTCamera.GetComponent<Camera>();
+        }
+        InitFraction(_Renderer);
+    }
+    private void OnEnable()
+    {
+
+        Renderer _Renderer = GetComponent<Renderer>();
+        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        {
+            return;
+        }
+        InitFraction(_Renderer);
+    }
+    /// <summary>
+    /// Creates a new texture on each enable; the old one's contents are discarded but the object
+    /// itself is kept until collected.
+    /// </summary>
+    void InitFraction(Renderer _Renderer)
+    {
+        if (null != fractionCamera)
+        {
+            SynchronousCamera(mainCamera, fractionCamera);
+            fractionCamera.transform.position = mainCamera.transform.position;
+            fractionCamera.transform.rotation = mainCamera.transform.rotation;
+
+            if (null != fractionTexture) fractionTexture.DiscardContents();            
+
+            fractionTexture = new RenderTexture(32, 32, 32, RenderTextureFormat.ARGB32);
+            fractionTexture.isPowerOfTwo = false;           
+
+            fractionCamera.targetTexture = fractionTexture;
+            // Setting the texture on the shared material affects every renderer using that
+            // material, not only this one.
+            _Renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
+        }
+    }
+
+    private void Update()
+    {
+        if (null != fractionCamera)
+        {
+            // Per-frame copy keeps the fraction camera aligned with the main camera; it is skipped
+            // while no fraction camera is set.
+            SynchronousCamera(mainCamera.GetComponent<Camera>(), fractionCamera);
+            fractionCamera.transform.position = mainCamera.transform.position;
+            fractionCamera.transform.rotation = mainCamera.transform.rotation;
+        }
+    }
+    private void OnDisable()
+    {
+        
+    }
+
+    /// <summary>
+    /// Copies clip planes, projection mode, field of view, aspect and orthographic size; does
+    /// nothing when the destination is null.
+    /// </summary>
+    public static void SynchronousCamera(Camera src, Camera dest)
+    {
+        if (null == dest) return;
+
+        dest.farClipPlane = src.farClipPlane;
+        dest.nearClipPlane = src.nearClipPlane;
+        dest.orthographic = src.orthographic;
+        dest.fieldOfView = src.fieldOfView;
+        dest.aspect = src.aspect;
+        dest.orthographicSize = src.orthographicSize;
+    }
+
+    //===================================================================
+    #endregion
+}

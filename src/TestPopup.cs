@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component does nothing.
+/// </summary>
+public class TestPopup : MonoBehaviour {
+
+	void Start ()
+    {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

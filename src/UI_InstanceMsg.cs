@@ -1,0 +1,155 @@
+using System.Collections;
+using System.Collections.Generic;
+using MiniJSON;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UI_InstanceMsg : ShowUI
+{
+	public GameObject m_Popup;
+
+	public Text m_Text;
+
+	public CanvasGroup m_CanvasGroup;
+
+	/// <summary>
+	/// Seconds from Show or OnEnable until Hide. The last 0.24 s of this time is used for the fade.
+	/// </summary>
+	public float AutoCloseTime = 3.5f;
+
+	private float m_fTime;
+
+	private void OnEnable()
+	{
+		m_fTime = 0f;
+		m_Text.color = Color.white;
+		if (m_CanvasGroup != null)
+		{
+			m_CanvasGroup.alpha = 1f;
+		}
+	}
+
+	public override void Init()
+	{
+		base.Init();
+	}
+
+	public void SetTopAlign(bool isTop)
+	{
+		RectTransform component = m_Popup.GetComponent<RectTransform>();
+		if (component != null)
+		{
+			if (isTop)
+			{
+				component.localPosition = new Vector3(component.localPosition.x, 280f, component.localPosition.z);
+			}
+			else
+			{
+				component.localPosition = new Vector3(component.localPosition.x, 154f, component.localPosition.z);
+			}
+		}
+	}
+
+	public void SetTextKey(string str)
+	{
+		m_Text.text = Localization.instance.Get(str);
+		SetPopupSize(str);
+	}
+
+	public void SetText(string text)
+	{
+		m_Text.text = text;
+		SetPopupSize(text);
+	}
+
+	public override void Show()
+	{
+		base.Show();
+		m_rootObj.gameObject.SetActive(true);
+		m_Text.color = Color.white;
+		m_fTime = 0f;
+		if (m_CanvasGroup != null)
+		{
+			m_CanvasGroup.alpha = 1f;
+		}
+	}
+
+	public void SetAutoCloseTime(float autoclosetime)
+	{
+		AutoCloseTime = autoclosetime;
+	}
+
+	/// <summary>
+	/// Width grows 30 per character past 20 on the longest line, capped at 15 extra characters.
+	/// Height is 60 per line. For example, a longest line of 28 characters over 2 lines gives 8
+	/// extra characters, so 840 × 120; a line of 20 characters or fewer gives 600.
+	/// </summary>
+	public void SetPopupSize(string text)
+	{
+		string[] array = text.Split('\n');
+		int num = 0;
+		for (int i = 0; i < array.Length; i++)
+		{
+			if (array[i].Length > num)
+			{
+				num = array[i].Length;
+			}
+		}
+		int num2 = 0;
+		if (num >= 21)
+		{
+			num2 = num - 20;
+		}
+		num2 = Mathf.Min(num2, 15);
+		RectTransform component = m_Popup.GetComponent<RectTransform>();
+		if (component != null)
+		{
+			component.sizeDelta = new Vector2(num2 * 30 + 600, 60 * array.Length);
+		}
+	}
+
+	private IEnumerator TimeDisable(float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		base.gameObject.SetActive(false);
+	}
+
+	private IEnumerator AnimationDisable(float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		Animator[] componentsInChildren = GetComponentsInChildren<Animator>(true);
+		if (0 < componentsInChildren.Length)
+		{
+			componentsInChildren[0].enabled = false;
+		}
+	}
+
+	public void Hide()
+	{
+		StopAllCoroutines();
+		m_rootObj.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// Fade in two steps. The canvas alpha falls linearly over the last 0.12 s. The text alpha is
+	/// already 0 at that point, because it falls from 0.9 at 0.24 s left to 0 at 0.12 s left.
+	/// </summary>
+	private void Update()
+	{
+		m_fTime += Time.deltaTime;
+		if (m_fTime >= AutoCloseTime)
+		{
+			Hide();
+		}
+		else if (m_fTime >= AutoCloseTime - 0.24f)
+		{
+			// For example, with 0.18 s left the text alpha is 0.9 × 0.06 / 0.12 = 0.45. Max keeps
+			// it from going negative.
+			m_Text.color = new Color(m_Text.color.r, m_Text.color.g, m_Text.color.b, Mathf.Max(0f, 0.9f * (AutoCloseTime - m_fTime - 0.12f) / 0.12f));
+			if (m_CanvasGroup != null)
+			{
+				m_CanvasGroup.alpha = Mathf.Max(0f, (AutoCloseTime - m_fTime) / 0.12f);
+			}
+		}
+	}
+}
