@@ -1,0 +1,8 @@
+public enum GAME_MODE
+{
+    SINGLE,
+    NORMAL = SINGLE,
+    SINGLE_TIMEATTACK,
+    MULTI,
+    MULTI_EVENT,
+}

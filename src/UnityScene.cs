@@ -1,0 +1,5 @@
+public static class UnityScene
+{
+    public static bool IsTutorial;
+    public static bool IsInGame;
+}

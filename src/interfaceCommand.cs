@@ -1,0 +1,6 @@
+public interface interfaceCommand
+{
+    bool execute();
+    bool undo();
+    bool redo();
+}
