@@ -1,0 +1,140 @@
+// The host's part of the game: it does what the Unity player would. It builds the root objects of
+// each scene the code loads, runs frames in real time (60 a second), and turns typed lines into input:
+//   click <object>     a button's onClick, or pointer down and up on the object's handlers
+//   press <object>     pointer down          release <object>   pointer up
+//   key <KeyCode>      a key press           wait <seconds>     let the game run that long
+//   screen             the active objects with their texts   quit
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+static class Program
+{
+    // Scene name -> its root objects: (object name, tag, component types). Components whose type is
+    // not in the build are reported and left out.
+    static readonly (string scene, (string name, string tag, string[] types)[] roots)[] Scenes =
+    {
+        ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
+        ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
+        ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+    };
+
+    static int Main(string[] args)
+    {
+        foreach (var (scene, roots) in Scenes) UnityPlayer.RegisterScene(scene, () => Build(roots));
+
+        var lines = new BlockingCollection<string>();
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true };
+        reader.Start();
+
+        UnityPlayer.Start(args.Length > 0 ? args[0] : "PatchScene");
+        var clock = Stopwatch.StartNew();
+        long frames = 0;
+        float waitUntil = 0f;
+        while (!Application.QuitRequested)
+        {
+            if (Time.time >= waitUntil)
+            {
+                if (lines.TryTake(out string line)) { waitUntil = Run(line.Trim()); if (Application.QuitRequested) break; }
+                else if (lines.IsCompleted) break;
+            }
+            UnityPlayer.Step();
+            frames++;
+            long ahead = (long)(frames * 1000 / 60) - clock.ElapsedMilliseconds;
+            if (ahead > 0) Thread.Sleep((int)ahead);
+        }
+        return 0;
+    }
+
+    static void Build((string name, string tag, string[] types)[] roots)
+    {
+        foreach (var (name, tag, types) in roots)
+        {
+            var found = types.Select(t => (t, type: Assets.FindType(t))).ToList();
+            foreach (var (t, type) in found.Where(x => x.type == null)) Console.WriteLine("(host) component " + t + " is not in the build");
+            var go = new GameObject(name) { tag = tag };
+            foreach (var (_, type) in found.Where(x => x.type != null)) go.AddComponent(type);
+        }
+    }
+
+    /// <summary>Runs one typed line; returns the game time until which no further line is read.</summary>
+    static float Run(string line)
+    {
+        string[] parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return 0f;
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        Console.WriteLine("> " + line);
+        switch (parts[0])
+        {
+            case "click": Pointer(arg, down: true, up: true); break;
+            case "press": Pointer(arg, down: true, up: false); break;
+            case "release": Pointer(arg, down: false, up: true); break;
+            case "key":
+                if (Enum.TryParse(arg, true, out KeyCode key)) Input.PressKey(key);
+                else Console.WriteLine("(host) no key " + arg);
+                break;
+            case "wait":
+                if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s)) return Time.time + s;
+                Console.WriteLine("(host) wait takes seconds");
+                break;
+            case "screen": Screen(); break;
+            case "quit": Application.Quit(); break;
+            default: Console.WriteLine("(host) commands: click, press, release, key, wait, screen, quit"); break;
+        }
+        return 0f;
+    }
+
+    static GameObject FindActive(string name)
+    {
+        return GameObject.Find(name) ?? UnityPlayer.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g).EndsWith("/" + name));
+    }
+
+    static void Pointer(string name, bool down, bool up)
+    {
+        var go = FindActive(name);
+        if (go == null) { Console.WriteLine("(host) no active object " + name); return; }
+        var data = new PointerEventData { pointerPress = go };
+        var button = go.GetComponent<Button>();
+        if (button != null && down && up)
+        {
+            if (button.interactable) button.onClick.Invoke();
+            else Console.WriteLine("(host) " + name + " is not interactable");
+            return;
+        }
+        if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        if (up)
+        {
+            foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        }
+    }
+
+    static string Path(GameObject g) { return g.transform.parent == null ? g.name : Path(g.transform.parent.gameObject) + "/" + g.name; }
+
+    static void Screen()
+    {
+        Console.WriteLine("== screen: scene " + UnityPlayer.ActiveScene);
+        foreach (var root in UnityPlayer.LiveRoots()) Print(root, 0);
+        Console.WriteLine("==");
+    }
+
+    static void Print(GameObject g, int depth)
+    {
+        if (!g.activeSelf) return;
+        string text = g.GetComponent<Text>() is Text t && t.text != "" ? "  \"" + t.text + "\"" : "";
+        string input = g.GetComponent<InputField>() is InputField f ? "  [" + f.text + "]" : "";
+        string btn = g.GetComponent<Button>() != null ? "  (button)" : "";
+        Console.WriteLine(new string(' ', depth * 2) + g.name + btn + text + input);
+        foreach (Transform c in g.transform) Print(c.gameObject, depth + 1);
+    }
+}
