@@ -1,0 +1,74 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+/// <summary>The patch scene: the first thing the game runs.</summary>
+public class PatchTests
+{
+    static int CachedBundles(Game game)
+    {
+        string cache = Path.Combine(game.DataDir, "UnityCache");
+        return Directory.Exists(cache) ? Directory.GetFiles(cache, "*", SearchOption.AllDirectories).Length : 0;
+    }
+
+    [Fact]
+    public void FirstStartAsksToConfirmTheSizeThenDownloadsEachBundleAndLoadsLoginScene()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        string bundles = File.ReadAllText(Path.Combine(server.PatchDir, "ResourcePatchInfo.xml"));
+        int count = bundles.Split("<Item ").Length - 1;
+
+        string output = game.Play("wait 0.5", "screen", "click ConfirmButton", "wait 0.5", "screen");
+
+        string before = output.Substring(0, output.IndexOf("> click ConfirmButton"));
+        Assert.Contains("scene PatchScene", before);
+        Assert.Contains("byte file download", before);
+        Assert.Contains("scene LoginScene", output.Substring(output.IndexOf("> click ConfirmButton")));
+        Assert.Equal(count, CachedBundles(game));
+    }
+
+    [Fact]
+    public void SecondStartHasNothingToDownloadAndGoesStraightToLoginScene()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        game.Play("wait 0.5", "click ConfirmButton", "wait 0.5");
+
+        string output = game.Play("wait 0.5", "screen");
+
+        Assert.DoesNotContain("byte file download", output);
+        Assert.Contains("scene LoginScene", output);
+    }
+
+    [Fact]
+    public void WithoutTheServerTheErrorPopupShowsAndItsRetryStartsAgain()
+    {
+        using var server = new GameServer();
+        using var game = new Game(server.Url);
+
+        string output = game.Play("wait 0.5", "screen", (System.Action)(() => server.Start()), "click ConfirmButton", "wait 0.5", "screen");
+
+        string before = output.Substring(0, output.IndexOf("> click ConfirmButton"));
+        Assert.Contains("Message  \"Cannot connect to destination host\"", before);
+        Assert.Contains("byte file download", output.Substring(output.IndexOf("> click ConfirmButton")));
+    }
+
+    [Fact]
+    public void ABundleMissingOnTheServerShowsTheErrorAndItsRetryDownloadsAgain()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        string missing = Path.Combine(server.PatchDir, "ui_bundle");
+        string saved = File.ReadAllText(missing);
+        File.Delete(missing);
+
+        string failed = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
+        Assert.Contains("Failed downloading bundle ui_bundle", failed);
+        Assert.DoesNotContain("scene LoginScene", failed);
+
+        File.WriteAllText(missing, saved);
+        string retried = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
+        Assert.Contains("scene LoginScene", retried);
+    }
+}
