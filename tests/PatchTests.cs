@@ -59,12 +59,14 @@ public class PatchTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        string missing = Path.Combine(server.PatchDir, "ui_bundle");
+        string xml = File.ReadAllText(Path.Combine(server.PatchDir, "ResourcePatchInfo.xml"));
+        string bundle = xml.Split("FileName=\"")[1].Split('"')[0];
+        string missing = Path.Combine(server.PatchDir, bundle);
         string saved = File.ReadAllText(missing);
         File.Delete(missing);
 
         string failed = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
-        Assert.Contains("Failed downloading bundle ui_bundle", failed);
+        Assert.Contains("Failed downloading bundle " + bundle, failed);
         Assert.DoesNotContain("scene LoginScene", failed);
 
         File.WriteAllText(missing, saved);
