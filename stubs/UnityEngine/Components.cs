@@ -151,7 +151,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size));
+        public override Bounds bounds { get { var b = Vector3.Scale(transform.lossyScale, size); return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(b.x), Math.Abs(b.y), Math.Abs(b.z))); } }
     }
     public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
     public class Rigidbody : Component { public bool isKinematic { get; set; } public bool useGravity { get; set; } = true; public Vector3 velocity { get; set; } }

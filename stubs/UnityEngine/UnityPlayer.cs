@@ -77,12 +77,12 @@ namespace UnityEngine
 
             foreach (var b in s_Behaviours.ToArray())
                 if (!b.m_Started && Runs(b)) { b.m_Started = true; CallStart(b); }
-            foreach (var b in s_Behaviours.ToArray()) if (Runs(b)) Call(b, "Update");
+            foreach (var b in s_Behaviours.ToArray()) if (Runs(b) && b.m_Started) Call(b, "Update");
             RunInvokes();
             foreach (var b in s_Behaviours.ToArray())
                 foreach (var co in b.m_Coroutines.ToArray()) if (b.gameObject != null) ResumeIfReady(co);
-            foreach (var b in s_Behaviours.ToArray()) if (Runs(b)) Call(b, "LateUpdate");
-            foreach (var b in s_Behaviours.ToArray()) if (Runs(b)) Call(b, "OnGUI");
+            foreach (var b in s_Behaviours.ToArray()) if (Runs(b) && b.m_Started) Call(b, "LateUpdate");
+            foreach (var b in s_Behaviours.ToArray()) if (Runs(b) && b.m_Started) Call(b, "OnGUI");
             var eof = s_EndOfFrame.ToList(); s_EndOfFrame.Clear();
             foreach (var co in eof) { co.m_Wait = null; AdvanceCoroutine(co); }
 
