@@ -3,9 +3,13 @@
 //   click <object>     a button's onClick, or pointer down and up on the object's handlers
 //   press <object>     pointer down          release <object>   pointer up
 //   key <KeyCode>      a key press           wait <seconds>     let the game run that long
-//   screen             the active objects with their texts   quit
+//   screen             the active objects with their texts and sounds   quit
+//   touch x y          a finger taps the screen at pixel (x, y), (0, 0) the bottom left
+//   drag x1 y1 x2 y2   a finger goes down at the first point, moves to the second and lifts
+//   pinch x y d1 d2    two fingers around (x, y), d1 pixels apart, move to d2 apart and lift
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -16,17 +20,19 @@ using UnityEngine.UI;
 static class Program
 {
     // Scene name -> its root objects: (object name, tag, component types). Components whose type is
-    // not in the build are reported and left out.
+    // not in the build are reported and left out. A root whose fields the scene sets is built from its
+    // view Assets/Scenes/<scene>/<object name>.prefab.json instead.
     static readonly (string scene, (string name, string tag, string[] types)[] roots)[] Scenes =
     {
         ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
         ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+        ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
     };
 
     static int Main(string[] args)
     {
-        foreach (var (scene, roots) in Scenes) UnityPlayer.RegisterScene(scene, () => Build(roots));
+        foreach (var (scene, roots) in Scenes) UnityPlayer.RegisterScene(scene, () => Build(scene, roots));
 
         var lines = new BlockingCollection<string>();
         var reader = new Thread(() =>
@@ -43,11 +49,12 @@ static class Program
         float waitUntil = 0f;
         while (!Application.QuitRequested)
         {
-            if (Time.time >= waitUntil)
+            if (Time.time >= waitUntil && s_TouchFrames.Count == 0)
             {
                 if (lines.TryTake(out string line)) { waitUntil = Run(line.Trim()); if (Application.QuitRequested) break; }
                 else if (lines.IsCompleted) break;
             }
+            Input.SetTouches(s_TouchFrames.Count > 0 ? s_TouchFrames.Dequeue() : new Touch[0]);
             UnityPlayer.Step();
             frames++;
             long ahead = (long)(frames * 1000 / 60) - clock.ElapsedMilliseconds;
@@ -56,10 +63,12 @@ static class Program
         return 0;
     }
 
-    static void Build((string name, string tag, string[] types)[] roots)
+    static void Build(string scene, (string name, string tag, string[] types)[] roots)
     {
         foreach (var (name, tag, types) in roots)
         {
+            string view = System.IO.Path.Combine(Assets.Root, "Scenes", scene, name + ".prefab.json");
+            if (System.IO.File.Exists(view)) { UnityEngine.Object.Instantiate(Assets.LoadPrefab(name, System.IO.File.ReadAllText(view))).name = name; continue; }
             var found = types.Select(t => (t, type: Assets.FindType(t))).ToList();
             foreach (var (t, type) in found.Where(x => x.type == null)) Console.WriteLine("(host) component " + t + " is not in the build");
             var go = new GameObject(name) { tag = tag };
@@ -87,11 +96,36 @@ static class Program
                 if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s)) return Time.time + s;
                 Console.WriteLine("(host) wait takes seconds");
                 break;
+            case "touch": case "drag": case "pinch": Touches(parts[0], arg); break;
             case "screen": Screen(); break;
             case "quit": Application.Quit(); break;
-            default: Console.WriteLine("(host) commands: click, press, release, key, wait, screen, quit"); break;
+            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, screen, quit"); break;
         }
         return 0f;
+    }
+
+    // One Touch[] a frame, from the typed touch, drag or pinch; lines wait until they are played.
+    static readonly Queue<Touch[]> s_TouchFrames = new Queue<Touch[]>();
+
+    static void Touches(string gesture, string arg)
+    {
+        var v = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => float.TryParse(x, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+        if (v.Length != (gesture == "touch" ? 2 : 4) || v.Any(float.IsNaN)) { Console.WriteLine("(host) touch x y, drag x1 y1 x2 y2, pinch x y d1 d2"); return; }
+        var c = new Vector2(v[0], v[1]);
+        if (gesture == "touch") Stroke(new[] { c }, new[] { c }, 0);
+        else if (gesture == "drag") Stroke(new[] { c }, new[] { new Vector2(v[2], v[3]) }, 10);
+        else Stroke(new[] { c - new Vector2(v[2] / 2, 0), c + new Vector2(v[2] / 2, 0) }, new[] { c - new Vector2(v[3] / 2, 0), c + new Vector2(v[3] / 2, 0) }, 10);
+    }
+
+    /// <summary>Fingers go down at from, move to to in the given steps, and lift.</summary>
+    static void Stroke(Vector2[] from, Vector2[] to, int steps)
+    {
+        for (int s = 0; s <= steps + 1; s++)
+        {
+            var phase = s == 0 ? TouchPhase.Began : s > steps ? TouchPhase.Ended : TouchPhase.Moved;
+            float k = steps == 0 ? 1f : Math.Min(1f, (float)s / steps);
+            s_TouchFrames.Enqueue(from.Select((f, i) => new Touch { fingerId = i, phase = phase, position = Vector2.Lerp(f, to[i], k) }).ToArray());
+        }
     }
 
     static GameObject FindActive(string name)
@@ -134,7 +168,8 @@ static class Program
         string text = g.GetComponent<Text>() is Text t && t.text != "" ? "  \"" + t.text + "\"" : "";
         string input = g.GetComponent<InputField>() is InputField f ? "  [" + f.text + "]" : "";
         string btn = g.GetComponent<Button>() != null ? "  (button)" : "";
-        Console.WriteLine(new string(' ', depth * 2) + g.name + btn + text + input);
+        string sound = string.Join(", ", g.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.clip.name));
+        Console.WriteLine(new string(' ', depth * 2) + g.name + btn + text + input + (sound != "" ? "  (sound " + sound + ")" : ""));
         foreach (Transform c in g.transform) Print(c.gameObject, depth + 1);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using JwMusic;
 using UnityEngine;
 
 /// <summary>
@@ -180,6 +179,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	public void PinchIn(int row, int col, float zoom)
 	{
+		JwNoteViewTouch.zoomPinch -= zoom;
 	}
 
 	public void ScrollToPositionIdx(int _idx, int _idy)

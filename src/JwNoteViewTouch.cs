@@ -169,6 +169,7 @@ public class JwNoteViewTouch : MonoBehaviour {
 		if (gesture.pickObject != null && gesture.pickObject.GetComponent<JwNoteLine>() != null) {
 			float factor = Time.deltaTime * gesture.deltaPinch;
 			Vector3 localScale 		= this.transform.localScale;
+			jwNote.PinchIn (0, 0, -factor);
 		}
 
 	}

@@ -14,8 +14,8 @@ namespace UnityEngine
         public static Camera main => UnityPlayer.FindLive(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.CompareTag("MainCamera"));
         public static Camera[] allCameras => UnityPlayer.FindLive(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray();
         public float depth { get; set; }
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic;
+        public float orthographicSize = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
@@ -149,8 +149,8 @@ namespace UnityEngine
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
         public override Bounds bounds { get { var b = Vector3.Scale(transform.lossyScale, size); return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(b.x), Math.Abs(b.y), Math.Abs(b.z))); } }
     }
     public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }

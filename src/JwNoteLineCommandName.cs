@@ -1,0 +1,5 @@
+public enum JwNoteLineCommandName
+{
+    Add,
+    Remove
+}

@@ -1,0 +1,4 @@
+public enum NoteLayer
+{
+    Layer_unsupported
+}

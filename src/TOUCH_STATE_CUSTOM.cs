@@ -1,0 +1,8 @@
+public enum TOUCH_STATE_CUSTOM
+{
+    ON_TOUCH_START,
+    ON_DRAG_START,
+    ON_DRAG_STAY,
+    ON_DRAG_END,
+    ON_TOUCH_UP
+}
