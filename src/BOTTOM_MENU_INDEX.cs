@@ -1,10 +1,7 @@
 /// <summary>
-/// The tabs of the bottom menu, in their order on the bar.
+/// The tabs of the bottom menu (BottomMenuUI), by their place on the bar.
 /// </summary>
 public enum BOTTOM_MENU_INDEX
 {
-    MUSIC_SELECT,
-    QUEST,
-    SHOP,
-    MATCHING,
+    QUEST = 0,
 }

@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The settings popup ("PopupSetting") from the top bar: the colour helper (blocks drawn in
+/// plain black and white), kept in PlayerPrefs.
+/// </summary>
+public class PopupSetting : ShowUI
+{
+    const string ColorHelperKey = "color_helper";
+
+    public Button m_btnColorHelper;
+    public Text m_txtColorHelper;
+    public Button m_btnClose;
+
+    int m_lastIdx;
+
+    public static bool IsColorHelperOn()
+    {
+        return PlayerPrefs.GetInt(ColorHelperKey, 0) == 1;
+    }
+
+    public override void Init()
+    {
+        m_btnColorHelper.onClick.RemoveAllListeners();
+        m_btnColorHelper.onClick.AddListener(() =>
+        {
+            PlayerPrefs.SetInt(ColorHelperKey, IsColorHelperOn() ? 0 : 1);
+            PlayerPrefs.Save();
+            Refresh();
+        });
+        m_btnClose.onClick.RemoveAllListeners();
+        m_btnClose.onClick.AddListener(Hide);
+        Refresh();
+    }
+
+    /// <summary>The bottom menu's tab that was on when the popup opened; it is on again when the popup closes.</summary>
+    public void SetLastIdx(int idx)
+    {
+        m_lastIdx = idx;
+    }
+
+    void Refresh()
+    {
+        m_txtColorHelper.text = Localization.instance.Get(IsColorHelperOn() ? "setting_on" : "setting_off");
+    }
+
+    public override void Show()
+    {
+        m_rootObj.SetActive(true);
+    }
+
+    public override void Hide()
+    {
+        ShowUI.GetInstanceUI<BottomMenuUI>("UI_Root_BottomMenu").SetToggleOn(m_lastIdx, true);
+        m_rootObj.SetActive(false);
+    }
+}
