@@ -18,7 +18,8 @@ public class PlayerLevelMgr : SingletonTemplate<PlayerLevelMgr>
         while (!isSuccessLevelUpCalc)
         {
             long nextLvExp = NextLevelStartExp(playerLevel);
-            if (nextLvExp < playerExp)
+            // The last level has no next level (0): the count stops there.
+            if (nextLvExp != 0 && nextLvExp < playerExp)
                 playerLevel++;
             else
                 isSuccessLevelUpCalc = true;
