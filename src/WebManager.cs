@@ -38,6 +38,7 @@ public class WebManager : MonoBehaviour
         {
             body[(string)args[i]] = args[i + 1];
         }
+        Debug.Log("WebManager " + name);
         StartCoroutine(Post(name, MiniJSON.Json.Serialize(body), callback));
     }
 

@@ -15,7 +15,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; }
         internal static void RaiseLoaded(string name, bool additive) { sceneLoaded?.Invoke(new Scene { name = name }, additive ? LoadSceneMode.Additive : LoadSceneMode.Single); }

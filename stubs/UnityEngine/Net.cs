@@ -126,6 +126,7 @@ namespace UnityEngine
             }
         }
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(m_Bytes); return t; } }
+        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(m_Bytes); }
         public void Dispose() { }
     }
 }

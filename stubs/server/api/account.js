@@ -11,9 +11,9 @@ const UPDATABLE = ['user_level', 'user_exp', 'gold', 'cash', 'gender', 'tutoAllC
 const fail = code => ({ error: { code } });
 const user = (state, uuid) => state.users.get(String(uuid));
 
-/** What the client gets of a user record: everything but the push token and saved blobs. */
+/** What the client gets of a user record: all but the saved blobs. */
 function view(u) {
-  const { firebase_token, heart_at, scores, block_info, tile_info, ...rest } = u;
+  const { heart_at, scores, block_info, tile_info, ...rest } = u;
   return { ...rest };
 }
 
@@ -151,3 +151,4 @@ module.exports = {
     return true;
   },
 };
+module.exports.view = view;
