@@ -204,6 +204,11 @@ public class WebManager : MonoBehaviour
         Send("GAME_REQ_SENDHEART", callback, "from_uuid", from_uuid, "to_uuid", to_uuid, "profile_image", profile_image, "profile_name", profile_name);
     }
 
+    public void GAME_REQ_SENDMAIL(ulong from_uuid, ulong to_uuid, string mail_contents, WebPacketProtocolClient.CallBackSuccess callback)
+    {
+        Send("GAME_REQ_SENDMAIL", callback, "from_uuid", from_uuid, "to_uuid", to_uuid, "mail_contents", mail_contents);
+    }
+
     public void GAME_REQ_RECEIVE_MAIL(string post_uid, ulong from_uuid, ulong uuid, WebPacketProtocolClient.CallBackSuccess callback)
     {
         Send("GAME_REQ_RECEIVE_MAIL", callback, "post_uid", post_uid, "from_uuid", from_uuid, "uuid", uuid);

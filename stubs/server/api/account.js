@@ -1,5 +1,5 @@
 // The player's account: users created with a uuid, login by uuid or by social id, the social
-// connection, the push token, the user's own data, and the image store (PUT/GET /user_pic/<file>)
+// connection, the push token, the user's own data, and the image store (PUT/GET /user_pic/<file>, also read as /uploads/<file>)
 // that S3 uploads go to and profile pictures are downloaded from. Minimal saved-data answers for the
 // login flow (scores, blocks, tiles) read the same user records.
 const crypto = require('crypto');
@@ -133,7 +133,7 @@ module.exports = {
   },
 
   routes(req, res, state) {
-    const m = /^\/user_pic\/([^/?]+)$/.exec(req.url);
+    const m = /^\/(?:user_pic|uploads)\/([^/?]+)$/.exec(req.url);
     if (!m) return false;
     state.images = state.images || new Map();
     const name = decodeURIComponent(m[1]);
