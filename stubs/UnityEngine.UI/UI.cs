@@ -11,6 +11,7 @@ namespace UnityEngine.UI
         [SerializeField] Material m_Material;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        public virtual Material materialForRendering => m_Material ?? (m_Material = new Material());
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
         public void SetAllDirty() { }
