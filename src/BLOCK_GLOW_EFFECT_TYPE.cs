@@ -1,0 +1,5 @@
+public enum BLOCK_GLOW_EFFECT_TYPE
+{
+    NONE,
+    CHANGE_COLOR,
+}

@@ -1,0 +1,6 @@
+public enum EMOTION_EYE_STYLE
+{
+    NORMAL,
+    ANGRY,
+    HAPPY,
+}
