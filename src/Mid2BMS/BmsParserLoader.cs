@@ -282,7 +282,8 @@ namespace Mid2BMS
 
 		public void LoadFile (string fileName, System.Action delFunc)
 		{
-			if (this.gameObject.GetComponent<BMSParser> () == null) { 
+			sample_bmsparser = this.gameObject.GetComponent<BMSParser> ();
+			if (sample_bmsparser == null) { 
 				sample_bmsparser = this.gameObject.AddComponent<BMSParser> (); 
 			}
 			sample_bmsparser.BMSLoadFile (fileName, delegate() {
