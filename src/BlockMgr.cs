@@ -69,7 +69,7 @@ public class BlockMgr : MonoBehaviour
     /// <summary>
     /// One block for each start position with sounding notes; rests make none. A block is white
     /// when its top pitch is higher than the one before, black when lower, and the other colour of
-    /// the one before when equal. A note of a whole measure or longer makes a long block.
+    /// the one before when equal. A block of a whole measure or longer is a long block.
     /// </summary>
     public void MakeBarBlocks(List<Note> noteList)
     {
@@ -88,7 +88,7 @@ public class BlockMgr : MonoBehaviour
         int measureTime = Mathf.Max(1, SingletonGameObject<InGameManager>.Instance.iMeasureTime);
 
         Block cur = null;
-        int curDuration = 0;
+        List<int> durations = new List<int>();
         foreach (Note n in notes)
         {
             if (cur == null || cur.Measure != n.Measure || cur.PosMeasure != n.PosMeasure)
@@ -97,14 +97,26 @@ public class BlockMgr : MonoBehaviour
                 cur.Measure = n.Measure;
                 cur.PosMeasure = n.PosMeasure;
                 cur.TopPitch = int.MinValue;
-                curDuration = 0;
                 BlockList.Add(cur);
+                durations.Add(0);
             }
             cur.AddPitch(n.Part, n.Pitch.BMSPitch);
             cur.TopPitch = Mathf.Max(cur.TopPitch, n.Pitch.Octave * 12 + PianoUtil.NoteNameToIndex(n.Pitch.Step.ToString()) + n.Pitch.Alter);
-            curDuration = Mathf.Max(curDuration, n.Duration);
-            cur.Length = cur.CurLength = (float)curDuration / minDuration;
-            cur.Type = curDuration >= measureTime ? BLOCK_TYPE.LONG_BLOCK : BLOCK_TYPE.BLOCK;
+            durations[durations.Count - 1] = Mathf.Max(durations[durations.Count - 1], n.Duration);
+        }
+
+        // A block lasts until the next one starts, or as long as its longest note when that ends
+        // sooner (a rest follows).
+        for (int i = 0; i < BlockList.Count; i++)
+        {
+            int length = durations[i];
+            if (i + 1 < BlockList.Count)
+            {
+                int gap = (BlockList[i + 1].Measure - BlockList[i].Measure) * measureTime + BlockList[i + 1].PosMeasure - BlockList[i].PosMeasure;
+                length = Mathf.Min(length, gap);
+            }
+            BlockList[i].Length = BlockList[i].CurLength = (float)length / minDuration;
+            BlockList[i].Type = length >= measureTime ? BLOCK_TYPE.LONG_BLOCK : BLOCK_TYPE.BLOCK;
         }
 
         for (int i = 0; i < BlockList.Count; i++)
@@ -429,9 +441,6 @@ public class BlockMgr : MonoBehaviour
         if (idx < 0 || idx >= BlockList.Count)
             return;
         BlockList[idx].Glow = type;
-        Transform glow = BlockList[idx].transform.Find("Glow");
-        if (glow != null)
-            glow.gameObject.SetActive(type != BLOCK_GLOW_EFFECT_TYPE.NONE);
     }
 
     /// <summary>

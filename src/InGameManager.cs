@@ -1,11 +1,8 @@
-using ExitGames.Client.Photon;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using MusicXml;
 using MusicXml.Domain;
-using BlockFigure;
 using UnityEngine;
 using UnityStandardAssets.Cameras;
 using AssetBundles;

@@ -31,6 +31,7 @@ public class MusicSelectUISceneState : SceneState
         BottomMenuUI bottomUi = ShowUI.InstantiateUI<BottomMenuUI>("UI_Root_BottomMenu");
         bottomUi.SetToggleOn(0, false);
         bottomUi.Show ();
+        SelectScoreUI.instance.Show();
             // Hides in-game UI every frame while this screen stays current, since other code may
             // show it during selection.
             while (GameSceneChanger.CurUISceneState == CheckUISceneState.MUSIC_SELECT)

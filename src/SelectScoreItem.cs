@@ -1,4 +1,3 @@
-using _PelraVo;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
