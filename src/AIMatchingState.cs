@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AssetBundles;
 using MiniJSON;
-using SocketIO;
 using UnityEngine;
 using UnityEngine.Events;
 

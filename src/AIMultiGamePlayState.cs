@@ -125,10 +125,10 @@ public class AIMultiGamePlayState : InGameState
 
             yield return Refresh(false);
 
-            // The computer opponent only advances in multi modes with the personal game type.
+            // The computer opponent only advances in multi modes with the AI match type.
             if (InGameManager.Instance.CurGameMode == GAME_MODE.MULTI || InGameManager.Instance.CurGameMode == GAME_MODE.MULTI_EVENT)
             {
-                if (MonoSingleton<MultiGameMgr>.instance.GAMETYPE == CUSTOM_GAME_TYPE.PERSONAL)
+                if (MonoSingleton<MultiGameMgr>.instance.GAMETYPE == MULTI_GAME_TYPE.AI_MATCH)
                 {
                     aiPlayer.Update();
                 }

@@ -1,4 +1,3 @@
-using sylavik.webclient;
 using UnityEngine;
 using System.Collections;
 

@@ -1,4 +1,3 @@
-using sylavik.webclient;
 using System.Collections;
 
 /// <summary>
@@ -42,6 +41,7 @@ public class QuickMatchingState : SceneState
         popup.m_txtContents.text = Localization.instance.Get("matching_msg");
         popup.Init(() => {}, () => {});
         popup.SetCloseFunc(() => {
+            isWaiting = false;
             Disconnect();
             BottomMenuUI botmenu = ShowUI.GetInstanceUI<BottomMenuUI>("UI_Root_BottomMenu");
             botmenu.SetToggleOn(popup.GetLastIDX, false);
