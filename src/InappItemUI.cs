@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Events;
-using Facebook.Unity;
 
 [System.Serializable]
 public class OnPurchaseCompletedEvent : UnityEvent<Product> { }
