@@ -151,3 +151,4 @@ module.exports = {
     return true;
   },
 };
+module.exports.view = view;
