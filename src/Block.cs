@@ -12,6 +12,7 @@ public class Block : MonoBehaviour
     public float Level;
     public int Index;
     public int Measure;
+    public int MeasureSeq;
     public int PosMeasure;
     public float Length;
     public float CurLength;
@@ -47,6 +48,7 @@ public class Block : MonoBehaviour
     public void CopyFrom(Block other)
     {
         Measure = other.Measure;
+        MeasureSeq = other.MeasureSeq;
         PosMeasure = other.PosMeasure;
         Length = CurLength = other.Length;
         TopPitch = other.TopPitch;

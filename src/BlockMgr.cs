@@ -96,6 +96,7 @@ public class BlockMgr : MonoBehaviour
                 cur = NewBlock();
                 cur.Measure = n.Measure;
                 cur.PosMeasure = n.PosMeasure;
+                cur.MeasureSeq = n.Measure - notes[0].Measure;
                 cur.TopPitch = int.MinValue;
                 BlockList.Add(cur);
                 durations.Add(0);
@@ -151,9 +152,15 @@ public class BlockMgr : MonoBehaviour
 
         List<Block> source = new List<Block>(BlockList);
         List<Block> played = new List<Block>();
-        foreach (int m in measures)
+        int seq = -1;
+        bool jumped = false;
+        for (int i = 0; i < measures.Count; i++)
         {
+            int m = measures[i];
+            seq += i == 0 || jumped ? 1 : m - measures[i - 1];
+            jumped = false;
             played.AddRange(source.FindAll(b => b.Measure == m));
+            source.FindAll(b => b.Measure == m).ForEach(b => b.MeasureSeq = seq);
             foreach (Repeat r in repeats)
             {
                 if (r.EndMeasure != m)
@@ -163,13 +170,16 @@ public class BlockMgr : MonoBehaviour
                     if (again < r.StartMeasure || again > r.EndMeasure ||
                         r.repeatEndingList.Exists(e => e.Idx == 1 && again >= e.StartMeasure && again <= e.EndMeasure))
                         continue;
+                    seq++;
                     foreach (Block b in source.FindAll(x => x.Measure == again))
                     {
                         Block copy = NewBlock();
                         copy.CopyFrom(b);
+                        copy.MeasureSeq = seq;
                         played.Add(copy);
                     }
                 }
+                jumped = true;
             }
         }
         BlockList = played;
@@ -198,6 +208,7 @@ public class BlockMgr : MonoBehaviour
         {
             Block copy = NewBlock();
             copy.CopyFrom(BlockList[i % songCount]);
+            copy.MeasureSeq += (i / songCount + 1) * (BlockList[songCount - 1].MeasureSeq + 1);
             BlockList.Add(copy);
         }
         UpdateLevels();
@@ -319,8 +330,8 @@ public class BlockMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Level of each block from the measures played before it and its position in its measure. A
-    /// measure played again counts as the next one; skipped measure numbers (rests) count too.
+    /// Level of each block from the place of its measure in the order played and its position in
+    /// the measure.
     /// </summary>
     void UpdateLevels()
     {
@@ -328,18 +339,10 @@ public class BlockMgr : MonoBehaviour
         int shortest = ingame.iShortestLength > 0 ? ingame.iShortestLength : 4;
         float ticks = (float)TICKS_WHOLE_NOTE / shortest / minDuration;
         int measureTime = Mathf.Max(1, ingame.iMeasureTime);
-        int seq = 0;
-        for (int i = 1; i < BlockList.Count; i++)
+        foreach (Block b in BlockList)
         {
-            Block b = BlockList[i], before = BlockList[i - 1];
-            if (b.Measure > before.Measure)
-                seq += b.Measure - before.Measure;
-            else if (b.Measure < before.Measure || b.PosMeasure <= before.PosMeasure)
-                seq++;
-            b.Level = (seq * measureTime + b.PosMeasure) * ticks;
+            b.Level = (b.MeasureSeq * measureTime + b.PosMeasure) * ticks;
         }
-        if (BlockList.Count > 0)
-            BlockList[0].Level = BlockList[0].PosMeasure * ticks;
     }
 
     #endregion

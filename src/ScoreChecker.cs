@@ -23,12 +23,12 @@ public class ScoreChecker : MonoBehaviour
         get { return break_cnt; }
     }
 
-    private void Start()
+    private void Awake()
     {
         combo_checker = new ComboChecker();
         Friend_Combo_checker = new ComboChecker();
-        // The combo checkers are created here, so ResetScore and the scoring methods need Start to
-        // have run first.
+        // The combo checkers are created here, when the component is added, so ResetScore can
+        // run right after AddComponent.
         ingame_ui = SingletonGameObject<InGameManager>.Instance.ingameUI;
     }
 
@@ -44,7 +44,7 @@ public class ScoreChecker : MonoBehaviour
         Friend_Combo_checker.ResetCombo();
         Friend_Combo_checker.ResetBestCombo();
 
-        // The labels are cleared only once Start has cached the UI. The counters reset either way.
+        // The labels are cleared only once the UI is cached. The counters reset either way.
         if (ingame_ui != null)
         {
             ingame_ui.m_score_label.text = string.Empty;

@@ -71,7 +71,7 @@ namespace UnityEngine
                 if (t.IsArray) { var a = Array.CreateInstance(et, items.Count); for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i); return a; }
                 var l = (IList)Activator.CreateInstance(t); foreach (var i in items) l.Add(i); return l;
             }
-            object obj = target ?? Activator.CreateInstance(t, true);
+            object obj = target ?? (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t));
             if (!(n is JsonObject jo)) return obj;
             foreach (var fi in Fields(t))
                 if (jo.TryGetPropertyValue(fi.Name, out var fv)) fi.SetValue(obj, FromNode(fv, fi.FieldType, null));
