@@ -145,7 +145,8 @@ static class Program
             else Console.WriteLine("(host) " + name + " is not interactable");
             return;
         }
-        if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        // A finger is on the screen while the handlers of a press run.
+        if (down) { Input.SetTouches(new Touch { phase = TouchPhase.Began }); foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data); Input.SetTouches(); }
         if (up)
         {
             foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);

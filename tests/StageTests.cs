@@ -86,6 +86,18 @@ public class StageTowerTests
     }
 
     [Fact]
+    public void ThePianoPlaysThePitchesOfEachBrokenBlock()
+    {
+        Stage.Begin("ode_to_joy");
+        var piano = Object.FindObjectOfType<Piano>();
+
+        Stage.PressLowest();
+
+        var sounding = piano.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).OrderBy(n => n);
+        Assert.Equal(new[] { "-1C", "0E" }, sounding);
+    }
+
+    [Fact]
     public void RepeatsPlayTheirMeasuresAgainLessTheFirstEndingAndPartsSoundTogether()
     {
         Stage.Begin("ode_to_joy");
