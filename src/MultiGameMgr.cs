@@ -67,6 +67,8 @@ public class MultiGameMgr : MonoSingleton<MultiGameMgr>
         {
             if (player.sid == sid)
                 m_myIdx = player.Index;
+            if (!string.IsNullOrEmpty(player.name))
+                QuestManager.GetInstance().dicProfileName[player.uid.ToString()] = player.name;
         }
         SingletonGameObject<InGameManager>.Instance.SetGameMode(GAME_MODE.MULTI);
         if (GAMETYPE == MULTI_GAME_TYPE.AI_MATCH)

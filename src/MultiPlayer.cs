@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// One player of a match room, as "roomIn" and "update" describe it: index 1 or 2, uid, socket id,
+/// One player of a match room, as "roomIn" and "update" describe it: index 1 or 2, uid, socket id, name,
 /// and the last thing it did (a break with its accuracy, a miss, an emoji) until that is handled.
 /// </summary>
 public class MultiPlayer
@@ -10,6 +10,7 @@ public class MultiPlayer
     public int Index;
     public ulong uid;
     public string sid = string.Empty;
+    public string name = string.Empty;
     public bool blockbreak;
     public int allTouchScore = (int)MULTI_SCORE.NONE;
     public string emoji = string.Empty;
@@ -31,6 +32,8 @@ public class MultiPlayer
             uid = Convert.ToUInt64(data["uid"]);
         if (data.ContainsKey("sid"))
             sid = data["sid"].ToString();
+        if (data.ContainsKey("name"))
+            name = data["name"] as string ?? string.Empty;
         if (data.ContainsKey("blockbreak"))
             blockbreak = Convert.ToBoolean(data["blockbreak"]);
         if (data.ContainsKey("allTouchScore"))
