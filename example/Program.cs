@@ -1,6 +1,7 @@
 // The host's part of the game: it does what the Unity player would. It builds the root objects of
 // each scene the code loads, runs frames in real time (60 a second), and turns typed lines into input:
-//   click <object>     a button's onClick, or pointer down and up on the object's handlers
+//   click <object>     a button's onClick, or pointer down and up on the object's handlers, or
+//                      else the IMGUI button of that label (OnGUI) in the next frame
 //   press <object>     pointer down          release <object>   pointer up
 //   key <KeyCode>      a key press           wait <seconds>     let the game run that long
 //   screen             the active objects with their texts   quit
@@ -8,6 +9,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,12 +18,16 @@ using UnityEngine.UI;
 static class Program
 {
     // Scene name -> its root objects: (object name, tag, component types). Components whose type is
-    // not in the build are reported and left out.
+    // not in the build are reported and left out. An entry "field=Root" sets a field of the object's
+    // components, as the scene file would: to that root object, or to its component of the field's type.
     static readonly (string scene, (string name, string tag, string[] types)[] roots)[] Scenes =
     {
         ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
         ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+        ("SampleObserver", new[] { ("SampleObserver", "Untagged", new[] { "ConcreteSubject", "SampleObserver", "m_subject=SampleObserver" }) }),
+        ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
+        ("TestFSM", new[] { ("TestFSM", "Untagged", new[] { "TestFSM" }) }),
     };
 
     static int Main(string[] args)
@@ -58,13 +64,19 @@ static class Program
 
     static void Build((string name, string tag, string[] types)[] roots)
     {
+        var made = new System.Collections.Generic.Dictionary<string, GameObject>();
         foreach (var (name, tag, types) in roots)
         {
-            var found = types.Select(t => (t, type: Assets.FindType(t))).ToList();
+            var found = types.Where(t => !t.Contains('=')).Select(t => (t, type: Assets.FindType(t))).ToList();
             foreach (var (t, type) in found.Where(x => x.type == null)) Console.WriteLine("(host) component " + t + " is not in the build");
-            var go = new GameObject(name) { tag = tag };
+            var go = made[name] = new GameObject(name) { tag = tag };
             foreach (var (_, type) in found.Where(x => x.type != null)) go.AddComponent(type);
         }
+        foreach (var (name, _, types) in roots)
+            foreach (var link in types.Where(t => t.Contains('=')).Select(t => t.Split('=')))
+                foreach (var c in made[name].GetComponents<Component>())
+                    if (c.GetType().GetField(link[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
+                        f.SetValue(c, f.FieldType == typeof(GameObject) ? made[link[1]] : made[link[1]].GetComponent(f.FieldType));
     }
 
     /// <summary>Runs one typed line; returns the game time until which no further line is read.</summary>
@@ -102,6 +114,7 @@ static class Program
     static void Pointer(string name, bool down, bool up)
     {
         var go = FindActive(name);
+        if (go == null && down && up && GUI.Buttons.Contains(name)) { GUI.Press(name); return; }
         if (go == null) { Console.WriteLine("(host) no active object " + name); return; }
         var data = new PointerEventData { pointerPress = go };
         var button = go.GetComponent<Button>();
@@ -125,6 +138,7 @@ static class Program
     {
         Console.WriteLine("== screen: scene " + UnityPlayer.ActiveScene);
         foreach (var root in UnityPlayer.LiveRoots()) Print(root, 0);
+        foreach (var label in GUI.Buttons) Console.WriteLine("[" + label + "] (gui button)");
         Console.WriteLine("==");
     }
 

@@ -19,7 +19,8 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float aspect => (float)Screen.width / Screen.height;
+        float m_Aspect;
+        public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; } set { m_Aspect = value; } }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; }
@@ -243,6 +244,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
+        public bool isPowerOfTwo { get; set; }
         public bool IsCreated() { return m_Created; }
         bool m_Created;
         public bool Create() { m_Created = true; return true; }
