@@ -49,7 +49,7 @@ public class EffectsTests
         CanvasGroup panel = root.transform.Find("Panel").GetComponent<CanvasGroup>();
         Transform pulse = root.transform.Find("Pulse");
 
-        UnityPlayer.RunFrames(15);
+        UnityPlayer.RunFrames(16);
         Assert.Equal(0.5f, panel.alpha, 0.05f);
         Assert.Equal(1f, fade.color.a);
         UnityPlayer.RunFrames(15);
