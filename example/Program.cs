@@ -29,7 +29,9 @@ static class Program
     {
         ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
-        ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+        ("InGame", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TransitionCam", "Untagged", new[] { "UnityEngine.Camera", "ProTransitions.ProTransition", "TransitionCam" }),
+            ("LoadingCam", "Untagged", new[] { "UnityEngine.Camera", "LoadingCam" }), ("InGameBlur", "Untagged", new[] { "UnityEngine.Camera", "InGameBlur" }), ("InGameGlowCam", "Untagged", new[] { "UnityEngine.Camera", "InGameGlowCam" }),
+            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
         ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
         ("SampleObserver", new[] { ("SampleObserver", "Untagged", new[] { "ConcreteSubject", "SampleObserver", "m_subject=SampleObserver" }) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),

@@ -122,6 +122,7 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
 			Init();
 		}
 
+		UnityScene.IsTutorial = !SingletonTemplate<PlayerInfo>.Instance.IsTutorialFinish(TUTORIAL_INDEX.NORMAL_TUTORIAL);
 		if (UnityScene.IsTutorial)
 		{
 			ChangeState(CheckUISceneState.TUTO);

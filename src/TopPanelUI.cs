@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
 using MiniJSON;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,7 +11,7 @@ namespace ProTransitions
     /// <summary>The effect component of a camera; it runs the camera's transitions.</summary>
     public class ProTransition : MonoBehaviour
     {
-        public TransitionType type;
+        public ProTransitions.TransitionType type;
         public bool transitionIn;
         public bool running;
 
@@ -30,22 +30,23 @@ namespace ProTransitions
             if (callback != null) callback();
         }
     }
+}
 
-    public static class CameraTransitionExtensions
+/// <summary>The plug-in's Camera extensions, in the global namespace as the callers use them.</summary>
+public static class CameraTransitionExtensions
+{
+    public static void TransitionOut(this Camera camera, float time, ProTransitions.TransitionType type, float delay = 0f, Action callback = null)
     {
-        public static void TransitionOut(this Camera camera, float time, TransitionType type, float delay = 0f, Action callback = null)
-        {
-            Effect(camera).Run(time, type, false, delay, callback);
-        }
+        Effect(camera).Run(time, type, false, delay, callback);
+    }
 
-        public static void TransitionIn(this Camera camera, float time, TransitionType type, float delay = 0f, Action callback = null)
-        {
-            Effect(camera).Run(time, type, true, delay, callback);
-        }
+    public static void TransitionIn(this Camera camera, float time, ProTransitions.TransitionType type, float delay = 0f, Action callback = null)
+    {
+        Effect(camera).Run(time, type, true, delay, callback);
+    }
 
-        static ProTransition Effect(Camera camera)
-        {
-            return camera.GetComponent<ProTransition>() ?? camera.gameObject.AddComponent<ProTransition>();
-        }
+    static ProTransitions.ProTransition Effect(Camera camera)
+    {
+        return camera.GetComponent<ProTransitions.ProTransition>() ?? camera.gameObject.AddComponent<ProTransitions.ProTransition>();
     }
 }

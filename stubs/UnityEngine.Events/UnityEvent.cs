@@ -10,7 +10,11 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() { return 0; }
+        /// <summary>A listener that a view sets up (Unity's inspector-wired call): a method without parameters of a component.</summary>
+        [Serializable] public class PersistentCall { public Object target; public string methodName; }
+        public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+        protected void InvokePersistent() { foreach (var c in m_PersistentCalls) c.target.GetType().GetMethod(c.methodName, Type.EmptyTypes).Invoke(c.target, null); }
     }
 
     [Serializable]
@@ -20,7 +24,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
         public void RemoveAllListeners() { m_Calls.Clear(); }
-        public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
+        public void Invoke() { InvokePersistent(); foreach (var c in m_Calls.ToArray()) c(); }
         /// <summary>Host side: how many runtime listeners there are.</summary>
         public int ListenerCount => m_Calls.Count;
     }

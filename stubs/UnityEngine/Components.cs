@@ -96,6 +96,10 @@ namespace UnityEngine
         public void Clear() { }
         public void Clear(bool withChildren) { }
         public void Simulate(float t) { }
+        public void Simulate(float t, bool withChildren, bool restart) { }
+        public bool emitting { get; set; } = true;
+        public EmissionModule emission => new EmissionModule { m_Owner = this };
+        public struct EmissionModule { internal ParticleSystem m_Owner; public bool enabled { get { return m_Owner.emitting; } set { m_Owner.emitting = value; } } }
         public void Emit(int count) { }
         IEnumerable<ParticleSystem> Children() { return gameObject.GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
     }
@@ -213,6 +217,7 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public float orthographicSize { get; set; } = 10f;
+        public float aspectRatio { get; set; } = 1f;
         public bool orthographic { get; set; }
         public float fieldOfView { get; set; } = 60f;
         public float farClipPlane { get; set; } = 100f;
