@@ -1,8 +1,6 @@
 using System;
-using UIEnums;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class PopupReadMail : ShowUI
