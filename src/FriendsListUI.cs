@@ -104,7 +104,7 @@ public class FriendsListUI : ShowUI
 		// Does nothing unless the Facebook SDK is initialized and logged in. The callback ignores
 		// the result.
 		if(FB.IsInitialized && FB.IsLoggedIn) {
-			
+		FB.API("/me/invitable_friends", HttpMethod.GET, delegate(IGraphResult result) { HandleInvatableList(result.RawResult); });
 		FB.AppRequest(
 			"Come Play with me!",         
 			null,              

@@ -175,4 +175,24 @@ public class FriendsTests
         Assert.Equal("1,234", profile.scoreTxt.text);
         Assert.Equal(picture, profile.ProfileImg.sprite.texture.EncodeToJPG());
     }
+
+    [Fact]
+    public void TheInviteButtonOpensTheInvitableListWithTheFacebookFriends()
+    {
+        using var server = new GameServer().Start();
+        Start(server, Player(server, "Alice1"));
+
+        WithFacebook("{\"id\":\"77\",\"first_name\":\"Al\",\"last_name\":\"Ice\",\"friends\":[{\"id\":\"88\",\"first_name\":\"Bo\",\"last_name\":\"Kim\"}]}", () =>
+        {
+            Facebook.Unity.FB.Init(() => { });
+            Facebook.Unity.FB.LogInWithReadPermissions(new List<string>(), r => { });
+            var friends = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
+            friends.Init(new List<FriendData>());
+            friends.InviteFBFriends();
+            return "";
+        });
+
+        var invite = Shown<InvitableFriendsListUI>();
+        Assert.Equal(new[] { "Bo Kim" }, invite.m_scrollItemParent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
+    }
 }

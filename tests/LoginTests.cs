@@ -105,6 +105,22 @@ public class LoginTests
     }
 
     [Fact]
+    public void ACancelledFacebookSignInShowsTheLoginWindowWhoseButtonLogsInAgain()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        FirstStart(game);
+        string mine = Saved(game).GetProperty("uuid").ToString();
+        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+
+        string output = game.Play("wait 1", "screen", "click LoginButton", "wait 1", "screen");
+
+        Assert.Contains("LoginUI(Clone)", output.Substring(0, output.IndexOf("> click LoginButton")));
+        Assert.Equal(2, Count(output, "WebManager GAME_REQ_LOGINUSER"));
+        Assert.Contains("scene LoginScene", output);
+    }
+
+    [Fact]
     public void AGameCenterPlayerIsNeverAuthenticatedSoTheLoginIsRetried()
     {
         using var server = new GameServer().Start();

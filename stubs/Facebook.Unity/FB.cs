@@ -70,7 +70,7 @@ namespace Facebook.Unity
 
         public static void LogOut() { IsLoggedIn = false; }
 
-        /// <summary>"me/?fields=...", "me/picture?..." (the picture file as Texture) and "/me/friends?...".</summary>
+        /// <summary>"me/?fields=...", "me/picture?..." (the picture file as Texture), "/me/friends?..." and "/me/invitable_friends" (the same friends).</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
         {
             JsonObject user = User;
@@ -79,7 +79,7 @@ namespace Facebook.Unity
             var result = new Result();
             if (path == "me")
                 result.RawResult = new JsonObject { ["id"] = (string)user["id"], ["first_name"] = (string)user["first_name"], ["last_name"] = (string)user["last_name"] }.ToJsonString();
-            else if (path == "me/friends")
+            else if (path == "me/friends" || path == "me/invitable_friends")
                 result.RawResult = new JsonObject { ["data"] = (user["friends"] ?? new JsonArray()).DeepClone() }.ToJsonString();
             else if (path == "me/picture" && user["picture"] != null && File.Exists((string)user["picture"]))
             {
