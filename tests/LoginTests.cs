@@ -48,7 +48,11 @@ public class LoginTests
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
 
-        string output = FirstStart(game);
+        // On a device west of UTC, so that its time check must compare local times.
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        string output;
+        try { output = FirstStart(game); }
+        finally { Environment.SetEnvironmentVariable("TZ", null); }
 
         Assert.Contains("WebManager GAME_REQ_CREATEUSER", output);
         foreach (var request in new[] { "GETSCORE", "GET_BLOCKS", "GET_FRIEND_BY_UID", "GETTILE" }) Assert.Contains("WebManager GAME_REQ_" + request, output);
