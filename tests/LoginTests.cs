@@ -32,8 +32,8 @@ public class LoginTests
 
     static int Count(string output, string what) { return output.Split(what).Length - 1; }
 
-    /// <summary>Patch, then LoginScene's login; the game runs on for the seconds given.</summary>
-    static string FirstStart(Game game, float seconds = 3) { return game.Play("wait 0.5", "click ConfirmButton", "wait " + seconds, "screen"); }
+    /// <summary>Patch, then LoginScene's login.</summary>
+    static string FirstStart(Game game) { return game.Play("wait 0.5", "click ConfirmButton", "wait 3", "screen"); }
 
     internal static string WithFacebook(string user, Func<string> play)
     {
