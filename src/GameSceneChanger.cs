@@ -157,6 +157,8 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
         UISceneStateArray.Add(aiMatchingState);
 		UISceneStateArray.Add(multiClearScene);
 		UISceneStateArray.Add(multifailedScene);
+		UISceneStateArray.Add(multiTimeOverScene);
+		UISceneStateArray.Add(multiPlayerOutScene);
 		UISceneStateArray.Add(tiimeAttackClearScene);
 		UISceneStateArray.Add(quickFriendMatchingScene);
 
