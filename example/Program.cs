@@ -8,6 +8,7 @@
 //   touch x y          a finger taps the screen at pixel (x, y), (0, 0) the bottom left
 //   drag x1 y1 x2 y2   a finger goes down at the first point, moves to the second and lifts
 //   pinch x y d1 d2    two fingers around (x, y), d1 pixels apart, move to d2 apart and lift
+//   pause              the application goes to the background (OnApplicationPause(true))
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -109,9 +110,10 @@ static class Program
                 Console.WriteLine("(host) wait takes seconds");
                 break;
             case "touch": case "drag": case "pinch": Touches(parts[0], arg); break;
+            case "pause": UnityPlayer.ApplicationPause(true); break;
             case "screen": Screen(); break;
             case "quit": Application.Quit(); break;
-            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, screen, quit"); break;
+            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, pause, screen, quit"); break;
         }
         return 0f;
     }

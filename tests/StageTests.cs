@@ -65,7 +65,7 @@ static class Stage
     }
 }
 
-[Collection("in-process stage")]
+[Collection("UnityPlayer")]
 public class StageTowerTests
 {
     [Fact]
@@ -133,7 +133,7 @@ public class StageTowerTests
     }
 }
 
-[Collection("in-process stage")]
+[Collection("UnityPlayer")]
 public class StageScoringTests
 {
     [Fact]
