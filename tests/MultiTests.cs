@@ -8,7 +8,7 @@ using Xunit;
 /// The match rules, in this process: a MULTI stage (Stage.Begin) in a room where this player is
 /// player 1, its updates applied as MultiGameMgr applies the server's.
 /// </summary>
-[Collection("in-process stage")]
+[Collection("UnityPlayer")]
 public class MultiRuleTests
 {
     static Dictionary<string, object> Json(string text)
