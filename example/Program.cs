@@ -27,7 +27,9 @@ static class Program
     {
         ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
-        ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+        ("InGame", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TransitionCam", "Untagged", new[] { "UnityEngine.Camera", "ProTransitions.ProTransition", "TransitionCam" }),
+            ("LoadingCam", "Untagged", new[] { "UnityEngine.Camera", "LoadingCam" }), ("InGameBlur", "Untagged", new[] { "UnityEngine.Camera", "InGameBlur" }), ("InGameGlowCam", "Untagged", new[] { "UnityEngine.Camera", "InGameGlowCam" }),
+            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
         ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
         ("SampleObserver", new[] { ("SampleObserver", "Untagged", new string[0]) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
@@ -150,7 +152,8 @@ static class Program
             else Console.WriteLine("(host) " + name + " is not interactable");
             return;
         }
-        if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        // A finger is on the screen while the handlers of a press run.
+        if (down) { Input.SetTouches(new Touch { phase = TouchPhase.Began }); foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data); Input.SetTouches(); }
         if (up)
         {
             foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
