@@ -14,15 +14,6 @@ public class MultiGameUI : ShowUI
 
     readonly List<string> messages = new List<string>();
 
-    void Awake()
-    {
-        // Each emoji button calls its EmojiBtn, which sends the button's name.
-        foreach (EmojiBtn emojiBtn in GetComponentsInChildren<EmojiBtn>(true))
-        {
-            emojiBtn.GetComponent<Button>().onClick.AddListener(emojiBtn.OnPressEmoji);
-        }
-    }
-
     public void AddTxtMsg(string msg)
     {
         messages.Add(msg);
