@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -100,5 +104,76 @@ public class MultiRuleTests
         Assert.Equal("120", panel.m_friendScoreText.text);
         panel.SetResult(50, 50);
         Assert.Equal("Draw", result.text);
+    }
+}
+
+/// <summary>
+/// The matches through the game as the README starts it: players who have finished the tutorials
+/// go to the match tab; the online ones are two games against one server stand-in.
+/// </summary>
+public class MultiTests
+{
+    /// <summary>A first start makes the guest; the server then names it and marks its tutorials.</summary>
+    static Game Player(GameServer server, string name)
+    {
+        var game = new Game(server.Url);
+        game.Play("wait 0.5", "click ConfirmButton", "wait 3");
+        var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
+        long uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetInt64();
+        LoginTests.Api(server, "GAME_REQ_UPDATEUSER", "{\"user\":{\"uuid\":" + uuid + ",\"tutoAllComplete\":7}}");
+        LoginTests.Api(server, "GAME_REQ_ADDSOCIALNAME", "{\"uuid\":" + uuid + ",\"social_name\":\"" + name + "\"}");
+        return game;
+    }
+
+    /// <summary>Presses the two colour buttons in turn, every 0.2 seconds, for that long.</summary>
+    static IEnumerable<string> Tap(float seconds)
+    {
+        for (int i = 0; i < seconds * 5; i++)
+        {
+            yield return i % 2 == 0 ? "click BlackButton" : "click WhiteButton";
+            yield return "wait 0.2";
+        }
+    }
+
+    static string[] Lines(params object[] parts)
+    {
+        return parts.SelectMany(p => p as IEnumerable<string> ?? new[] { (string)p }).ToArray();
+    }
+
+    /// <summary>Both games run at once; each gets its lines.</summary>
+    static (string, string) Both(Game a, string[] linesA, Game b, string[] linesB)
+    {
+        var first = Task.Run(() => a.Play(linesA));
+        var second = Task.Run(() => b.Play(linesB));
+        return (first.Result, second.Result);
+    }
+
+    static string LastScreen(string output)
+    {
+        return output.Substring(output.LastIndexOf("== screen"));
+    }
+
+    static readonly string[] ToMatch = { "wait 3", "click MatchTab" };
+
+    [Fact]
+    public void TwoPlayersArePairedSeeEachOthersMissesAndBreaksAndClearingTheTowerShowsTheResult()
+    {
+        using var server = new GameServer().Start();
+        using var ann = Player(server, "Ann");
+        using var bob = Player(server, "Bob");
+        string[] play = Lines(ToMatch, "wait 7", "screen", Tap(45), "wait 2", "screen");
+
+        var (outA, outB) = Both(ann, play, bob, play);
+
+        Assert.Contains("Friend  \"Bob\"", outA);
+        Assert.Contains("Friend  \"Ann\"", outB);
+        Assert.Contains("Bob missed block!", outA);
+        Assert.Contains("Ann missed block!", outB);
+        foreach (string output in new[] { outA, outB })
+        {
+            string end = LastScreen(output);
+            Assert.Contains("MultiClearPanel", end);
+            Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", end);
+        }
     }
 }
