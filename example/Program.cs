@@ -30,7 +30,7 @@ static class Program
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
         ("InGame", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TransitionCam", "Untagged", new[] { "UnityEngine.Camera", "ProTransitions.ProTransition", "TransitionCam" }),
             ("LoadingCam", "Untagged", new[] { "UnityEngine.Camera", "LoadingCam" }), ("InGameBlur", "Untagged", new[] { "UnityEngine.Camera", "InGameBlur" }), ("InGameGlowCam", "Untagged", new[] { "UnityEngine.Camera", "InGameGlowCam" }),
-            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("InGameManager", "Untagged", new[] { "InGameManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }) }),
         ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
         ("SampleObserver", new[] { ("SampleObserver", "Untagged", new string[0]) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
