@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using AssetBundles;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -11,6 +13,17 @@ using Xunit;
 /// </summary>
 static class Stage
 {
+    /// <summary>The views' bundle, loaded (unless it is) as the patch scene loads it: one file.</summary>
+    static Stage()
+    {
+        if (AssetBundleManager.GetLoadedAssetBundle("ui_bundle", out _) != null)
+            return;
+        string views = Path.Combine(Assets.Root, "AssetBundles", "ui_bundle");
+        string file = Path.Combine(Directory.CreateTempSubdirectory("stage").FullName, "ui_bundle");
+        File.WriteAllText(file, JsonSerializer.Serialize(Directory.GetFiles(views).ToDictionary(Path.GetFileName, File.ReadAllText)));
+        AssetBundleManager.AddLoadedAssetBundle("ui_bundle", new WWW("file://" + file));
+    }
+
     public static GameObject View(string bundle, string name)
     {
         string file = Path.Combine(Assets.Root, "AssetBundles", bundle, name + ".prefab.json");
@@ -20,6 +33,7 @@ static class Stage
     public static InGameManager Begin(string song, GAME_MODE mode = GAME_MODE.SINGLE)
     {
         UnityPlayer.Reset();
+        GameSceneChanger.CurUISceneState = CheckUISceneState.TUTO;
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         View("ui_bundle", "UI_Root");
         View("ui_bundle", "SelectScoreUI");
@@ -188,6 +202,26 @@ public class StageScoringTests
         Assert.Equal(blocks, BlockMgr.Instance.BlockList.Count);
         Assert.Equal(EMOTION_EYE_STYLE.ANGRY, BlockMgr.Instance.GetLowestBlock().GetComponentInChildren<BlockEye>().CurStyle);
         Assert.True(SingletonGameObject<InGameUI>.Instance.m_glitchEffect.IsPlay);
+    }
+
+    [Fact]
+    public void InTheBackgroundThePauseScreenStopsTheStageUntilResumed()
+    {
+        var manager = Stage.Begin("little_star");
+        GameSceneChanger.CurUISceneState = CheckUISceneState.INGAME;
+        float outline = BlockMgr.Instance.GetLowestBlock().outLineObject.GetAnimationPercentage();
+
+        UnityPlayer.ApplicationPause(true);
+        UnityPlayer.RunSeconds(0.5f);
+        Stage.PressLowest();
+
+        Assert.True(manager.bPauseGame);
+        Assert.Equal(14, BlockMgr.Instance.BlockList.Count);
+        Assert.Equal(outline, BlockMgr.Instance.GetLowestBlock().outLineObject.GetAnimationPercentage());
+        GameObject.Find("ResumeButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Stage.PressLowest();
+        Assert.False(manager.bPauseGame);
+        Assert.Equal(13, BlockMgr.Instance.BlockList.Count);
     }
 
     [Fact]
