@@ -14,7 +14,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -23,16 +22,17 @@ using UnityEngine.UI;
 static class Program
 {
     // Scene name -> its root objects: (object name, tag, component types). Components whose type is
-    // not in the build are reported and left out. An entry "field=Root" sets a field of the object's
-    // components, as the scene file would: to that root object, or to its component of the field's type.
-    // A root whose fields the scene sets is built from its view Assets/Scenes/<scene>/<object name>.prefab.json instead.
+    // not in the build are reported and left out. A root whose fields the scene sets is built from its
+    // view Assets/Scenes/<scene>/<object name>.prefab.json instead.
     static readonly (string scene, (string name, string tag, string[] types)[] roots)[] Scenes =
     {
         ("PatchScene", new[] { ("AssetBundleDownloader", "Untagged", new[] { "AssetBundleDownloader" }) }),
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
-        ("InGame", new[] { ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+        ("InGame", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TransitionCam", "Untagged", new[] { "UnityEngine.Camera", "ProTransitions.ProTransition", "TransitionCam" }),
+            ("LoadingCam", "Untagged", new[] { "UnityEngine.Camera", "LoadingCam" }), ("InGameBlur", "Untagged", new[] { "UnityEngine.Camera", "InGameBlur" }), ("InGameGlowCam", "Untagged", new[] { "UnityEngine.Camera", "InGameGlowCam" }),
+            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
         ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
-        ("SampleObserver", new[] { ("SampleObserver", "Untagged", new[] { "ConcreteSubject", "SampleObserver", "m_subject=SampleObserver" }) }),
+        ("SampleObserver", new[] { ("SampleObserver", "Untagged", new string[0]) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
         ("TestFSM", new[] { ("TestFSM", "Untagged", new[] { "TestFSM" }) }),
     };
@@ -72,21 +72,15 @@ static class Program
 
     static void Build(string scene, (string name, string tag, string[] types)[] roots)
     {
-        var made = new System.Collections.Generic.Dictionary<string, GameObject>();
         foreach (var (name, tag, types) in roots)
         {
             string view = System.IO.Path.Combine(Assets.Root, "Scenes", scene, name + ".prefab.json");
             if (System.IO.File.Exists(view)) { UnityEngine.Object.Instantiate(Assets.LoadPrefab(name, System.IO.File.ReadAllText(view))).name = name; continue; }
-            var found = types.Where(t => !t.Contains('=')).Select(t => (t, type: Assets.FindType(t))).ToList();
+            var found = types.Select(t => (t, type: Assets.FindType(t))).ToList();
             foreach (var (t, type) in found.Where(x => x.type == null)) Console.WriteLine("(host) component " + t + " is not in the build");
-            var go = made[name] = new GameObject(name) { tag = tag };
+            var go = new GameObject(name) { tag = tag };
             foreach (var (_, type) in found.Where(x => x.type != null)) go.AddComponent(type);
         }
-        foreach (var (name, _, types) in roots)
-            foreach (var link in types.Where(t => t.Contains('=')).Select(t => t.Split('=')))
-                foreach (var c in made[name].GetComponents<Component>())
-                    if (c.GetType().GetField(link[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
-                        f.SetValue(c, f.FieldType == typeof(GameObject) ? made[link[1]] : made[link[1]].GetComponent(f.FieldType));
     }
 
     /// <summary>Runs one typed line; returns the game time until which no further line is read.</summary>

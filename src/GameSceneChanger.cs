@@ -122,6 +122,7 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
 			Init();
 		}
 
+		UnityScene.IsTutorial = !SingletonTemplate<PlayerInfo>.Instance.IsTutorialFinish(TUTORIAL_INDEX.NORMAL_TUTORIAL);
 		if (UnityScene.IsTutorial)
 		{
 			ChangeState(CheckUISceneState.TUTO);
@@ -157,6 +158,8 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
         UISceneStateArray.Add(aiMatchingState);
 		UISceneStateArray.Add(multiClearScene);
 		UISceneStateArray.Add(multifailedScene);
+		UISceneStateArray.Add(multiTimeOverScene);
+		UISceneStateArray.Add(multiPlayerOutScene);
 		UISceneStateArray.Add(tiimeAttackClearScene);
 		UISceneStateArray.Add(quickFriendMatchingScene);
 

@@ -32,8 +32,8 @@ public class LoginTests
 
     static int Count(string output, string what) { return output.Split(what).Length - 1; }
 
-    /// <summary>Patch, then LoginScene's login; the game runs on for the seconds given.</summary>
-    static string FirstStart(Game game, float seconds = 3) { return game.Play("wait 0.5", "click ConfirmButton", "wait " + seconds, "screen"); }
+    /// <summary>Patch, then LoginScene's login.</summary>
+    static string FirstStart(Game game) { return game.Play("wait 0.5", "click ConfirmButton", "wait 3", "screen"); }
 
     internal static string WithFacebook(string user, Func<string> play)
     {
@@ -48,7 +48,11 @@ public class LoginTests
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
 
-        string output = FirstStart(game);
+        // On a device west of UTC, so that its time check must compare local times.
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        string output;
+        try { output = FirstStart(game); }
+        finally { Environment.SetEnvironmentVariable("TZ", null); }
 
         Assert.Contains("WebManager GAME_REQ_CREATEUSER", output);
         foreach (var request in new[] { "GETSCORE", "GET_BLOCKS", "GET_FRIEND_BY_UID", "GETTILE" }) Assert.Contains("WebManager GAME_REQ_" + request, output);
@@ -102,6 +106,22 @@ public class LoginTests
         Assert.Contains("scene InGame", output);
         Assert.Equal(ann, Saved(game).GetProperty("uuid").ToString());
         Assert.Equal("77", Saved(game).GetProperty("social_id").GetString());
+    }
+
+    [Fact]
+    public void ACancelledFacebookSignInShowsTheLoginWindowWhoseButtonLogsInAgain()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        FirstStart(game);
+        string mine = Saved(game).GetProperty("uuid").ToString();
+        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+
+        string output = game.Play("wait 1", "screen", "click LoginButton", "wait 1", "screen");
+
+        Assert.Contains("LoginUI(Clone)", output.Substring(0, output.IndexOf("> click LoginButton")));
+        Assert.Equal(2, Count(output, "WebManager GAME_REQ_LOGINUSER"));
+        Assert.Contains("scene LoginScene", output);
     }
 
     [Fact]
