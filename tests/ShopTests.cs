@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -15,25 +16,25 @@ public class ShopTests
     static readonly HttpClient Http = new HttpClient();
     const string ShopTab = "ShopTab";
 
-    static JsonElement Api(GameServer server, string request, string body)
+    internal static JsonElement Api(GameServer server, string request, string body)
     {
         var answer = Http.PostAsync(server.Url + "/" + request, new StringContent(body, Encoding.UTF8, "application/json")).Result;
         return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
     }
 
-    static JsonElement User(GameServer server, ulong uuid)
+    internal static JsonElement User(GameServer server, ulong uuid)
     {
         return Api(server, "GAME_REQ_GETUSER", "{\"uuid\":" + uuid + "}").GetProperty("result");
     }
 
-    static string Prefs(Game game, string key)
+    internal static string Prefs(Game game, string key)
     {
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
         return prefs.GetProperty(key).GetString();
     }
 
     /// <summary>A first start makes the guest; the server then gives it money and the finished tutorials.</summary>
-    static ulong Player(GameServer server, Game game, long gold, long cash)
+    internal static ulong Player(GameServer server, Game game, long gold, long cash)
     {
         game.Play("wait 0.5", "click ConfirmButton", "wait 3");
         ulong uuid = JsonDocument.Parse(Prefs(game, "saveData")).RootElement.GetProperty("uuid").GetUInt64();
@@ -42,7 +43,7 @@ public class ShopTests
     }
 
     /// <summary>The lines of the last screen under the active object of that name (itself included).</summary>
-    static string Section(string output, string name, int screen = -1)
+    internal static string Section(string output, string name, int screen = -1)
     {
         string[] screens = output.Split("== screen");
         string[] lines = screens[screen < 0 ? screens.Length + screen : screen + 1].Split('\n');
@@ -93,6 +94,55 @@ public class ShopTests
         Assert.DoesNotContain("Equipped", Section(output, "ShopItem701"));
     }
 
+    static string Tiles(GameServer server, ulong uuid)
+    {
+        return Api(server, "GAME_REQ_GETTILE", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("tile_info").GetString();
+    }
+
+    [Fact]
+    public void BuyingAWorldObjectPlacesItOnItsZoneSpendsTheGoldAndSavesTheLayout()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 1000, 0);
+
+        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2", "screen", "click YesButton", "wait 1", "screen");
+
+        string confirm = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
+        Assert.Contains("\"Tree\"", confirm);
+        Assert.Contains("\"Play time +2s\"", confirm);
+        Assert.Contains("\"Built 0/3\"", confirm);
+        Assert.Contains("Price  \"300\"", confirm);
+        Assert.Equal(700, User(server, uuid).GetProperty("gold").GetInt64());
+        Assert.Single(Tiles(server, uuid).Split("\"m_zoneId\":101").Skip(1));
+        Assert.Contains("\"Built 1/3\"", Section(output, "ShopBuyConfirmWnd(Clone)"));
+    }
+
+    [Fact]
+    public void AFullZoneUpgradesWithItsOwnTextsUntilItsMaxLevelThenShowsTheError()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 1500, 0);
+        string[] buy = { "click YesButton", "wait 1" };
+
+        string output = game.Play(new object[] { "wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2" }
+            .Concat(buy).Concat(buy).Concat(buy)
+            .Concat(new object[] { "click ShopItem101", "wait 0.2", "screen" }).Concat(buy)
+            .Concat(new object[] { "click ShopItem101", "wait 0.2" }).Concat(buy)
+            .Concat(new object[] { "click ShopItem101", "wait 0.2", "screen" }).ToArray());
+
+        string upgrade = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
+        Assert.Contains("\"Level 1\"", upgrade);
+        Assert.Contains("\"Upgrade\"", upgrade);
+        Assert.Contains("\"Play time +1s\"", upgrade);
+        Assert.Equal(0, User(server, uuid).GetProperty("gold").GetInt64());
+        Assert.Equal(3, Tiles(server, uuid).Split("\"m_zoneLv\":3").Length - 1);
+        string max = Section(output, "ShopBuyConfirmWnd(Clone)");
+        Assert.Contains("\"Fully upgraded\"", max);
+        Assert.DoesNotContain("YesButton", max);
+    }
+
     [Fact]
     public void TooLittleGoldShowsTheErrorAndNoYes()
     {
@@ -106,5 +156,107 @@ public class ShopTests
         Assert.Contains("\"Not enough money\"", confirm);
         Assert.DoesNotContain("YesButton", confirm);
         Assert.Equal(100, User(server, uuid).GetProperty("gold").GetInt64());
+    }
+
+    [Fact]
+    public void AGoldItemBoughtWithCashGoesThroughTheServerAndUpdatesThePlayer()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 0, 30);
+
+        string output = game.Play("wait 2", "click GoldButton", "wait 0.2", "screen", "click InappItem11/Buy/MoneyButton", "wait 1", "screen");
+
+        string item = Section(output, "InappItem11", 0);
+        Assert.Contains("\"Gold 1000\"", item);
+        Assert.Contains("\"X 1,000\"", item);
+        Assert.Contains("Value  \"10\"", Section(item, "Buy"));
+        Assert.Contains("WebManager GAME_REQ_BUY_SHOP", output);
+        Assert.Contains("\"Purchase complete\"", Section(output, "UI_InstanceMsg(Clone)"));
+        var user = User(server, uuid);
+        Assert.Equal(1000, user.GetProperty("gold").GetInt64());
+        Assert.Equal(20, user.GetProperty("cash").GetInt64());
+        Assert.Equal(1000, JsonDocument.Parse(Prefs(game, "saveData")).RootElement.GetProperty("gold").GetInt64());
+    }
+
+    [Fact]
+    public void ACashItemGoesToTheStoreWhichAnswersUnpaidSoTheFailureShowsAndNothingIsGranted()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 0, 0);
+
+        string output = game.Play("wait 2", "click CashButton", "wait 0.2", "screen", "click InappItem1/Buy/MoneyButton", "wait 1", "screen");
+
+        Assert.Contains("Value  \"$0.99\"", Section(output, "InappItem1", 0));
+        Assert.Contains("\"Purchase failed\"", Section(output, "UI_InstanceMsg(Clone)"));
+        Assert.DoesNotContain("Lock", Section(output, "LoadingLockUI(Clone)"));
+        Assert.DoesNotContain("GAME_REQ_BUY_SHOP", output);
+        Assert.DoesNotContain("GAME_REQ_UPDATEUSER", output.Substring(output.LastIndexOf("> click InappItem1")));
+        Assert.Equal(0, User(server, uuid).GetProperty("cash").GetInt64());
+    }
+
+    [Fact]
+    public void AnItemPricedInCashIsRefusedWithoutEnoughCashWhateverTheGold()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 100000, 4);
+
+        string output = game.Play("wait 2", "click EnergyButton", "wait 0.2", "click InappItem21/Buy/MoneyButton", "wait 1", "screen");
+
+        Assert.Contains("\"Not enough money\"", Section(output, "UI_InstanceMsg(Clone)"));
+        Assert.DoesNotContain("GAME_REQ_BUY_SHOP", output);
+        Assert.Equal(4, User(server, uuid).GetProperty("cash").GetInt64());
+    }
+
+    [Fact]
+    public void AnAdForHeartsIsRefusedAtFifteenOtherwiseItPlaysAndTheServerAddsTheHeart()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 0, 0);
+
+        string full = game.Play("wait 2", "click EnergyButton", "wait 0.2", "click InappItem22/Buy/MoneyButton", "wait 1", "screen");
+        Assert.Contains("\"Your hearts are full\"", Section(full, "UI_InstanceMsg(Clone)"));
+        Assert.DoesNotContain("GAME_REQ_ADS_COMPLETE", full);
+
+        Api(server, "GAME_REQ_START_GAME", "{\"uuid\":" + uuid + ",\"song_id\":1}");
+        Api(server, "GAME_REQ_START_GAME", "{\"uuid\":" + uuid + ",\"song_id\":1}");
+        string played = game.Play("wait 2", "click EnergyButton", "wait 0.2", "click InappItem22/Buy/MoneyButton", "wait 1");
+        Assert.Contains("WebManager GAME_REQ_ADS_COMPLETE", played);
+        Assert.Equal(14, User(server, uuid).GetProperty("heart").GetInt32());
+    }
+}
+
+/// <summary>Equipping in the shop, then a stage in this process started with the saved block list.</summary>
+[Collection("UnityPlayer")]
+public class ShopEquipTests
+{
+    [Fact]
+    public void AnOwnedBlockPickedInTheShopIsEquippedAndTheNextStageBuildsItsTowerWithIt()
+    {
+        string saved;
+        using (var server = new GameServer().Start())
+        using (var game = new Game(server.Url))
+        {
+            ulong uuid = ShopTests.Player(server, game, 0, 0);
+            string owned = "{\\\"ObjList\\\":[{\\\"m_uniqueId\\\":701,\\\"m_zoneId\\\":701,\\\"m_equip\\\":true},{\\\"m_uniqueId\\\":702,\\\"m_zoneId\\\":702,\\\"m_equip\\\":false}]}";
+            ShopTests.Api(server, "GAME_REQ_BLOCK_UPDATE", "{\"uuid\":" + uuid + ",\"block_info\":\"" + owned + "\"}");
+
+            string output = game.Play("wait 2", "click ShopTab", "wait 1.5", "click ShopItem702", "wait 1", "screen");
+
+            Assert.Contains("Model_702(Clone)", output.Substring(output.LastIndexOf("== screen")));
+            Assert.Contains("Equipped", ShopTests.Section(output, "ShopItem702"));
+            saved = ShopTests.Prefs(game, "ObjectBlockInfo");
+            Assert.Contains("{\"m_uniqueId\":702,\"m_zoneId\":702,\"m_equip\":true}", saved);
+            Assert.Equal(saved, ShopTests.Api(server, "GAME_REQ_GET_BLOCKS", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("block_info").GetString());
+        }
+
+        PlayerPrefs.SetString(SaveBlockShop.PlayerBlockPrefsKey, saved);
+        Stage.Begin("little_star");
+
+        Assert.NotEmpty(BlockMgr.Instance.BlockList);
+        Assert.All(BlockMgr.Instance.BlockList, b => Assert.NotNull(b.transform.Find("Model_702(Clone)")));
     }
 }
