@@ -87,7 +87,7 @@ public class MultiRuleTests
         Assert.DoesNotContain(sent, s => s.Contains(miss));
         UnityPlayer.RunSeconds(0.2f);
         Assert.Contains(sent, s => s.Contains(miss) && s.Contains("\"index\":1"));
-        Assert.Equal("Too slow: miss!", Object.FindObjectOfType<UI_InstanceMsg>().GetComponentInChildren<Text>().text);
+        Assert.Equal("Too slow: miss!", UnityEngine.Object.FindObjectOfType<UI_InstanceMsg>().GetComponentInChildren<Text>().text);
     }
 
     [Fact]
@@ -114,24 +114,31 @@ public class MultiRuleTests
 public class MultiTests
 {
     /// <summary>A first start makes the guest; the server then names it and marks its tutorials.</summary>
-    static Game Player(GameServer server, string name)
+    static Game Player(GameServer server, string name, out long uuid)
     {
         var game = new Game(server.Url);
         game.Play("wait 0.5", "click ConfirmButton", "wait 3");
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
-        long uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetInt64();
+        uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetInt64();
         LoginTests.Api(server, "GAME_REQ_UPDATEUSER", "{\"user\":{\"uuid\":" + uuid + ",\"tutoAllComplete\":7}}");
         LoginTests.Api(server, "GAME_REQ_ADDSOCIALNAME", "{\"uuid\":" + uuid + ",\"social_name\":\"" + name + "\"}");
         return game;
     }
 
-    /// <summary>Presses the two colour buttons in turn, every 0.2 seconds, for that long.</summary>
+    static Game Player(GameServer server, string name)
+    {
+        return Player(server, name, out _);
+    }
+
+    /// <summary>Presses the two colour buttons in turn, every 0.2 seconds, for that long, with a screen every 5 seconds.</summary>
     static IEnumerable<string> Tap(float seconds)
     {
         for (int i = 0; i < seconds * 5; i++)
         {
             yield return i % 2 == 0 ? "click BlackButton" : "click WhiteButton";
             yield return "wait 0.2";
+            if (i % 25 == 24)
+                yield return "screen";
         }
     }
 
@@ -140,7 +147,7 @@ public class MultiTests
         return parts.SelectMany(p => p as IEnumerable<string> ?? new[] { (string)p }).ToArray();
     }
 
-    /// <summary>Both games run at once; each gets its lines.</summary>
+    /// <summary>Both games run at once, each with its lines.</summary>
     static (string, string) Both(Game a, string[] linesA, Game b, string[] linesB)
     {
         var first = Task.Run(() => a.Play(linesA));
@@ -155,10 +162,17 @@ public class MultiTests
 
     static readonly string[] ToMatch = { "wait 3", "click MatchTab" };
 
-    [Fact]
-    public void TwoPlayersArePairedSeeEachOthersMissesAndBreaksAndClearingTheTowerShowsTheResult()
+    static GameServer Server(int matchTime = 90)
     {
-        using var server = new GameServer().Start();
+        Environment.SetEnvironmentVariable("MATCH_TIME", matchTime.ToString());
+        try { return new GameServer().Start(); }
+        finally { Environment.SetEnvironmentVariable("MATCH_TIME", null); }
+    }
+
+    [Fact]
+    public void TwoPlayersArePairedSeeEachOthersPlayAndClearingTheTowerShowsBothTheResult()
+    {
+        using var server = Server();
         using var ann = Player(server, "Ann");
         using var bob = Player(server, "Bob");
         string[] play = Lines(ToMatch, "wait 7", "screen", Tap(45), "wait 2", "screen");
@@ -167,13 +181,88 @@ public class MultiTests
 
         Assert.Contains("Friend  \"Bob\"", outA);
         Assert.Contains("Friend  \"Ann\"", outB);
+        Assert.Matches("FriendScore  \"[1-9]", outA + outB);
         Assert.Contains("Bob missed block!", outA);
         Assert.Contains("Ann missed block!", outB);
-        foreach (string output in new[] { outA, outB })
-        {
-            string end = LastScreen(output);
-            Assert.Contains("MultiClearPanel", end);
-            Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", end);
-        }
+        Assert.Contains("FriendNameText  \"Bob\"", LastScreen(outA));
+        Assert.Contains("FriendNameText  \"Ann\"", LastScreen(outB));
+        Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", LastScreen(outA));
+        Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", LastScreen(outB));
+    }
+
+    [Fact]
+    public void WhenTheMatchTimeRunsOutWithFewBreaksBothSeeTheTimeOverScreen()
+    {
+        using var server = Server(4);
+        using var ann = Player(server, "Ann");
+        using var bob = Player(server, "Bob");
+        string[] play = Lines(ToMatch, "wait 14", "screen");
+
+        var (outA, outB) = Both(ann, play, bob, play);
+
+        Assert.Contains("\"Time over\"", LastScreen(outA));
+        Assert.Contains("\"Time over\"", LastScreen(outB));
+    }
+
+    [Fact]
+    public void AnEmojiShowsOnTheOthersScreenAndAPlayerWhoLeavesEndsTheOthersMatch()
+    {
+        using var server = Server();
+        using var ann = Player(server, "Ann");
+        using var bob = Player(server, "Bob");
+
+        var (outA, outB) = Both(ann, Lines(ToMatch, "wait 8", "click EMOJI_GOOD", "wait 1", "screen"),
+            bob, Lines(ToMatch, "wait 9", "screen", "wait 5", "screen"));
+
+        Assert.DoesNotContain("EmojiText  \"EMOJI_GOOD\"", outA);
+        string seen = outB.Substring(0, outB.LastIndexOf("== screen"));
+        Assert.Contains("EmojiText  \"EMOJI_GOOD\"", seen);
+        Assert.Contains("\"The other player left the match\"", LastScreen(outB));
+    }
+
+    [Fact]
+    public void AFriendInvitedFromTheFriendListMeetsThePlayerInOneRoom()
+    {
+        using var server = Server();
+        using var ann = Player(server, "Ann", out long a);
+        using var bob = Player(server, "Bob", out long b);
+        LoginTests.Api(server, "GAME_REQ_SEND_FRIEND_REQUEST", "{\"from_uuid\":" + a + ",\"to_uuid\":" + b + ",\"from_name\":\"Ann\"}");
+        LoginTests.Api(server, "GAME_REQ_SEND_FRIEND_REQUEST", "{\"from_uuid\":" + b + ",\"to_uuid\":" + a + ",\"from_name\":\"Bob\"}");
+        string[] play = { "wait 3", "click FriendsButton", "wait 1", "click Play", "wait 14", "screen" };
+
+        var (outA, outB) = Both(ann, play, bob, play);
+
+        Assert.Contains("GAME_REQ_ENTER_FRIEND_LOBBY", outA);
+        Assert.Contains("Friend  \"Bob\"", LastScreen(outA));
+        Assert.Contains("Friend  \"Ann\"", LastScreen(outB));
+    }
+
+    [Fact]
+    public void WithNoOpponentInSevenSecondsAnAIMatchStartsItsOpponentPlaysSendsEmojiAndTheMatchEndsInAResult()
+    {
+        using var server = Server();
+        using var ann = Player(server, "Ann");
+
+        string output = ann.Play(Lines(ToMatch, "wait 12", "screen", "wait 4", Tap(30), "wait 16", "screen"));
+
+        string found = output.Substring(output.IndexOf("== screen"));
+        Assert.Contains("MatchResultUI", found.Substring(0, found.IndexOf("==\n")));
+        Assert.Matches("FriendScore  \"[1-9]", output);
+        Assert.Matches("EmojiText  \"EMOJI_[A-Z]+\"", output);
+        Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"|\"Time over\"", LastScreen(output));
+    }
+
+    [Fact]
+    public void ClosingTheMatchingPopupEndsTheWaitWithoutAnAIMatch()
+    {
+        using var server = Server();
+        using var ann = Player(server, "Ann");
+
+        string output = ann.Play(Lines(ToMatch, "wait 1", "screen", "click CloseButton", "wait 9", "screen"));
+
+        Assert.Contains("Looking for an opponent", output);
+        Assert.DoesNotContain("Looking for an opponent", LastScreen(output));
+        Assert.DoesNotContain("MatchResultUI", output);
+        Assert.DoesNotContain("AIMultiMgr", output);
     }
 }
