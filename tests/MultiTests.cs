@@ -228,7 +228,7 @@ public class MultiTests
         using var bob = Player(server, "Bob", out long b);
         LoginTests.Api(server, "GAME_REQ_SEND_FRIEND_REQUEST", "{\"from_uuid\":" + a + ",\"to_uuid\":" + b + ",\"from_name\":\"Ann\"}");
         LoginTests.Api(server, "GAME_REQ_SEND_FRIEND_REQUEST", "{\"from_uuid\":" + b + ",\"to_uuid\":" + a + ",\"from_name\":\"Bob\"}");
-        string[] play = { "wait 3", "click FriendsButton", "wait 1", "click Play", "wait 14", "screen" };
+        string[] play = Lines("wait 3", "click FriendsButton", "wait 1", "click Play", "wait 8", Tap(6), "screen");
 
         var (outA, outB) = Both(ann, play, bob, play);
 
