@@ -378,6 +378,9 @@ using MiniJSON;
 
 	public void Show()
 	{
+		// Hide drops the swipe handlers, so they are taken up again (once) here.
+		UnsubscribeEvent();
+		OnEnable();
 		bActive = true;
 	}
 
