@@ -41,6 +41,7 @@ public class SaveTileScene : SingletonTemplate<SaveTileScene>
         if (confirmed)
         {
             PlayerPrefs.SetString(UndoTilePrefsKey, json);
+            WebManager.Instance.GAME_REQ_TILE_UPDATE(SingletonTemplate<PlayerInfo>.Instance.GetUuid, json, delegate (string result) { });
         }
     }
 

@@ -162,6 +162,11 @@ public class WebManager : MonoBehaviour
         Send("GAME_REQ_GETTILE", callback, "uuid", uuid);
     }
 
+    public void GAME_REQ_TILE_UPDATE(ulong uuid, string tile_info, WebPacketProtocolClient.CallBackSuccess callback)
+    {
+        Send("GAME_REQ_TILE_UPDATE", callback, "uuid", uuid, "tile_info", tile_info);
+    }
+
     public void GAME_REQ_BLOCK_UPDATE(ulong uuid, string block_info, WebPacketProtocolClient.CallBackSuccess callback)
     {
         Send("GAME_REQ_BLOCK_UPDATE", callback, "uuid", uuid, "block_info", block_info);
