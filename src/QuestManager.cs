@@ -108,6 +108,13 @@ using MiniJSON;
 				AddActObj (new QuestActObj (questPresetData.dataArray [i].Unlock_lv, questPresetData.dataArray [i].Score, questPresetData.dataArray [i].Uid));	//스타트 
 			}
 		}
+		// The acts saved on this device (SaveClearData) take the place of the fresh ones.
+		QuestLocalData localData = JsonUtility.FromJson<QuestLocalData>(PlayerPrefs.GetString(PlayerPrefsKey));
+		for (int i = 0; localData != null && i < localData.listAct.Count; ++i)
+		{
+			int j = questSaveData.listAct.FindIndex(x => x.actIdx == localData.listAct[i].actIdx);
+			if (j >= 0) questSaveData.listAct[j] = localData.listAct[i];
+		}
 		//정렬반드시 해야함
 		questSaveData.listAct.Sort((x, y) => x.actIdx.CompareTo(y.actIdx));
 		curQuestPage = MINIMUM_MAP_IDX;
