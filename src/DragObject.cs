@@ -38,8 +38,7 @@ public class DragObject : MonoBehaviour
 
     void On_DragStart(Gesture gesture)
     {
-        if (gesture.pickObject == null || !gesture.pickObject.transform.IsChildOf(transform)
-            || MonoSingleton<LockObject>.instance.IsLockDragGameObject)
+        if (gesture.pickObject == null || !gesture.pickObject.transform.IsChildOf(transform))
         {
             return;
         }

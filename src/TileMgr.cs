@@ -551,6 +551,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         newObject.GetComponent<ObjectOnTile>().GetDragObject.SetEnable();
         curMakingObj = newObject.GetComponent<ObjectOnTile>();
 
+        CurSelectZoneID = dicObjDataInfo[itemId].Zone_id;
         ShopState.Instance.SetCurBuyUID(UID);
         ShopState.Instance.SetState(BUY_OBJECT_STATE.BUY_OBJECT_SELECT);
         if (!dicObjectOnTiles.ContainsKey(UID) && newObject != null)
@@ -572,6 +573,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         newObject.GetComponent<ObjectOnTile>().GetDragObject.SetEnable();
         curMakingObj = newObject.GetComponent<ObjectOnTile>();
 
+        CurSelectZoneID = dicObjDataInfo[itemId].Zone_id;
         ShopState.Instance.SetCurBuyUID(UID);
         ShopState.Instance.SetState(BUY_OBJECT_STATE.BUY_OBJECT_SELECT);
         if (!dicObjectOnTiles.ContainsKey(UID) && newObject != null)
