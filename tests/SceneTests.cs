@@ -210,7 +210,8 @@ public class SceneTests
         Assert.True(UnityPlayer.RunUntil(() => LoginTests.Api(server, "GAME_REQ_GETTILE", "{\"uuid\":" + uuid + "}").GetProperty("result").GetArrayLength() == 1, 30));
         var saved = SaveTileScene.Instance.LoadTileInfo().Single(o => o.UniqueId == 11);
         Assert.Equal(new Vector2(4, 3), saved.PositionVec2);
-        Assert.Contains("\"UniqueId\":11", LoginTests.Api(server, "GAME_REQ_GETTILE", "{\"uuid\":" + uuid + "}").GetRawText().Replace("\\", ""));
+        Assert.Equal(PlayerPrefs.GetString(SaveTileScene.PlayerTilePrefsKey),
+            LoginTests.Api(server, "GAME_REQ_GETTILE", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("tile_info").GetString());
     }
 
     [Fact]
