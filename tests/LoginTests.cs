@@ -278,7 +278,7 @@ public class LoginTests
 
         var popup = ShowUI.InstantiateUI<PopupPrivacy>("PopupPrivacy");
         Assert.Equal(Localization.instance.Get("setting_agreement"), popup.GetComponentInChildren<UnityEngine.UI.Text>().text);
-        popup.Hide();
+        popup.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         UnityPlayer.RunFrames(1);
 
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopupPrivacy>());
