@@ -38,10 +38,11 @@ static class Stage
         View("ui_bundle", "UI_Root");
         View("ui_bundle", "SelectScoreUI");
         new GameObject("Scene_Objects").AddComponent<SceneObj>();
+        var shadow = Object.Instantiate(Resources.Load<GameObject>("Prefabs/World/Shadow Projector4")).GetComponent<ShadowObject>();
         var manager = new GameObject("InGameManager").AddComponent<InGameManager>();
         UnityPlayer.Step();
         manager.StopAllCoroutines();
-        manager.shadowObj = new GameObject("Shadow").AddComponent<ShadowObject>();
+        manager.shadowObj = shadow;
         SelectScoreUI.instance.SetCurScore(MonoSingleton<MusicScoreMgr>.instance.GetScore(song));
         manager.SetGameMode(mode);
         manager.StartGame(song);
