@@ -80,7 +80,7 @@ public class ShopTests
         using var game = new Game(server.Url);
         ulong uuid = Player(server, game, 800, 0);
 
-        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem702", "wait 0.2", "screen", "click YesButton", "wait 1", "screen");
+        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem702", "wait 0.2", "screen", "click ShopBuyConfirmWnd(Clone)/YesButton", "wait 1", "screen");
 
         string confirm = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
         Assert.Contains("\"Drum block\"", confirm);
@@ -94,19 +94,14 @@ public class ShopTests
         Assert.DoesNotContain("Equipped", Section(output, "ShopItem701"));
     }
 
-    static string Tiles(GameServer server, ulong uuid)
-    {
-        return Api(server, "GAME_REQ_GETTILE", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("tile_info").GetString();
-    }
-
     [Fact]
-    public void BuyingAWorldObjectPlacesItOnItsZoneSpendsTheGoldAndSavesTheLayout()
+    public void BuyingAWorldObjectPlacesItOnItsZoneSpendsTheGoldAndSavesTheLayoutLocally()
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
         ulong uuid = Player(server, game, 1000, 0);
 
-        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2", "screen", "click YesButton", "wait 1", "screen");
+        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2", "screen", "click ShopBuyConfirmWnd(Clone)/YesButton", "wait 1", "screen");
 
         string confirm = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
         Assert.Contains("\"Tree\"", confirm);
@@ -114,7 +109,7 @@ public class ShopTests
         Assert.Contains("\"Built 0/3\"", confirm);
         Assert.Contains("Price  \"300\"", confirm);
         Assert.Equal(700, User(server, uuid).GetProperty("gold").GetInt64());
-        Assert.Single(Tiles(server, uuid).Split("\"m_zoneId\":101").Skip(1));
+        Assert.Single(Prefs(game, "ObjectTileInfo").Split("\"m_zoneId\":101").Skip(1));
         Assert.Contains("\"Built 1/3\"", Section(output, "ShopBuyConfirmWnd(Clone)"));
     }
 
@@ -124,7 +119,7 @@ public class ShopTests
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
         ulong uuid = Player(server, game, 1500, 0);
-        string[] buy = { "click YesButton", "wait 1" };
+        string[] buy = { "click ShopBuyConfirmWnd(Clone)/YesButton", "wait 1" };
 
         string output = game.Play(new object[] { "wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2" }
             .Concat(buy).Concat(buy).Concat(buy)
@@ -137,7 +132,7 @@ public class ShopTests
         Assert.Contains("\"Upgrade\"", upgrade);
         Assert.Contains("\"Play time +1s\"", upgrade);
         Assert.Equal(0, User(server, uuid).GetProperty("gold").GetInt64());
-        Assert.Equal(3, Tiles(server, uuid).Split("\"m_zoneLv\":3").Length - 1);
+        Assert.Equal(3, Prefs(game, "ObjectTileInfo").Split("\"m_zoneLv\":3").Length - 1);
         string max = Section(output, "ShopBuyConfirmWnd(Clone)");
         Assert.Contains("\"Fully upgraded\"", max);
         Assert.DoesNotContain("YesButton", max);
