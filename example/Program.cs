@@ -34,6 +34,7 @@ static class Program
         ("SampleObserver", new[] { ("SampleObserver", "Untagged", new string[0]) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
         ("TestFSM", new[] { ("TestFSM", "Untagged", new[] { "TestFSM" }) }),
+        ("TileTest", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TileTest", "Untagged", new[] { "TileTest" }) }),
     };
 
     static int Main(string[] args)
@@ -49,7 +50,11 @@ static class Program
         }) { IsBackground = true };
         reader.Start();
 
-        UnityPlayer.Start(args.Length > 0 ? args[0] : "PatchScene");
+        // The tile editor tool (editor only) takes the game scene's place when asked for: the game starts as
+        // usual (the patch loads the bundles), and the scene loaded after login is the tool's, with the tile world.
+        bool tileTool = args.Length > 0 && args[0] == "TileTest";
+        if (tileTool) UnityPlayer.RegisterScene("InGame", () => { Build("TileTest", Scenes.First(s => s.scene == "TileTest").roots); UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/World/SimWorld")); });
+        UnityPlayer.Start(args.Length > 0 && !tileTool ? args[0] : "PatchScene");
         var clock = Stopwatch.StartNew();
         long frames = 0;
         float waitUntil = 0f;

@@ -118,6 +118,7 @@ public class TileTest : MonoBehaviour
             {
                 printText += tileObj.Value.GetOnTileWorldIndex.y.ToString() + "\n";
             }
+            Debug.Log(printText);
         }
 
         if (GUILayout.Button("save tile"))
@@ -246,6 +247,7 @@ public class TileTest : MonoBehaviour
                     }
                 }
             }
+            Debug.Log(printText);
         }
 
         GUILayout.EndVertical();

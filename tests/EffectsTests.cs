@@ -250,3 +250,25 @@ public class EffectsTests
         Assert.Throws<NullReferenceException>(() => fsm.Update());
     }
 }
+
+/// <summary>The tile editor tool, on the tile world, through the start as the README gives it.</summary>
+public class TileToolTests
+{
+    [Fact]
+    public void TheToolsButtonsPrintSaveRemoveAndLoadTheLayoutAndOpenTheTileList()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url) { Scene = "TileTest" };
+
+        string output = game.Play("wait 0.5", "click ConfirmButton", "wait 3", "click print tile", "wait 0.1", "click save tile", "wait 0.1",
+            "click remove tile", "wait 0.1", "click print tile", "wait 0.1", "click load tile", "wait 0.1", "click print tile", "wait 0.1",
+            "click open tiles", "wait 0.1", "screen");
+
+        string[] prints = output.Split("> click print tile").Skip(1).Select(p => p.Substring(0, p.IndexOf("> "))).ToArray();
+        Assert.Contains("uid : \n1\n2\n3\n4\n5\nzone id : \n200\n", prints[0].Replace("\r", ""));
+        Assert.Contains("uid : \nzone id : \nid : \nx : \ny : \n", prints[1].Replace("\r", ""));
+        Assert.Equal(prints[0], prints[2]);
+        Assert.Contains("[tile_tree] (gui button)", output);
+        Assert.Contains("ObjectTileInfoEdit", System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "PlayerPrefs.json")));
+    }
+}

@@ -74,6 +74,8 @@ public sealed class Game : IDisposable
     readonly string serverUrl;
 
     public Game(string serverUrl) { this.serverUrl = serverUrl; Directory.CreateDirectory(DataDir); }
+    /// <summary>The scene name the game is started with (the example's first argument), or none.</summary>
+    public string Scene;
 
     /// <summary>
     /// Starts the game, types the lines one by one and returns all it printed. An Action among the
@@ -82,7 +84,7 @@ public sealed class Game : IDisposable
     public string Play(params object[] lines)
     {
         string exe = Path.Combine(AppContext.BaseDirectory, "Example.dll");
-        var psi = new ProcessStartInfo("dotnet", "exec \"" + exe + "\"")
+        var psi = new ProcessStartInfo("dotnet", "exec \"" + exe + "\"" + (Scene != null ? " " + Scene : ""))
         {
             WorkingDirectory = GameServer.Root,
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
