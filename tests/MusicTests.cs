@@ -53,6 +53,26 @@ public class MusicTests
     }
 
     [Fact]
+    public void InGameManagerPutsTheChartsObjectsIntoTheirBars()
+    {
+        var loader = Load("Bms/sample");
+        var host = new GameObject("InGameManager");
+        host.SetActive(false);
+        var manager = host.AddComponent<InGameManager>();
+        typeof(InGameManager).GetField("m_parserLoader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, loader);
+        typeof(InGameManager).GetField("m_listBmo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, loader.Getm_listBmo());
+
+        manager.AddBmoToBar();
+
+        var bars = Private<List<BMSBarObject>>(manager, "m_listBmBar");
+        Assert.Equal(new[] { 0, 1, 2 }, bars.Select(b => b.barIdx));
+        Assert.Empty(bars[0].GetAllListOfChannelBMO());
+        Assert.Equal(new[] { 1, 2, 1 }, bars[1].GetListOfBMO(11).Select(o => o.wav));
+        Assert.Equal(10, Assert.Single(bars[1].GetListOfBMO(12)).wav);
+        Assert.Null(bars[2].GetListOfBMO(12));
+    }
+
+    [Fact]
     public void LoadingAgainUsesTheParserAlreadyOnTheObject()
     {
         var loader = Load("Bms/sample");
