@@ -8,6 +8,7 @@
 //   touch x y          a finger taps the screen at pixel (x, y), (0, 0) the bottom left
 //   drag x1 y1 x2 y2   a finger goes down at the first point, moves to the second and lifts
 //   pinch x y d1 d2    two fingers around (x, y), d1 pixels apart, move to d2 apart and lift
+//   pause              the application goes to the background (OnApplicationPause(true))
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,7 +30,7 @@ static class Program
         ("LoginScene", new[] { ("LogIn", "Untagged", new[] { "LogIn" }) }),
         ("InGame", new[] { ("Main Camera", "MainCamera", new[] { "UnityEngine.Camera" }), ("TransitionCam", "Untagged", new[] { "UnityEngine.Camera", "ProTransitions.ProTransition", "TransitionCam" }),
             ("LoadingCam", "Untagged", new[] { "UnityEngine.Camera", "LoadingCam" }), ("InGameBlur", "Untagged", new[] { "UnityEngine.Camera", "InGameBlur" }), ("InGameGlowCam", "Untagged", new[] { "UnityEngine.Camera", "InGameGlowCam" }),
-            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }), ("InGameManager", "Untagged", new[] { "InGameManager" }) }),
+            ("BgmManager", "Untagged", new[] { "UnityEngine.AudioSource", "BgmManager" }), ("InGameManager", "Untagged", new[] { "InGameManager" }), ("GameSceneChanger", "Untagged", new[] { "GameSceneChanger" }) }),
         ("NoteEditor", new[] { ("UI Root", "Untagged", new string[0]) }),
         ("SampleObserver", new[] { ("SampleObserver", "Untagged", new string[0]) }),
         ("TestCommand", new[] { ("TestCommand", "Untagged", new[] { "TestCommand" }) }),
@@ -108,9 +109,10 @@ static class Program
                 Console.WriteLine("(host) wait takes seconds");
                 break;
             case "touch": case "drag": case "pinch": Touches(parts[0], arg); break;
+            case "pause": UnityPlayer.ApplicationPause(true); break;
             case "screen": Screen(); break;
             case "quit": Application.Quit(); break;
-            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, screen, quit"); break;
+            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, pause, screen, quit"); break;
         }
         return 0f;
     }
