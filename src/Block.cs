@@ -61,11 +61,12 @@ public class Block : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the colour's material on the model's renderers.
+    /// Puts the colour's material on the model's renderers; the block is named after its colour.
     /// </summary>
     public void SetColor(BLOCK_COLOR color, Material material)
     {
         Color = color;
+        name = color.ToString().Replace("BLOCK_", string.Empty);
         if (!IsConnected)
         {
             return;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A block's eyes: an emotion shows for a second, then the eyes look normal again. A child named
-/// after the style, if the model has one, is the one shown.
+/// after the style, if the model has one, is the one shown (none for the normal look).
 /// </summary>
 public class BlockEye : MonoBehaviour
 {

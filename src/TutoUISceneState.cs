@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// The first play's tutorial screen: the opening, then the tutorial stage that TutorialPlayState
-/// runs. Leaving it ends the stage and takes the tutorial's texts away.
+/// runs (it is entered before the in-game screen is made). Leaving it ends the stage and takes the
+/// tutorial's texts away.
 /// </summary>
 public class TutoUISceneState : SceneState
 {
@@ -20,7 +21,6 @@ public class TutoUISceneState : SceneState
     public override IEnumerator Update()
     {
         MonoSingleton<InGameBlur>.instance.Hide();
-        SingletonGameObject<InGameUI>.Instance.HideAll();
         yield return null;
     }
 

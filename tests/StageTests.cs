@@ -238,3 +238,45 @@ public class StageScoringTests
         Assert.Equal(14, BlockMgr.Instance.BlockList.Count);
     }
 }
+
+/// <summary>The stage jobs through the game as it starts, against the server stand-in.</summary>
+public class StageGameTests
+{
+    /// <summary>The colours of little_star's blocks, lowest first.</summary>
+    internal static readonly string[] LittleStar = { "White", "Black", "White", "Black", "White", "Black", "Black",
+        "Black", "White", "Black", "White", "Black", "White", "Black" };
+
+    internal static string[] Clicks(string[] colours)
+    {
+        return colours.Select(c => "click " + c + "Button").ToArray();
+    }
+
+    /// <summary>The screens printed, in order.</summary>
+    internal static string[] Screens(string output)
+    {
+        return output.Split("== screen").Skip(1).Select(x => x.Substring(0, x.IndexOf("\n==") + 1)).ToArray();
+    }
+
+    static int Count(string text, string what) { return text.Split(what).Length - 1; }
+
+    [Fact]
+    public void AFirstPlayIsTheTutorialStageWhoseClearMarksItDoneSoTheNextStartOpensTheQuestMap()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+
+        var lines = new[] { "wait 0.5", "click ConfirmButton", "wait 4", "click SkipButton", "wait 2", "screen", "click BlackButton", "screen" }
+            .Concat(Clicks(LittleStar)).Concat(new[] { "wait 3", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Contains("Text  \"Press the colour of the lowest block\"", screens[0]);
+        Assert.Equal(14, Count(screens[0], "    WHITE") + Count(screens[0], "    BLACK"));
+        // a wrong colour is let pass in the tutorial
+        Assert.Equal(14, Count(screens[1], "    WHITE") + Count(screens[1], "    BLACK"));
+        Assert.Contains("ClearPanel(Clone)", screens[2]);
+
+        string next = game.Play("wait 4", "screen");
+        Assert.DoesNotContain("UIRoot_Tuto", next);
+        Assert.DoesNotContain("Opening", next);
+    }
+}
