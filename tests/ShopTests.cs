@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -16,25 +15,25 @@ public class ShopTests
     static readonly HttpClient Http = new HttpClient();
     const string ShopTab = "ShopTab";
 
-    internal static JsonElement Api(GameServer server, string request, string body)
+    static JsonElement Api(GameServer server, string request, string body)
     {
         var answer = Http.PostAsync(server.Url + "/" + request, new StringContent(body, Encoding.UTF8, "application/json")).Result;
         return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
     }
 
-    internal static JsonElement User(GameServer server, ulong uuid)
+    static JsonElement User(GameServer server, ulong uuid)
     {
         return Api(server, "GAME_REQ_GETUSER", "{\"uuid\":" + uuid + "}").GetProperty("result");
     }
 
-    internal static string Prefs(Game game, string key)
+    static string Prefs(Game game, string key)
     {
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
         return prefs.GetProperty(key).GetString();
     }
 
     /// <summary>A first start makes the guest; the server then gives it money and the finished tutorials.</summary>
-    internal static ulong Player(GameServer server, Game game, long gold, long cash)
+    static ulong Player(GameServer server, Game game, long gold, long cash)
     {
         game.Play("wait 0.5", "click ConfirmButton", "wait 3");
         ulong uuid = JsonDocument.Parse(Prefs(game, "saveData")).RootElement.GetProperty("uuid").GetUInt64();
@@ -43,7 +42,7 @@ public class ShopTests
     }
 
     /// <summary>The lines of the last screen under the active object of that name (itself included).</summary>
-    internal static string Section(string output, string name, int screen = -1)
+    static string Section(string output, string name, int screen = -1)
     {
         string[] screens = output.Split("== screen");
         string[] lines = screens[screen < 0 ? screens.Length + screen : screen + 1].Split('\n');
@@ -185,7 +184,7 @@ public class ShopTests
 
         Assert.Contains("Value  \"$0.99\"", Section(output, "InappItem1", 0));
         Assert.Contains("\"Purchase failed\"", Section(output, "UI_InstanceMsg(Clone)"));
-        Assert.DoesNotContain("Lock", Section(output, "LoadingLockUI(Clone)"));
+        Assert.DoesNotContain("\"Loading\"", Section(output, "LoadingLockUI(Clone)"));
         Assert.DoesNotContain("GAME_REQ_BUY_SHOP", output);
         Assert.DoesNotContain("GAME_REQ_UPDATEUSER", output.Substring(output.LastIndexOf("> click InappItem1")));
         Assert.Equal(0, User(server, uuid).GetProperty("cash").GetInt64());
@@ -222,36 +221,26 @@ public class ShopTests
         Assert.Contains("WebManager GAME_REQ_ADS_COMPLETE", played);
         Assert.Equal(14, User(server, uuid).GetProperty("heart").GetInt32());
     }
-}
 
-/// <summary>Equipping in the shop, then a stage in this process started with the saved block list.</summary>
-[Collection("UnityPlayer")]
-public class ShopEquipTests
-{
     [Fact]
     public void AnOwnedBlockPickedInTheShopIsEquippedAndTheNextStageBuildsItsTowerWithIt()
     {
-        string saved;
-        using (var server = new GameServer().Start())
-        using (var game = new Game(server.Url))
-        {
-            ulong uuid = ShopTests.Player(server, game, 0, 0);
-            string owned = "{\\\"ObjList\\\":[{\\\"m_uniqueId\\\":701,\\\"m_zoneId\\\":701,\\\"m_equip\\\":true},{\\\"m_uniqueId\\\":702,\\\"m_zoneId\\\":702,\\\"m_equip\\\":false}]}";
-            ShopTests.Api(server, "GAME_REQ_BLOCK_UPDATE", "{\"uuid\":" + uuid + ",\"block_info\":\"" + owned + "\"}");
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 0, 0);
+        string owned = "{\\\"ObjList\\\":[{\\\"m_uniqueId\\\":701,\\\"m_zoneId\\\":701,\\\"m_equip\\\":true},{\\\"m_uniqueId\\\":702,\\\"m_zoneId\\\":702,\\\"m_equip\\\":false}]}";
+        Api(server, "GAME_REQ_BLOCK_UPDATE", "{\"uuid\":" + uuid + ",\"block_info\":\"" + owned + "\"}");
 
-            string output = game.Play("wait 2", "click ShopTab", "wait 1.5", "click ShopItem702", "wait 1", "screen");
+        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem702", "wait 1", "screen",
+            "click MusicTab", "wait 1.5", "click little_star", "wait 1", "click StartButton", "wait 3", "screen");
 
-            Assert.Contains("Model_702(Clone)", output.Substring(output.LastIndexOf("== screen")));
-            Assert.Contains("Equipped", ShopTests.Section(output, "ShopItem702"));
-            saved = ShopTests.Prefs(game, "ObjectBlockInfo");
-            Assert.Contains("{\"m_uniqueId\":702,\"m_zoneId\":702,\"m_equip\":true}", saved);
-            Assert.Equal(saved, ShopTests.Api(server, "GAME_REQ_GET_BLOCKS", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("block_info").GetString());
-        }
-
-        PlayerPrefs.SetString(SaveBlockShop.PlayerBlockPrefsKey, saved);
-        Stage.Begin("little_star");
-
-        Assert.NotEmpty(BlockMgr.Instance.BlockList);
-        Assert.All(BlockMgr.Instance.BlockList, b => Assert.NotNull(b.transform.Find("Model_702(Clone)")));
+        Assert.Contains("Equipped", Section(output, "ShopItem702", 0));
+        string saved = Prefs(game, "ObjectBlockInfo");
+        Assert.Contains("{\"m_uniqueId\":702,\"m_zoneId\":702,\"m_equip\":true}", saved);
+        Assert.Equal(saved, Api(server, "GAME_REQ_GET_BLOCKS", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("block_info").GetString());
+        Assert.Contains("WebManager GAME_REQ_START_GAME", output);
+        string tower = Section(output, "BlockRoot");
+        Assert.True(tower.Split("Model_702(Clone)").Length > 6);
+        Assert.DoesNotContain("Model(Clone)", tower);
     }
 }
