@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The AI match, run on the device: its socket-like event source, its room read from the room text
