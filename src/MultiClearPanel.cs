@@ -22,6 +22,12 @@ public class MultiClearPanel : ShowUI
         m_resultText.text = Localization.instance.Get(score > friendScore ? "multi_win" : score < friendScore ? "multi_lose" : "multi_draw");
     }
 
+    /// <summary>The view's exit button: back to the quest screen.</summary>
+    public void GoMenu()
+    {
+        MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.QUEST);
+    }
+
     public override void Hide()
     {
         Destroy(gameObject);

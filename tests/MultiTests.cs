@@ -177,7 +177,7 @@ public class MultiTests
         using var bob = Player(server, "Bob");
         string[] play = Lines(ToMatch, "wait 7", "screen", Tap(45), "wait 2", "screen");
 
-        var (outA, outB) = Both(ann, play, bob, play);
+        var (outA, outB) = Both(ann, play, bob, Lines(play, "click ExitButton", "wait 1", "screen"));
 
         Assert.Contains("Friend  \"Bob\"", outA);
         Assert.Contains("Friend  \"Ann\"", outB);
@@ -185,9 +185,12 @@ public class MultiTests
         Assert.Contains("Bob missed block!", outA);
         Assert.Contains("Ann missed block!", outB);
         Assert.Contains("FriendNameText  \"Bob\"", LastScreen(outA));
-        Assert.Contains("FriendNameText  \"Ann\"", LastScreen(outB));
+        string result = outB.Substring(0, outB.LastIndexOf("== screen"));
+        Assert.Contains("FriendNameText  \"Ann\"", LastScreen(result));
         Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", LastScreen(outA));
-        Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", LastScreen(outB));
+        Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"", LastScreen(result));
+        Assert.DoesNotContain("MultiClearPanel", LastScreen(outB));
+        Assert.Contains("MatchTab", LastScreen(outB));
     }
 
     [Fact]
