@@ -36,7 +36,6 @@ public class QuestDragObject : MonoBehaviour, IPointerClickHandler
         {
             return;
         }
-        SelectScoreUI.instance.SetCurScore(MonoSingleton<MusicScoreMgr>.instance.GetScore(scoreId));
         ShowUI.InstantiateUI<SimpleScoreWnd>("SimpleScoreWnd").SetUI(scoreId, missionFlag, true);
     }
 }
