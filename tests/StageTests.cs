@@ -259,6 +259,123 @@ public class StageGameTests
 
     static int Count(string text, string what) { return text.Split(what).Length - 1; }
 
+    static string Label(string screen, string name)
+    {
+        int at = screen.IndexOf("  " + name + "  \"");
+        return at < 0 ? null : screen.Substring(at).Split('"')[1];
+    }
+
+    /// <summary>A player past both tutorials: logged in once, the tutorials then marked done on the server.</summary>
+    static Game Player(GameServer server)
+    {
+        var game = new Game(server.Url);
+        game.Play("wait 0.5", "click ConfirmButton", "wait 3");
+        var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
+        string uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetRawText();
+        LoginTests.Api(server, "GAME_REQ_UPDATEUSER", "{\"user\":{\"uuid\":" + uuid + ",\"tutoAllComplete\":3}}");
+        return game;
+    }
+
+    /// <summary>From the quest map: the first act's stage window and its start button.</summary>
+    static readonly string[] StartLittleStar = { "wait 4", "click quest_obj_1(Clone)", "wait 0.5", "click StartButton" };
+
+    [Fact]
+    public void AStageCountsDownThenBreaksTheRightColourAndMissesTheWrongOneWhileItsTimeRunsUnlessPaused()
+    {
+        using var server = new GameServer().Start();
+        using var game = Player(server);
+
+        var lines = StartLittleStar.Concat(new[] { "wait 1.5", "click WhiteButton", "screen", "wait 2.5", "click WhiteButton", "click WhiteButton",
+            "screen", "pause", "screen", "wait 1", "screen", "click ResumeButton", "wait 1", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Equal(14, Count(screens[0], "    WHITE") + Count(screens[0], "    BLACK"));
+        Assert.Equal("16", Label(screens[0], "Time"));
+        Assert.Equal(13, Count(screens[1], "    WHITE") + Count(screens[1], "    BLACK"));
+        Assert.Equal("MISS", Label(screens[1], "Miss"));
+        Assert.InRange(int.Parse(Label(screens[1], "Time")), 5, 6);
+        Assert.InRange(int.Parse(Label(screens[1], "Score")), 20, 60);
+        Assert.Contains("PauseUI(Clone)", screens[2]);
+        Assert.Equal(Label(screens[2], "Time"), Label(screens[3], "Time"));
+        Assert.Equal(int.Parse(Label(screens[3], "Time")) - 1, int.Parse(Label(screens[4], "Time")));
+    }
+
+    [Fact]
+    public void BreakingTheLastBlockClearsTheStageWithItsScoreStarsAndRankingAndOpensTheNextAct()
+    {
+        using var server = new GameServer().Start();
+        using var game = Player(server);
+
+        var lines = StartLittleStar.Concat(new[] { "wait 4" }).Concat(Clicks(LittleStar))
+            .Concat(new[] { "wait 2", "screen", "click RankingButton", "wait 0.5", "screen", "click CloseWndButton", "click NextButton", "wait 2", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Contains("ClearPanel(Clone)", screens[0]);
+        string score = Label(screens[0], "Score");
+        Assert.InRange(int.Parse(score), 14 * 20, 14 * 50);
+        Assert.Contains("Star1", screens[0]);
+        Assert.Equal(score, Label(screens[1].Substring(screens[1].IndexOf("SimpleScoreWnd")), "Score"));
+        Assert.Contains("quest_obj_1(Clone)\n      Body\n      Star1", screens[2]);
+        Assert.Contains("quest_obj_2(Clone)\n      Body\n      Particle", screens[2]);
+    }
+
+    [Fact]
+    public void WhenTheTimeRunsOutTheFailScreenRestartsTheStageOrGoesBackToTheQuestMap()
+    {
+        using var server = new GameServer().Start();
+        using var game = Player(server);
+
+        var lines = StartLittleStar.Concat(new[] { "wait 4", "click BlackButton", "click BlackButton", "wait 1", "screen",
+            "click RestartButton", "wait 1.5", "screen", "wait 3", "click BlackButton", "click BlackButton", "wait 1", "click ExitButton", "wait 1", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Equal("Time over", Label(screens[0].Substring(screens[0].IndexOf("FailPanel")), "Title"));
+        Assert.Equal(14, Count(screens[1], "    WHITE") + Count(screens[1], "    BLACK"));
+        Assert.DoesNotContain("FailPanel", screens[1]);
+        Assert.Contains("quest_obj_1(Clone)", screens[2]);
+        Assert.DoesNotContain("FailPanel", screens[2]);
+    }
+
+    [Fact]
+    public void ATimeAttackCountsUpComparesItsLapsWithTheBestAndShowsTheRecordAndWorldRank()
+    {
+        using var server = new GameServer().Start();
+        using var game = Player(server);
+
+        var run = new[] { "wait 4" }.Concat(Clicks(LittleStar.Take(10).ToArray())).Concat(new[] { "screen" }).Concat(Clicks(LittleStar.Skip(10).ToArray()));
+        var lines = new[] { "wait 4", "click quest_obj_1(Clone)", "wait 0.5", "click TimeAttackButton" }.Concat(run)
+            .Concat(new[] { "wait 2", "screen", "click RestartButton", "wait 1" }).Concat(run).Concat(new[] { "wait 2", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Matches(@"^\d\d:\d\d:\d\d$", Label(screens[0], "Time"));
+        Assert.Null(Label(screens[0], "TimeLap"));
+        Assert.Contains("TimeAttackClearPanel(Clone)", screens[1]);
+        Assert.Contains("NEW RECORD", screens[1]);
+        Assert.Equal("1", Label(screens[1], "Rank"));
+        Assert.Matches(@"^[+-]\d\d:\d\d:\d\d$", Label(screens[2], "TimeLap"));
+        Assert.Contains("TimeAttackClearPanel(Clone)", screens[3]);
+    }
+
+    [Fact]
+    public void MusicSelectListsTheSongsPlaysOneWithoutBlocksShowsItsRanksAndStartsIt()
+    {
+        using var server = new GameServer().Start();
+        using var game = Player(server);
+        LoginTests.Api(server, "GAME_REQ_ADDSCOREREDIS", "{\"uuid\":7,\"song_id\":3,\"score\":990}");
+
+        string[] screens = Screens(game.Play("wait 4", "click MusicTab", "wait 1", "screen", "click ode_to_joy", "wait 0.5", "click ListenButton",
+            "wait 1", "screen", "click CloseWndButton", "wait 2", "screen", "click little_star", "click StartButton", "wait 2", "screen"));
+
+        Assert.Contains("Title  \"Mary Had a Little Lamb\"", screens[0]);
+        Assert.Equal(3, Count(screens[0], "Credit  \""));
+        Assert.Equal("Ode to Joy", Label(screens[1].Substring(screens[1].IndexOf("SimpleScoreWnd")), "Title"));
+        Assert.Equal("990", Label(screens[1].Substring(screens[1].IndexOf("WorldRank")), "Score"));
+        Assert.Contains("Piano  (sound", screens[1]);
+        Assert.DoesNotContain("  WHITE", screens[1]);
+        Assert.DoesNotContain("Piano  (sound", screens[2]);
+        Assert.Equal(14, Count(screens[3], "    WHITE") + Count(screens[3], "    BLACK"));
+    }
+
     [Fact]
     public void AFirstPlayIsTheTutorialStageWhoseClearMarksItDoneSoTheNextStartOpensTheQuestMap()
     {
