@@ -33,6 +33,7 @@ static class Stage
     public static InGameManager Begin(string song, GAME_MODE mode = GAME_MODE.SINGLE)
     {
         UnityPlayer.Reset();
+        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "stage-data"));
         GameSceneChanger.CurUISceneState = CheckUISceneState.TUTO;
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         View("ui_bundle", "UI_Root");
@@ -203,6 +204,30 @@ public class StageScoringTests
         Assert.Equal(blocks, BlockMgr.Instance.BlockList.Count);
         Assert.Equal(EMOTION_EYE_STYLE.ANGRY, BlockMgr.Instance.GetLowestBlock().GetComponentInChildren<BlockEye>().CurStyle);
         Assert.True(SingletonGameObject<InGameUI>.Instance.m_glitchEffect.IsPlay);
+    }
+
+    /// <summary>Plays little_star through, each block pressed once its outline has run the share given.</summary>
+    static InGameManager Clear(long record, float outline)
+    {
+        var manager = Stage.Begin("little_star");
+        QuestManager.GetInstance().GetActData(1).score = record;
+        while (BlockMgr.Instance.BlockList.Count > 0)
+        {
+            UnityPlayer.RunUntil(() => BlockMgr.Instance.GetLowestBlock().outLineObject.GetAnimationPercentage() >= outline, 200);
+            Stage.PressLowest();
+        }
+        return manager;
+    }
+
+    [Fact]
+    public void AClearCompletesTheFirstMissionTheSecondOverARecordAndTheThirdWithCombosOverAQuarter()
+    {
+        var first = Clear(0, 0f);
+        Assert.Equal(0x2, first.MissionClearCnt);
+
+        var perfect = Clear(5000, 0.93f);
+        Assert.Equal(0x2 | 0x4 | 0x8, perfect.MissionClearCnt);
+        Assert.Equal(5000, perfect.score_checker.Score);
     }
 
     [Fact]
