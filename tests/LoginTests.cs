@@ -109,6 +109,23 @@ public class LoginTests
     }
 
     [Fact]
+    public void AFacebookAccountNoPlayerHoldsLogsOutAndStartsANewPlayerConnectedToIt()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        FirstStart(game);
+        string mine = Saved(game).GetProperty("uuid").ToString();
+        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+
+        string output = WithFacebook(FacebookAnn, () => game.Play("wait 2", "screen"));
+
+        Assert.Contains("WebManager GAME_REQ_CREATEUSER", output);
+        Assert.Contains("scene InGame", output);
+        Assert.NotEqual(mine, Saved(game).GetProperty("uuid").ToString());
+        Assert.Equal("77", Saved(game).GetProperty("social_id").GetString());
+    }
+
+    [Fact]
     public void ACancelledFacebookSignInShowsTheLoginWindowWhoseButtonLogsInAgain()
     {
         using var server = new GameServer().Start();
