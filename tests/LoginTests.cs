@@ -35,6 +35,15 @@ public class LoginTests
     /// <summary>Patch, then LoginScene's login.</summary>
     static string FirstStart(Game game) { return game.Play("wait 0.5", "click ConfirmButton", "wait 3", "screen"); }
 
+    /// <summary>A first start, then the server connects the guest to the social account.</summary>
+    static string Connected(GameServer server, Game game, string socialType, string socialId)
+    {
+        FirstStart(game);
+        string uuid = Saved(game).GetProperty("uuid").ToString();
+        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + uuid + ",\"social_type\":\"" + socialType + "\",\"social_id\":\"" + socialId + "\",\"social_name\":\"Old\",\"connect_force\":false}");
+        return uuid;
+    }
+
     internal static string WithFacebook(string user, Func<string> play)
     {
         Environment.SetEnvironmentVariable("FACEBOOK_USER", user);
@@ -94,9 +103,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+        Connected(server, game, "FACEBOOK", "66");
         string ann = Api(server, "GAME_REQ_CREATEUSER", "{\"guid\":1}").GetProperty("result").GetProperty("uuid").ToString();
         Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + ann + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"77\",\"social_name\":\"Ann Lee\",\"connect_force\":false}");
 
@@ -113,9 +120,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+        string mine = Connected(server, game, "FACEBOOK", "66");
 
         string output = WithFacebook(FacebookAnn, () => game.Play("wait 2", "screen"));
 
@@ -130,9 +135,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+        Connected(server, game, "FACEBOOK", "66");
 
         string output = game.Play("wait 1", "screen", "click LoginButton", "wait 1", "screen");
 
@@ -146,9 +149,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"GAMECENTER\",\"social_id\":\"G:1\",\"social_name\":\"Gc\",\"connect_force\":false}");
+        Connected(server, game, "GAMECENTER", "G:1");
 
         string output = game.Play("wait 6", "screen");
 
