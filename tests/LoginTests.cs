@@ -159,12 +159,15 @@ public class LoginTests
 
     // ---- in this process: LogIn and PlayerInfo driven frame by frame ------------------------------
 
-    /// <summary>A fresh player: no objects, saved data in a new folder, the game server at server.</summary>
+    /// <summary>A fresh player: no objects, saved data in an emptied folder, the game server at server.</summary>
     internal static void Fresh(GameServer server)
     {
         UnityPlayer.Reset();
         Environment.SetEnvironmentVariable("EXAMPLE_HOSTS_URL", server.Url);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "login-" + Guid.NewGuid().ToString("N")));
+        string data = Path.Combine(Path.GetTempPath(), "login-tests-" + Environment.ProcessId);
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        PlayerPrefs.Reload();
         PlayerInfo.Instance.ClearLocalSave();
         PlayerInfo.Instance.FriendList.Clear();
         QuestManager.GetInstance().dicProfileName.Clear();
@@ -250,7 +253,7 @@ public class LoginTests
         LoadViews(server);
         PlayerInfo.Instance.SetUserInfoJson(NewUser(server));
         string uuid = PlayerInfo.Instance.GetUuid.ToString();
-        string picture = Path.Combine(Path.GetTempPath(), "login-" + Guid.NewGuid().ToString("N") + ".jpg");
+        string picture = Path.Combine(Application.persistentDataPath, "facebook.jpg");
         File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 1, 2, 3 });
         var login = new GameObject("LogIn").AddComponent<LogIn>();
 
