@@ -118,6 +118,7 @@ public class ShopState : SingletonTemplate<ShopState>
     /// </summary>
     public void SelectItem(int zoneId)
     {
+        CancelPending();
         if (IsBlock(zoneId) && IsMax(zoneId))
         {
             EquipBlock(zoneId);
@@ -181,13 +182,20 @@ public class ShopState : SingletonTemplate<ShopState>
 
     void OnClickNo(ShopBuyConfirmWnd wnd, ShopInfoData data)
     {
+        CancelPending();
+        wnd.Hide();
+    }
+
+    /// <summary>
+    /// Takes back a placed world object still waiting for its purchase.
+    /// </summary>
+    public void CancelPending()
+    {
         TileMgr tileMgr = SingletonGameObject<TileMgr>.Instance;
-        // Only an object still waiting for its purchase is taken back.
-        if (!IsBlock(data.Zone_id) && tileMgr.curMakingObj != null && !tileMgr.DicObjects.ContainsKey(tileMgr.curMakingObj.GetItemUId))
+        if (tileMgr.curMakingObj != null && !tileMgr.DicObjects.ContainsKey(tileMgr.curMakingObj.GetItemUId))
         {
             tileMgr.BuyCancel();
         }
-        wnd.Hide();
     }
 
     /// <summary>

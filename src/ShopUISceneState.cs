@@ -36,6 +36,7 @@ public class ShopUISceneState : SceneState
     public override IEnumerator Exit()
     {
         ShopPanelUI.Hide();
+        ShopState.Instance.CancelPending();
         SingletonGameObject<TileMgr>.Instance.HideBuySavedBlock();
         SingletonGameObject<TileMgr>.Instance.SetInGameMode();
         yield return null;

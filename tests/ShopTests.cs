@@ -94,13 +94,14 @@ public class ShopTests
     }
 
     [Fact]
-    public void BuyingAWorldObjectPlacesItOnItsZoneSpendsTheGoldAndSavesTheLayoutLocally()
+    public void BuyingAWorldObjectPlacesItOnItsZoneSpendsTheGoldAndSavesTheLayoutAndNoTakesBackTheNextOffer()
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
         ulong uuid = Player(server, game, 1000, 0);
 
-        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2", "screen", "click ShopBuyConfirmWnd(Clone)/YesButton", "wait 1", "screen");
+        string output = game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem101", "wait 0.2", "screen", "click ShopBuyConfirmWnd(Clone)/YesButton", "wait 1", "screen",
+            "click ShopBuyConfirmWnd(Clone)/NoButton", "wait 0.5", "screen");
 
         string confirm = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
         Assert.Contains("\"Tree\"", confirm);
@@ -109,7 +110,9 @@ public class ShopTests
         Assert.Contains("Price  \"300\"", confirm);
         Assert.Equal(700, User(server, uuid).GetProperty("gold").GetInt64());
         Assert.Single(Prefs(game, "ObjectTileInfo").Split("\"m_zoneId\":101").Skip(1));
-        Assert.Contains("\"Built 1/3\"", Section(output, "ShopBuyConfirmWnd(Clone)"));
+        Assert.Contains("\"Built 1/3\"", Section(output, "ShopBuyConfirmWnd(Clone)", 1));
+        Assert.Equal(2, Section(output, "Objects", 1).Split("obj_tree(Clone)").Length - 1);
+        Assert.Equal(1, Section(output, "Objects").Split("obj_tree(Clone)").Length - 1);
     }
 
     [Fact]
