@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using AssetBundles;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -11,6 +13,17 @@ using Xunit;
 /// </summary>
 static class Stage
 {
+    /// <summary>The views' bundle, loaded (unless it is) as the patch scene loads it: one file.</summary>
+    static Stage()
+    {
+        if (AssetBundleManager.GetLoadedAssetBundle("ui_bundle", out _) != null)
+            return;
+        string views = Path.Combine(Assets.Root, "AssetBundles", "ui_bundle");
+        string file = Path.Combine(Directory.CreateTempSubdirectory("stage").FullName, "ui_bundle");
+        File.WriteAllText(file, JsonSerializer.Serialize(Directory.GetFiles(views).ToDictionary(Path.GetFileName, File.ReadAllText)));
+        AssetBundleManager.AddLoadedAssetBundle("ui_bundle", new WWW("file://" + file));
+    }
+
     public static GameObject View(string bundle, string name)
     {
         string file = Path.Combine(Assets.Root, "AssetBundles", bundle, name + ".prefab.json");
@@ -20,14 +33,16 @@ static class Stage
     public static InGameManager Begin(string song, GAME_MODE mode = GAME_MODE.SINGLE)
     {
         UnityPlayer.Reset();
+        GameSceneChanger.CurUISceneState = CheckUISceneState.TUTO;
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         View("ui_bundle", "UI_Root");
         View("ui_bundle", "SelectScoreUI");
         new GameObject("Scene_Objects").AddComponent<SceneObj>();
+        var shadow = Object.Instantiate(Resources.Load<GameObject>("Prefabs/World/Shadow Projector4")).GetComponent<ShadowObject>();
         var manager = new GameObject("InGameManager").AddComponent<InGameManager>();
         UnityPlayer.Step();
         manager.StopAllCoroutines();
-        manager.shadowObj = new GameObject("Shadow").AddComponent<ShadowObject>();
+        manager.shadowObj = shadow;
         SelectScoreUI.instance.SetCurScore(MonoSingleton<MusicScoreMgr>.instance.GetScore(song));
         manager.SetGameMode(mode);
         manager.StartGame(song);
@@ -191,6 +206,26 @@ public class StageScoringTests
     }
 
     [Fact]
+    public void InTheBackgroundThePauseScreenStopsTheStageUntilResumed()
+    {
+        var manager = Stage.Begin("little_star");
+        GameSceneChanger.CurUISceneState = CheckUISceneState.INGAME;
+        float outline = BlockMgr.Instance.GetLowestBlock().outLineObject.GetAnimationPercentage();
+
+        UnityPlayer.ApplicationPause(true);
+        UnityPlayer.RunSeconds(0.5f);
+        Stage.PressLowest();
+
+        Assert.True(manager.bPauseGame);
+        Assert.Equal(14, BlockMgr.Instance.BlockList.Count);
+        Assert.Equal(outline, BlockMgr.Instance.GetLowestBlock().outLineObject.GetAnimationPercentage());
+        GameObject.Find("ResumeButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Stage.PressLowest();
+        Assert.False(manager.bPauseGame);
+        Assert.Equal(13, BlockMgr.Instance.BlockList.Count);
+    }
+
+    [Fact]
     public void InTheTutorialAWrongColourIsLetPassAndTwoFingersBreakNothing()
     {
         var manager = Stage.Begin("little_star");
@@ -201,5 +236,47 @@ public class StageScoringTests
         Input.SetTouches(new Touch(), new Touch());
         GameObject.Find("WhiteButton").GetComponent<InGameBtnEvent>().OnPointerDown(new PointerEventData());
         Assert.Equal(14, BlockMgr.Instance.BlockList.Count);
+    }
+}
+
+/// <summary>The stage jobs through the game as it starts, against the server stand-in.</summary>
+public class StageGameTests
+{
+    /// <summary>The colours of little_star's blocks, lowest first.</summary>
+    internal static readonly string[] LittleStar = { "White", "Black", "White", "Black", "White", "Black", "Black",
+        "Black", "White", "Black", "White", "Black", "White", "Black" };
+
+    internal static string[] Clicks(string[] colours)
+    {
+        return colours.Select(c => "click " + c + "Button").ToArray();
+    }
+
+    /// <summary>The screens printed, in order.</summary>
+    internal static string[] Screens(string output)
+    {
+        return output.Split("== screen").Skip(1).Select(x => x.Substring(0, x.IndexOf("\n==") + 1)).ToArray();
+    }
+
+    static int Count(string text, string what) { return text.Split(what).Length - 1; }
+
+    [Fact]
+    public void AFirstPlayIsTheTutorialStageWhoseClearMarksItDoneSoTheNextStartOpensTheQuestMap()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+
+        var lines = new[] { "wait 0.5", "click ConfirmButton", "wait 4", "click SkipButton", "wait 2", "screen", "click BlackButton", "screen" }
+            .Concat(Clicks(LittleStar)).Concat(new[] { "wait 3", "screen" });
+        string[] screens = Screens(game.Play(lines.ToArray()));
+
+        Assert.Contains("Text  \"Press the colour of the lowest block\"", screens[0]);
+        Assert.Equal(14, Count(screens[0], "    WHITE") + Count(screens[0], "    BLACK"));
+        // a wrong colour is let pass in the tutorial
+        Assert.Equal(14, Count(screens[1], "    WHITE") + Count(screens[1], "    BLACK"));
+        Assert.Contains("ClearPanel(Clone)", screens[2]);
+
+        string next = game.Play("wait 4", "screen");
+        Assert.DoesNotContain("UIRoot_Tuto", next);
+        Assert.DoesNotContain("Opening", next);
     }
 }
