@@ -35,6 +35,15 @@ public class LoginTests
     /// <summary>Patch, then LoginScene's login.</summary>
     static string FirstStart(Game game) { return game.Play("wait 0.5", "click ConfirmButton", "wait 3", "screen"); }
 
+    /// <summary>A first start, then the server connects the guest to the social account.</summary>
+    static string Connected(GameServer server, Game game, string socialType, string socialId)
+    {
+        FirstStart(game);
+        string uuid = Saved(game).GetProperty("uuid").ToString();
+        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + uuid + ",\"social_type\":\"" + socialType + "\",\"social_id\":\"" + socialId + "\",\"social_name\":\"Old\",\"connect_force\":false}");
+        return uuid;
+    }
+
     internal static string WithFacebook(string user, Func<string> play)
     {
         Environment.SetEnvironmentVariable("FACEBOOK_USER", user);
@@ -94,9 +103,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+        Connected(server, game, "FACEBOOK", "66");
         string ann = Api(server, "GAME_REQ_CREATEUSER", "{\"guid\":1}").GetProperty("result").GetProperty("uuid").ToString();
         Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + ann + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"77\",\"social_name\":\"Ann Lee\",\"connect_force\":false}");
 
@@ -109,13 +116,26 @@ public class LoginTests
     }
 
     [Fact]
+    public void AFacebookAccountNoPlayerHoldsLogsOutAndStartsANewPlayerConnectedToIt()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        string mine = Connected(server, game, "FACEBOOK", "66");
+
+        string output = WithFacebook(FacebookAnn, () => game.Play("wait 2", "screen"));
+
+        Assert.Contains("WebManager GAME_REQ_CREATEUSER", output);
+        Assert.Contains("scene InGame", output);
+        Assert.NotEqual(mine, Saved(game).GetProperty("uuid").ToString());
+        Assert.Equal("77", Saved(game).GetProperty("social_id").GetString());
+    }
+
+    [Fact]
     public void ACancelledFacebookSignInShowsTheLoginWindowWhoseButtonLogsInAgain()
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"FACEBOOK\",\"social_id\":\"66\",\"social_name\":\"Old\",\"connect_force\":false}");
+        Connected(server, game, "FACEBOOK", "66");
 
         string output = game.Play("wait 1", "screen", "click LoginButton", "wait 1", "screen");
 
@@ -129,9 +149,7 @@ public class LoginTests
     {
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
-        FirstStart(game);
-        string mine = Saved(game).GetProperty("uuid").ToString();
-        Api(server, "GAME_REQ_CONNECTSOCIAL", "{\"uuid\":" + mine + ",\"social_type\":\"GAMECENTER\",\"social_id\":\"G:1\",\"social_name\":\"Gc\",\"connect_force\":false}");
+        Connected(server, game, "GAMECENTER", "G:1");
 
         string output = game.Play("wait 6", "screen");
 
@@ -141,12 +159,15 @@ public class LoginTests
 
     // ---- in this process: LogIn and PlayerInfo driven frame by frame ------------------------------
 
-    /// <summary>A fresh player: no objects, saved data in a new folder, the game server at server.</summary>
+    /// <summary>A fresh player: no objects, saved data in an emptied folder, the game server at server.</summary>
     internal static void Fresh(GameServer server)
     {
         UnityPlayer.Reset();
         Environment.SetEnvironmentVariable("EXAMPLE_HOSTS_URL", server.Url);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "login-" + Guid.NewGuid().ToString("N")));
+        string data = Path.Combine(Path.GetTempPath(), "login-tests-" + Environment.ProcessId);
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        PlayerPrefs.Reload();
         PlayerInfo.Instance.ClearLocalSave();
         PlayerInfo.Instance.FriendList.Clear();
         QuestManager.GetInstance().dicProfileName.Clear();
@@ -232,7 +253,7 @@ public class LoginTests
         LoadViews(server);
         PlayerInfo.Instance.SetUserInfoJson(NewUser(server));
         string uuid = PlayerInfo.Instance.GetUuid.ToString();
-        string picture = Path.Combine(Path.GetTempPath(), "login-" + Guid.NewGuid().ToString("N") + ".jpg");
+        string picture = Path.Combine(Application.persistentDataPath, "facebook.jpg");
         File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 1, 2, 3 });
         var login = new GameObject("LogIn").AddComponent<LogIn>();
 
