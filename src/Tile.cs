@@ -9,7 +9,6 @@ public class Tile : MonoBehaviour
 {
     Vector2 localIndex;
     Vector2 worldIndex;
-    Tile parentTile;
     List<Tile> childs = new List<Tile>();
     TILE_STATE state = TILE_STATE.TILE_NONE;
     ObjectOnTile connectObj;
@@ -27,7 +26,6 @@ public class Tile : MonoBehaviour
 
     public void SetParent(Tile parent)
     {
-        parentTile = parent;
         parent.childs.Add(this);
     }
 
