@@ -77,6 +77,7 @@ static class Program
 
     static void Build(string scene, (string name, string tag, string[] types)[] roots)
     {
+        Console.WriteLine("(host) loaded scene " + scene);
         foreach (var (name, tag, types) in roots)
         {
             string view = System.IO.Path.Combine(Assets.Root, "Scenes", scene, name + ".prefab.json");

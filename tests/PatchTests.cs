@@ -24,7 +24,7 @@ public class PatchTests
         string before = output.Substring(0, output.IndexOf("> click ConfirmButton"));
         Assert.Contains("scene PatchScene", before);
         Assert.Contains("byte file download", before);
-        Assert.Contains("scene LoginScene", output.Substring(output.IndexOf("> click ConfirmButton")));
+        Assert.Contains("(host) loaded scene LoginScene", output.Substring(output.IndexOf("> click ConfirmButton")));
         Assert.Equal(count, CachedBundles(game));
     }
 
@@ -38,7 +38,7 @@ public class PatchTests
         string output = game.Play("wait 0.5", "screen");
 
         Assert.DoesNotContain("byte file download", output);
-        Assert.Contains("scene LoginScene", output);
+        Assert.Contains("(host) loaded scene LoginScene", output);
     }
 
     [Fact]
@@ -67,10 +67,10 @@ public class PatchTests
 
         string failed = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
         Assert.Contains("Failed downloading bundle " + bundle, failed);
-        Assert.DoesNotContain("scene LoginScene", failed);
+        Assert.DoesNotContain("(host) loaded scene LoginScene", failed);
 
         File.WriteAllText(missing, saved);
         string retried = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
-        Assert.Contains("scene LoginScene", retried);
+        Assert.Contains("(host) loaded scene LoginScene", retried);
     }
 }
