@@ -175,7 +175,7 @@ public class MultiTests
         using var server = Server();
         using var ann = Player(server, "Ann");
         using var bob = Player(server, "Bob");
-        string[] play = Lines(ToMatch, "wait 7", "screen", Tap(45), "wait 2", "screen");
+        string[] play = Lines(ToMatch, "wait 7", "screen", Tap(60), "wait 2", "screen");
 
         var (outA, outB) = Both(ann, play, bob, Lines(play, "click ExitButton", "wait 1", "screen"));
 
