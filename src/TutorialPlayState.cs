@@ -6,24 +6,8 @@ using UnityEngine;
 /// breaking the last block marks the tutorial done. When the stage's finish opened no result
 /// screen, the quest map follows.
 /// </summary>
-public class TutorialPlayState : InGameState
+public class TutorialPlayState : InGamePlayState
 {
-    public TutorialPlayState()
-    {
-    }
-
-    public override void SetInterface(InGameInterface _interface)
-    {
-        ingame = _interface;
-    }
-
-    public override IEnumerator Enter()
-    {
-        flowState = FLOW_STATE.Excute;
-        ingame.ChangeFlow(this, flowState);
-        yield return null;
-    }
-
     public override IEnumerator Excute()
     {
         InGameManager manager = SingletonGameObject<InGameManager>.Instance;
@@ -48,11 +32,5 @@ public class TutorialPlayState : InGameState
         yield return null;
         if (GameSceneChanger.CurUISceneState == CheckUISceneState.TUTO)
             MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.QUEST);
-    }
-
-    public override IEnumerator Exit()
-    {
-        flowState = FLOW_STATE.Exit;
-        yield return null;
     }
 }
