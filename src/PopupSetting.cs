@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The settings popup ("PopupSetting") from the top bar: the colour helper (blocks drawn in
-/// plain black and white), kept in PlayerPrefs.
+/// plain black and white), kept in PlayerPrefs, and the privacy terms (PopupPrivacy).
 /// </summary>
 public class PopupSetting : ShowUI
 {
@@ -12,6 +12,7 @@ public class PopupSetting : ShowUI
     public Button m_btnColorHelper;
     public Text m_txtColorHelper;
     public Button m_btnClose;
+    public Button m_btnPrivacy;
 
     int m_lastIdx;
 
@@ -31,6 +32,8 @@ public class PopupSetting : ShowUI
         });
         m_btnClose.onClick.RemoveAllListeners();
         m_btnClose.onClick.AddListener(Hide);
+        m_btnPrivacy.onClick.RemoveAllListeners();
+        m_btnPrivacy.onClick.AddListener(() => ShowUI.InstantiateUI<PopupPrivacy>("PopupPrivacy"));
         Refresh();
     }
 
