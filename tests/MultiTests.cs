@@ -130,13 +130,15 @@ public class MultiTests
         return Player(server, name, out _);
     }
 
-    /// <summary>Presses the two colour buttons in turn, every 0.2 seconds, for that long, with a screen every 5 seconds.</summary>
+    /// <summary>Presses the two colour buttons in turn, each held 0.2 seconds (so that long blocks shrink too), for that long, with a screen every 5 seconds.</summary>
     static IEnumerable<string> Tap(float seconds)
     {
         for (int i = 0; i < seconds * 5; i++)
         {
-            yield return i % 2 == 0 ? "click BlackButton" : "click WhiteButton";
+            string button = i % 2 == 0 ? "BlackButton" : "WhiteButton";
+            yield return "press " + button;
             yield return "wait 0.2";
+            yield return "release " + button;
             if (i % 25 == 24)
                 yield return "screen";
         }
