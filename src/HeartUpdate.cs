@@ -1,8 +1,7 @@
 using System;
 
 /// <summary>
-/// Keeps the server's time, as the last login answered it, beside the device time it came at, so
-/// that heart refills are counted by the server's clock and not the device's.
+/// Keeps the server's time, as the last login answered it, beside the device time it came at.
 /// </summary>
 public class HeartUpdate
 {

@@ -574,7 +574,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
 
     public bool CheckDeviceTimeValid()
     {
-        DateTime dtNow = System.DateTime.Now;
+        DateTime dtNow = System.DateTime.UtcNow;
         TimeSpan dif = dtNow - lastLoginTime;
         if (dif.TotalMinutes > 5)
         {

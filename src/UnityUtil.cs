@@ -29,14 +29,14 @@ public static class UnityUtil
     }
 
     /// <summary>
-    /// Reads a server date (ISO 8601, as the server sends it) as local time.
+    /// Reads a server date (ISO 8601, as the server sends it) as UTC.
     /// </summary>
     public static DateTime GetDateTime(string date)
     {
         DateTime result;
         if (DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out result))
         {
-            return result.ToLocalTime();
+            return result;
         }
         return DateTime.MinValue;
     }
