@@ -57,7 +57,7 @@ public class LoginTests
         using var server = new GameServer().Start();
         using var game = new Game(server.Url);
 
-        // On a device west of UTC, so that its time check must compare local times.
+        // On a device west of UTC, where a local date compared with UtcNow would fail the time check.
         Environment.SetEnvironmentVariable("TZ", "America/New_York");
         string output;
         try { output = FirstStart(game); }
