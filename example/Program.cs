@@ -9,6 +9,7 @@
 //   drag x1 y1 x2 y2   a finger goes down at the first point, moves to the second and lifts
 //   pinch x y d1 d2    two fingers around (x, y), d1 pixels apart, move to d2 apart and lift
 //   pause              the application goes to the background (OnApplicationPause(true))
+//   type <object> <text>  the object's InputField takes the text and its edit ends (onEndEdit)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -111,9 +112,10 @@ static class Program
                 break;
             case "touch": case "drag": case "pinch": Touches(parts[0], arg); break;
             case "pause": UnityPlayer.ApplicationPause(true); break;
+            case "type": Type(arg); break;
             case "screen": Screen(); break;
             case "quit": Application.Quit(); break;
-            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, pause, screen, quit"); break;
+            default: Console.WriteLine("(host) commands: click, press, release, key, wait, touch, drag, pinch, pause, type, screen, quit"); break;
         }
         return 0f;
     }
@@ -145,6 +147,16 @@ static class Program
     static GameObject FindActive(string name)
     {
         return GameObject.Find(name) ?? UnityPlayer.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g).EndsWith("/" + name));
+    }
+
+    /// <summary>A player types into the named field and leaves it.</summary>
+    static void Type(string arg)
+    {
+        string[] p = arg.Split(new[] { ' ' }, 2);
+        var field = FindActive(p[0])?.GetComponent<InputField>();
+        if (field == null) { Console.WriteLine("(host) no active input field " + p[0]); return; }
+        field.text = p.Length > 1 ? p[1] : "";
+        field.onEndEdit.Invoke(field.text);
     }
 
     static void Pointer(string name, bool down, bool up)
