@@ -53,15 +53,16 @@ public class FriendsTests
     public void AFoundPlayerShowsAndGetsAFriendRequest()
     {
         using var server = new GameServer().Start();
-        var bob = Player(server, "Bobby1");
+        // A name as the Facebook connection gives it ("first last") is found without its space.
+        var bob = Player(server, "Bob Stone");
         Start(server, Player(server, "Alice1"));
 
-        Assert.Null(Search("Bobby1"));
+        Assert.Null(Search("BobStone"));
         var find = Object.FindObjectOfType<FriendsFind>();
         Assert.True(find.m_resultFriend.activeSelf);
         find.m_addFriendBtn.onClick.Invoke();
 
-        Assert.Equal(string.Format(Localization.instance.Get("send_friend_request"), "Bobby1"), Shown<PopupConfirm>().m_txtContents.text);
+        Assert.Equal(string.Format(Localization.instance.Get("send_friend_request"), "Bob Stone"), Shown<PopupConfirm>().m_txtContents.text);
         var requests = Api(server, "GAME_REQ_GET_REQUEST_LIST", "{\"uuid\":" + bob["uuid"] + "}").GetProperty("result");
         Assert.Equal(PlayerInfo.Instance.GetUuid.ToString(), requests[0].GetProperty("from_uuid").ToString());
     }

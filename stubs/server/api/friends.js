@@ -51,8 +51,9 @@ module.exports = {
     return [...state.users.values()].filter(u => u.social_id && ids.includes(u.social_id)).map(u => friendView(state, uuid, u));
   },
 
+  /** The client drops the spaces of the name it sends, so a name ("first last") is matched without its spaces. */
   GAME_REQ_GET_FRIEND_BY_NAME({ social_name }, state) {
-    const u = [...state.users.values()].find(x => x.social_name && x.social_name === social_name);
+    const u = [...state.users.values()].find(x => x.social_name && x.social_name.replace(/ /g, '') === social_name);
     return u ? { ...view(u), can_send_heart: false } : {};
   },
 
