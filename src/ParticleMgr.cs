@@ -133,11 +133,13 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
     }
 
     /// <summary>
-    /// Only clears the flag; the next play call runs Start again, which adds fresh clones to the
-    /// pools and subscribes the touch handler a second time.
+    /// Clears the flag and unsubscribes the touch handler; the next play call runs Start again,
+    /// which adds fresh clones to the pools and subscribes the handler once more.
     /// </summary>
     public void Reset()
     {
+        if (bInit)
+            EasyTouch.On_TouchStart -= On_TouchDown;
         bInit = false;
     }
     
@@ -273,6 +275,7 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
         // only the play time follows the style.
         if (!multiple)
         {
+            particleObjects[(int)style].SetActive(true);
             particleObjects[(int)style].transform.position = position;
             particleSystems[(int)style].Play();
         }
