@@ -44,15 +44,10 @@ public class TweenActiveControl : TweenBase
                      OnDelayCall();
                  }
                 );
+            tween_.setIgnoreTimeScale(ignoreTimeScale_);
         }
         else
         {
-            if (duration_ > 0)
-            {
-                tween_ = LeanTween.delayedCall(gameObject, duration_, OnFinishTween);
-                tween_.setIgnoreTimeScale(ignoreTimeScale_);
-            }
-
             OnDelayCall();
         }
     }
