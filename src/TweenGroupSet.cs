@@ -37,14 +37,14 @@ public class TweenGroupSet
 	bool bSkip_;
 
 	/// <summary>
-	/// Returns the first sequential entry at or after startIndex, skipping parallel ones, or -1 if
-	/// none remain.
+	/// Returns the first sequential entry at or after startIndex, skipping parallel ones and those
+	/// without a group, or -1 if none remain.
 	/// </summary>
 	public int FindNextSyncElementIndex(int startIndex)
 	{
 		for (int index = startIndex; index < groupList_.Count; index++)
 		{
-			if (groupList_[index].isSequence_ == true)
+			if (groupList_[index].isSequence_ == true && groupList_[index].groupObject_ != null)
 			{
 				return index;
 			}
@@ -60,6 +60,7 @@ public class TweenGroupSet
 	public void StartGroupPlay(MonoBehaviour controller)
 	{
 		parentController_ = controller;
+		bSkip_ = false;
 
 		AsyncActionStart();
 
