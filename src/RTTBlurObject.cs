@@ -27,16 +27,16 @@ public class RTTBlurObject : MonoBehaviour
     private void Awake()
     {
         Renderer _Renderer = GetComponent<Renderer>();
+        // Runs before the early return, as Update follows the main camera whenever a fraction
+        // camera is set, even one assigned in the inspector.
+        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
         // Skips setup when this component, its renderer or the renderer's shared material is
-        // missing or disabled, so no camera lookup or texture creation happens.
+        // missing or disabled, so no RTT camera lookup or texture creation happens.
         if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
         {
             return;
         }
         GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
-        // Runs only after the early return, so an object that skips setup here keeps any
-        // serialized main camera.
-        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
 
         if (null == fractionCamera)
         {
@@ -59,8 +59,7 @@ public class RTTBlurObject : MonoBehaviour
         
     }
     /// <summary>
-    /// Every call makes a new texture; the previous one is only discarded, not released or
-    /// destroyed.
+    /// Every call makes a new texture and destroys the previous one.
     /// </summary>
     void InitFraction(Renderer _Renderer)
     {
@@ -70,7 +69,7 @@ public class RTTBlurObject : MonoBehaviour
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
 
-            if (null != fractionTexture) fractionTexture.DiscardContents();
+            if (null != fractionTexture) Destroy(fractionTexture);
 
             fractionTexture = new RenderTexture(128, 128, 16, RenderTextureFormat.ARGB32);
             fractionTexture.isPowerOfTwo = false;           

@@ -25,14 +25,14 @@ public class RTTDistortObject : MonoBehaviour
     private void Awake()
     {
         Renderer _Renderer = GetComponent<Renderer>();
+        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
         // Returns early when the component, renderer or shared material is missing or disabled,
-        // leaving the camera fields as serialized.
+        // leaving the fraction camera as serialized.
         if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
         {
             return;
         }
         GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
-        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
 
         if (null == fractionCamera)
         {
@@ -53,8 +53,7 @@ public class RTTDistortObject : MonoBehaviour
         InitFraction(_Renderer);
     }
     /// <summary>
-    /// Creates a new texture on each enable; the old one's contents are discarded but the object
-    /// itself is kept until collected.
+    /// Creates a new texture on each enable and destroys the old one.
     /// </summary>
     void InitFraction(Renderer _Renderer)
     {
@@ -64,7 +63,7 @@ public class RTTDistortObject : MonoBehaviour
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
 
-            if (null != fractionTexture) fractionTexture.DiscardContents();            
+            if (null != fractionTexture) Destroy(fractionTexture);            
 
             fractionTexture = new RenderTexture(32, 32, 32, RenderTextureFormat.ARGB32);
             fractionTexture.isPowerOfTwo = false;           

@@ -25,14 +25,14 @@ public class RTTGlowObject : MonoBehaviour
     private void Awake()
     {
         Renderer _Renderer = GetComponent<Renderer>();
-        // Bails out before any tag lookup when this component, the renderer or its shared material
-        // is unavailable or disabled.
+        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
+        // Bails out before the RTT camera lookup when this component, the renderer or its shared
+        // material is unavailable or disabled.
         if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
         {
             return;
         }
         GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
-        mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
 
         if (null == fractionCamera)
         {
@@ -50,7 +50,7 @@ public class RTTGlowObject : MonoBehaviour
             return;
         }
         // Runs on every re-enable as well as right after Awake, so each activation allocates a
-        // fresh texture.
+        // fresh texture and destroys the previous one.
         InitFraction(_Renderer);
 
     }
@@ -62,7 +62,7 @@ public class RTTGlowObject : MonoBehaviour
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
 
-            if (null != fractionTexture) fractionTexture.DiscardContents();                       
+            if (null != fractionTexture) Destroy(fractionTexture);                       
 
             // Depth argument 4 is passed unchanged; Unity accepts 0, 16, 24 or 32 and maps other
             // values itself.
