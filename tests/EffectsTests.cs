@@ -117,6 +117,22 @@ public class EffectsTests
     }
 
     [Fact]
+    public void AGroupSetPlayedAgainAfterASkipPlaysItsGroupsForTheirDuration()
+    {
+        var (set, log) = GroupSet();
+        UnityPlayer.RunFrames(1);
+        set.SkipGroupPlay();
+        UnityPlayer.RunFrames(3);
+        log.Clear();
+
+        set.StartGroupPlay(set.groupList_[0].groupObject_);
+        UnityPlayer.RunFrames(20);
+        Assert.Equal(new[] { "C" }, log);
+        UnityPlayer.RunUntil(() => log.Contains("timeout"), 400);
+        Assert.Equal(new[] { "C", "A", "B", "finish", "timeout" }, log);
+    }
+
+    [Fact]
     public void ActiveControlSwitchesObjectsOnAndBackAfterItsDuration()
     {
         UnityPlayer.Reset();
@@ -131,6 +147,30 @@ public class EffectsTests
         Assert.True(shown.activeSelf);
         UnityPlayer.RunFrames(3);
         Assert.Equal((false, true, true), (shown.activeSelf, kept.activeSelf, hidden.activeSelf));
+    }
+
+    [Fact]
+    public void ActiveControlRestartedOrDelayedWhilePausedSwitchesAndRevertsOnTime()
+    {
+        UnityPlayer.Reset();
+        GameObject shown = new GameObject("Shown"), paused = new GameObject("Paused");
+        var control = new GameObject("Control").AddComponent<TweenActiveControl>();
+        control.activeList_ = new List<ActiveToggleElement> { new ActiveToggleElement { gameObject_ = shown } };
+        control.deactiveList_ = new List<ActiveToggleElement>();
+        UnityPlayer.RunFrames(30);
+        control.OnStart();
+        UnityPlayer.RunFrames(45);
+        Assert.True(shown.activeSelf);
+        UnityPlayer.RunFrames(20);
+        Assert.False(shown.activeSelf);
+
+        var delayed = new GameObject("Delayed").AddComponent<TweenActiveControl>();
+        delayed.activeList_ = new List<ActiveToggleElement> { new ActiveToggleElement { gameObject_ = paused } };
+        delayed.deactiveList_ = new List<ActiveToggleElement>();
+        (delayed.delay_, delayed.ignoreTimeScale_, Time.timeScale) = (0.5f, true, 0f);
+        UnityPlayer.RunFrames(45);
+        Time.timeScale = 1f;
+        Assert.True(paused.activeSelf);
     }
 
     [Fact]
@@ -163,6 +203,54 @@ public class EffectsTests
         blurObject.SetActive(true);
         Assert.NotSame(blurTexture, blur.GetTexture("_RenderTex"));
         Assert.Same(blur.GetTexture("_RenderTex"), mirror.targetTexture);
+    }
+
+    [Fact]
+    public void RenderEffectsDestroyTheTexturesTheyReplaceAndFollowTheMainCameraWithTheirRendererOff()
+    {
+        UnityPlayer.Reset();
+        var main = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("RTT Camera") { tag = "RTTCamera" }.AddComponent<Camera>();
+        var mirrors = new Dictionary<Type, Camera>();
+        foreach (var type in new[] { typeof(RTTBlurObject), typeof(RTTGlowObject), typeof(RTTDistortObject) })
+        {
+            var on = new GameObject(type.Name);
+            on.AddComponent<MeshRenderer>();
+            on.AddComponent(type);
+            var texture = on.GetComponent<Renderer>().sharedMaterial.GetTexture("_RenderTex");
+            on.SetActive(false);
+            on.SetActive(true);
+            UnityPlayer.RunFrames(1);
+            Assert.True(texture == null, type.Name);
+
+            var off = new GameObject(type.Name + " Off");
+            off.SetActive(false);
+            off.AddComponent<MeshRenderer>().enabled = false;
+            type.GetField("fractionCamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(off.AddComponent(type), mirrors[type] = new GameObject(type.Name + " Mirror").AddComponent<Camera>());
+            off.SetActive(true);
+        }
+
+        main.transform.position = new Vector3(4, 5, 6);
+        UnityPlayer.RunFrames(1);
+        Assert.All(mirrors.Values, m => Assert.Equal(new Vector3(4, 5, 6), m.transform.position));
+    }
+
+    [Fact]
+    public void TheParticleManagerShowsABreakTemplateInPlaceAndLeavesNoTouchHandlerAfterAResetAndDestroy()
+    {
+        UnityPlayer.Reset();
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var mgr = View("ParticleMgr", System.IO.File.ReadAllText(System.IO.Path.Combine(Assets.Root, "AssetBundles", "particlemgr_bundle", "ParticleMgr.prefab.json"))).GetComponent<ParticleMgr>();
+        UnityPlayer.RunFrames(1);
+        mgr.StartParticleBreakAni(PARTICLE_STYLE.DISC_TAP, Vector3.one, false);
+        Assert.True(mgr.particleObjects[2].activeSelf);
+
+        mgr.Reset();
+        mgr.StartParticleDownAni(Vector3.zero);
+        UnityEngine.Object.Destroy(mgr.gameObject);
+        UnityPlayer.RunFrames(1);
+        var handlers = (Delegate)typeof(EasyTouch).GetField("On_TouchStart", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(handlers?.GetInvocationList() ?? new Delegate[0], d => ReferenceEquals(d.Target, mgr));
     }
 
     class Probe : IObserver
