@@ -113,12 +113,13 @@ public class InappItemUI : MonoBehaviour, UIButtonInterface {
         m_BuyBtn.m_btnScript.onClick.AddListener(OnPressBtn);
         m_BuyBtn.SetBgColor(new Color(1.0f, 0.45490196f, 0.5294118f, 1.0f));
 
-        // Only DOLLAR, CASH and UNITY_ADS assign an action. CASH items go through the server shop
-        // purchase in EnergyBuy.
+        // Every price type assigns an action, so a reused item never keeps the last one. CASH and
+        // GOLD items go through the server shop purchase in EnergyBuy.
         switch (type) {
             case MONEYICON_TYPE_STATE.DOLLAR:
                 PurchaceActionFunc = CashBuy;
                 break;
+            case MONEYICON_TYPE_STATE.GOLD:
             case MONEYICON_TYPE_STATE.CASH:
                 PurchaceActionFunc = EnergyBuy;
                 break;
