@@ -27,8 +27,9 @@ public class ShopBuyConfirmWnd : ShowUI
 
 		m_txtName.text = Localization.instance.Get(data.Text_id);
 
-        // The localized text receives Effect_weight as {0} and Effect_value as {1}.
-        string descText = string.Format(Localization.instance.Get(data.SHOP_EFFECT_TYPE.ToString()), data.Effect_weight, data.Effect_value);
+        // The localized text receives Effect_value as {0} and Effect_weight as {1}, as in the
+        // upgrade view.
+        string descText = string.Format(Localization.instance.Get(data.SHOP_EFFECT_TYPE.ToString()), data.Effect_value, data.Effect_weight);
 	
 		m_txtInfo.text = descText;
 		m_txtInfo2.text = string.Empty;
