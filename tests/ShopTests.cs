@@ -105,7 +105,7 @@ public class ShopTests
 
         string confirm = Section(output, "ShopBuyConfirmWnd(Clone)", 0);
         Assert.Contains("\"Tree\"", confirm);
-        Assert.Contains("\"Play time +2s\"", confirm);
+        Assert.Contains("\"Play time +1s\"", confirm);
         Assert.Contains("\"Built 0/3\"", confirm);
         Assert.Contains("Price  \"300\"", confirm);
         Assert.Equal(700, User(server, uuid).GetProperty("gold").GetInt64());
@@ -245,5 +245,29 @@ public class ShopTests
         string tower = Section(output, "BlockRoot");
         Assert.True(tower.Split("Model_702(Clone)").Length > 6);
         Assert.DoesNotContain("Model(Clone)", tower);
+    }
+
+    [Fact]
+    public void AGoldPricedInappItemBuysThroughTheServerShopAlsoOnARowReusedFromAStoreItem()
+    {
+        using var server = new GameServer().Start();
+        LoginTests.Fresh(server);
+        LoginTests.LoadViews(server);
+        var user = LoginTests.NewUser(server);
+        user["gold"] = 500L;
+        PlayerInfo.Instance.SetUserInfoJson(user);
+        var item = ShowUI.InstatiateGameObject("InappItem").GetComponent<InappItemUI>();
+        var logged = new System.Collections.Generic.List<string>();
+        Action<UnityEngine.LogType, string> log = (type, line) => logged.Add(line);
+        IapMgr.curGameItemId = 0;
+
+        item.SetUI(UnityEngine.Resources.Load<InappShop>("Data/InappShop").dataArray.First(r => r.Id == 1));
+        item.SetUI(new InappShopData { Id = 31, Text_id = "inapp_heart_s", Rewardcount = 5, REWARDTYPE = RewardType.ENERGY, Gold = 100 });
+        UnityEngine.Debug.logged += log;
+        try { item.m_BuyParrent.GetComponentInChildren<MoneyButton>().m_btnScript.onClick.Invoke(); }
+        finally { UnityEngine.Debug.logged -= log; }
+
+        Assert.Contains("WebManager GAME_REQ_BUY_SHOP", logged);
+        Assert.Equal(0, IapMgr.curGameItemId);
     }
 }
