@@ -39,8 +39,8 @@ public class TopPanelUI : MonoBehaviour
 	public static Camera ui_cam;
 
 	/// <summary>
-	/// Creates the root hidden and queries friends and mail once, only on first creation; a panel
-	/// that already exists is returned as is, with no refresh.
+	/// Creates the root hidden and queries friends and mail on first creation; a panel that already
+	/// exists is returned as is, and is refreshed only when shown.
 	/// </summary>
 	public static TopPanelUI InstantiateUI(bool show = true)
 	{
@@ -118,14 +118,15 @@ public class TopPanelUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Both alarm flags are cleared on show; they come back only when RefreshFriend or RefreshMail
-	/// answers again.
+	/// Both alarm flags are cleared on show and asked again; they come back when RefreshFriend or
+	/// RefreshMail answers.
 	/// </summary>
 	public void ShowTopPanel()
 	{
 		SetActiveMIscButtons(true);
 		m_newMailAlram.SetActive(false);
 		m_newFriendAlram.SetActive(false);
+		RefreshFriendMail();
 		m_objParent.SetActive(true);
 		StartCoroutine(UpdatePanelImage());
 	}
@@ -140,8 +141,8 @@ public class TopPanelUI : MonoBehaviour
 
 	/// <summary>
 	/// bNowInit is set and cleared within the same frame, before the first yield, so it only stops
-	/// re-entry during that synchronous block. The sprite is assigned later, from the callback, and
-	/// only when FacebookUtil had no cached sprite when this ran.
+	/// re-entry during that synchronous block. A sprite FacebookUtil already holds is assigned at
+	/// once; otherwise it is assigned later, from the callback.
 	/// </summary>
 	public IEnumerator UpdatePanelImage()
 	{
@@ -162,6 +163,10 @@ public class TopPanelUI : MonoBehaviour
 						m_profilePic.sprite = MonoSingleton<FacebookUtil>.instance.GetProfileSprite();
 					}
 				});
+			}
+			else
+			{
+				m_profilePic.sprite = MonoSingleton<FacebookUtil>.instance.GetProfileSprite();
 			}
 			bNowInit = false;
 		}
