@@ -53,7 +53,7 @@ public class UI_InstanceMsg : ShowUI
 	public void SetTextKey(string str)
 	{
 		m_Text.text = Localization.instance.Get(str);
-		SetPopupSize(str);
+		SetPopupSize(m_Text.text);
 	}
 
 	public void SetText(string text)
