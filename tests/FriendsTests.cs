@@ -196,4 +196,33 @@ public class FriendsTests
         var invite = Shown<InvitableFriendsListUI>();
         Assert.Equal(new[] { "Bo Kim" }, invite.m_scrollItemParent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
     }
+
+    [Fact]
+    public void TheTopBarShowsTheProfilePictureThatFacebookUtilAlreadyHolds()
+    {
+        using var server = new GameServer().Start();
+        var me = Player(server, "Alice1");
+        me["profile_image"] = "alice.png";
+        Start(server, me);
+        var held = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        FacebookUtil.instance.GetProfilePic().sprite = held;
+
+        var top = TopPanelUI.InstantiateUI(true);
+        UnityPlayer.RunFrames(2);
+
+        Assert.Same(held, top.m_profilePic.sprite);
+    }
+
+    [Fact]
+    public void AMessageSetByItsKeyIsSizedFromTheShownText()
+    {
+        using var server = new GameServer().Start();
+        Start(server, Player(server, "Alice1"));
+        var msg = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
+
+        msg.SetTextKey("shop_money_not_enough");
+
+        Assert.Equal("Not enough money", msg.m_Text.text);
+        Assert.Equal(new Vector2(600, 60), msg.m_Popup.GetComponent<RectTransform>().sizeDelta);
+    }
 }
