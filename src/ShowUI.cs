@@ -88,8 +88,8 @@ public class ShowUI : MonoBehaviour
     {
         string error = string.Empty;
         LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
-        // Throws if the bundle is not loaded, since bundle is used without a null check.
-        AssetBundle request = bundle.m_AssetBundle;
+        // Null when the bundle is not loaded, so null is returned.
+        AssetBundle request = bundle != null ? bundle.m_AssetBundle : null;
         
         if (request != null)
         {
@@ -102,6 +102,10 @@ public class ShowUI : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (Tex1 != null)
+        {
+            Tex1.Release();
+        }
     }
 
     private void OnDisable()
@@ -126,8 +130,12 @@ public class ShowUI : MonoBehaviour
     {
         bShowBlur = true;
         // An 8x8 target keeps the blur pass cheap, since the image is stretched over rawImg
-        // anyway. Each call makes a new texture.
-        Tex1 = new RenderTexture(8, 8, 16, RenderTextureFormat.ARGB32);
+        // anyway. The first call makes the texture; later calls reuse it, and it is released at
+        // destroy.
+        if (Tex1 == null)
+        {
+            Tex1 = new RenderTexture(8, 8, 16, RenderTextureFormat.ARGB32);
+        }
         if(rawImg != null)
         {
             rawImg.gameObject.SetActive(true);
@@ -152,7 +160,10 @@ public class ShowUI : MonoBehaviour
         // Pass 1 of blurMaterial writes into Tex1, not into the camera output, so the screen
         // itself stays sharp.
         Graphics.Blit(fromTo, Tex1, blurMaterial, 1);
-        rawImg.texture = Tex1;
+        if (rawImg != null)
+        {
+            rawImg.texture = Tex1;
+        }
     }
 
     void Update()
