@@ -178,8 +178,8 @@ public class RankProfile : MonoBehaviour
 					    int win = Convert.ToInt32(result["win"].ToString());
 					    int multi_game = Convert.ToInt32(result["multi_game"].ToString());
 					    // Win ratio in percent; e.g. 3 wins in 4 games gives "75.00%". Zero games
-					    // divides by zero.
-					    string winratio = string.Format("{0:F2}%",((float)win)/((float)multi_game)*100);
+					    // gives "0.00%".
+					    string winratio = string.Format("{0:F2}%", multi_game > 0 ? ((float)win)/((float)multi_game)*100 : 0f);
 					    if (!QuestManager.GetInstance().dicWinLose.ContainsKey(uuid.ToString()))
 					    {
 						    QuestManager.GetInstance().dicWinLose.Add(uuid.ToString(), winratio);
@@ -239,8 +239,8 @@ public class RankProfile : MonoBehaviour
 		    {
 			    int win = Convert.ToInt32(result["win"].ToString());
 			    int multi_game = Convert.ToInt32(result["multi_game"].ToString());
-			    // Unlike the other path, this ratio has no percent sign.
-			    string winratio = string.Format("{0:F2}",((float)win)/((float)multi_game)*100);
+			    // As in the other path, a ratio in percent, and "0.00%" for zero games.
+			    string winratio = string.Format("{0:F2}%", multi_game > 0 ? ((float)win)/((float)multi_game)*100 : 0f);
 			    if (!QuestManager.GetInstance().dicWinLose.ContainsKey(uuid.ToString()))
 			    {
 				    QuestManager.GetInstance().dicWinLose.Add(uuid.ToString(), winratio);
