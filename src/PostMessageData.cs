@@ -18,7 +18,7 @@ public class PostMessageData
 	[SerializeField]
 	private string profileImg;
 	[SerializeField]
-	private DateTime dateSend;
+	private long dateSend;
 	[SerializeField]
 	private string post_type;
 
@@ -54,8 +54,8 @@ public class PostMessageData
 
 	public DateTime DateSend
 	{
-		get { return dateSend; }
-		set { dateSend = value; }
+		get { return DateTime.FromBinary(dateSend); }
+		set { dateSend = value.ToBinary(); }
 	}
 
 	public string PostType
