@@ -160,12 +160,20 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 								bSend = true;
 							}
 						}
+						else
+						{
+							waiting = false;
+						}
 					});
 				}
 			}
+			else
+			{
+				waiting = false;
+			}
 		});
-		// waiting is only cleared inside the callbacks. A reply without a "result" key therefore
-		// leaves this loop running until the object is destroyed.
+		// waiting is only cleared inside the callbacks; a reply without a "result" key clears it
+		// with nothing to show.
 		while (waiting)
 		{
 			yield return null;
@@ -198,6 +206,11 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 				QuestManager.GetInstance().dicProfileImg.Add(uuid, spr);
 			}
 		}
+		else
+		{
+			Destroy(tex);
+		}
+		www.Dispose();
 	}
 
 	public void OnPress(bool isPress)
@@ -228,7 +241,10 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 			m_txt_titleLabel.text = string.Format(Localization.instance.Get("receive_friend_request"), curData.SocialName);
 			m_txt_level.text = string.Empty;
 			m_requestAcceptBtn.gameObject.SetActive(true);
-			m_openGameBtn.gameObject.SetActive(false);
+			if (m_openGameBtn != null)
+			{
+				m_openGameBtn.gameObject.SetActive(false);
+			}
 			m_requestAcceptBtn.onClick.RemoveAllListeners();
 			m_requestAcceptBtn.onClick.AddListener(delegate
 			{
