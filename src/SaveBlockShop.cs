@@ -70,7 +70,7 @@ public class SaveBlockShop : SingletonTemplate<SaveBlockShop>
         // Equipping one block clears the flag on the previous one, so at most one stays equipped.
         if (equip)
         {
-            if (curEquipObj != null)
+            if (curEquipObj != null && curEquipObj != tmpInfo)
                 curEquipObj.m_equip = false;
 
             curEquipObj = tmpInfo;

@@ -246,4 +246,18 @@ public class ShopTests
         Assert.True(tower.Split("Model_702(Clone)").Length > 6);
         Assert.DoesNotContain("Model(Clone)", tower);
     }
+
+    [Fact]
+    public void PickingTheEquippedBlockAgainKeepsItEquippedOnTheDeviceAndTheServer()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        ulong uuid = Player(server, game, 0, 0);
+
+        game.Play("wait 2", "click " + ShopTab, "wait 1.5", "click ShopItem701", "wait 1");
+
+        string saved = Prefs(game, "ObjectBlockInfo");
+        Assert.Contains("{\"m_uniqueId\":701,\"m_zoneId\":701,\"m_equip\":true}", saved);
+        Assert.Equal(saved, Api(server, "GAME_REQ_GET_BLOCKS", "{\"uuid\":" + uuid + "}").GetProperty("result")[0].GetProperty("block_info").GetString());
+    }
 }
