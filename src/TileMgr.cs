@@ -221,6 +221,8 @@ public class TileMgr : SingletonGameObject<TileMgr>
             if (curMakingObj.GetOnTileWorldIndex.x == -1
                 && curMakingObj.GetOnTileWorldIndex.y == 1)
             {
+                curMakingObj.ClearConnectTile();
+                dicObjectOnTiles.Remove(curMakingObj.GetItemUId);
                 Destroy(curMakingObj.gameObject);
             }
 
@@ -342,8 +344,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     }
 
     /// <summary>
-    /// Builds the next unplaced preset of the zone, taken by the count already placed; this assumes
-    /// presets are placed in list order.
+    /// Builds the first unplaced preset of the zone, in list order.
     /// </summary>
     public void MakeObjectByZoneId(int zoneId,int _itemId=-1)
     {
@@ -353,8 +354,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         Vector2 _pos = Vector2.zero;
         Vector2 scale = Vector2.zero;
 
-        int lastMakeCnt = GetCurMakeCnt(zoneId);
-        int curitemUId = GetItemUIdByZoneId(zoneId, lastMakeCnt);
+        int curitemUId = GetUIdByZoneId(zoneId);
         int itemId = 0;
         if (dicPreset.ContainsKey(curitemUId))
         {

@@ -241,6 +241,28 @@ public class SceneTests
     }
 
     [Fact]
+    public void TheShopMakesAZonesFirstFreePresetAndANewMiddleObjectTakesThePreviousOnesPlace()
+    {
+        using var server = new GameServer().Start();
+        // of zone 101's presets 11, 12 and 13, only the second is placed
+        TileMgr world = World(server, Layout((12, 100101, 101, -4, 6)));
+        world.MakeObjectByZoneId(101);
+        Assert.Equal(11, world.CurSelectUID);
+        Assert.Equal(new Vector2(-6, 6), world.curMakingObj.GetOnTileWorldIndex);
+        world.BuyCancel();
+        UnityPlayer.Step();
+
+        // a wide object made in the middle, then another before the first is bought
+        ObjectOnTile first = world.MakeObjectToMiddle(100201).GetComponent<ObjectOnTile>();
+        ObjectOnTile second = world.MakeObjectToMiddle(100201).GetComponent<ObjectOnTile>();
+        UnityPlayer.Step();
+        Assert.False(first);
+        Assert.False(world.DicObjects.ContainsKey(first.GetItemUId));
+        Assert.Equal(second, world.DicObjects[second.GetItemUId]);
+        Assert.Equal(second, world.GetTile(new Vector2(0, 0)).GetConnectObj);
+    }
+
+    [Fact]
     public void ClearedActsComeFromTheDeviceSaveAndTheServerWhoseMergeKeepsTheBest()
     {
         using var server = new GameServer().Start();
