@@ -792,10 +792,8 @@ public class TileMgr : SingletonGameObject<TileMgr>
         List<QuestMapPresetData> curPresetList = dicQuestPreset[mapIndex];
         for (int i = 0; i < curPresetList.Count; i++)
         {
-            // The preset's Zone_id is passed as the unique id, while the dictionary below is keyed
-            // by Uid.
             GameObject tileObj = AddQuestObject(
-                curPresetList[i].Zone_id,
+                curPresetList[i].Uid,
                 curPresetList[i].Id,
                 new Vector2(curPresetList[i].Position_x, curPresetList[i].Position_y),
                 null,
