@@ -158,8 +158,8 @@ using MiniJSON;
 				int actId = 0;
 				byte curMissionClear = 0;
 				long curScore = 0;
-				// Starts at long.MaxValue so the merge below always keeps the server time record,
-				// since no smaller local value is read.
+				// A time record of 0 is none; the merge below keeps the lower of the local and server
+				// time records.
 				long curTimeRecord = long.MaxValue;
 				for (int j = 0; j < questSaveData.listAct.Count; ++j)
 				{
@@ -168,11 +168,12 @@ using MiniJSON;
 						actId = questSaveData.listAct[j].actIdx;
 						curMissionClear = questSaveData.listAct[j].actMissionClear;
 						curScore = questSaveData.listAct[j].score;
+						curTimeRecord = questSaveData.listAct[j].timeRecord;
 						// The merge keeps the larger score and the larger mission byte; e.g. local
 						// 1200 and server 900 keep 1200.
 						score = curScore < score ? score : curScore;
 						missionClear = curMissionClear < missionClear ? missionClear : curMissionClear;
-						timeRecord = curTimeRecord > timeRecord ? timeRecord : curTimeRecord;
+						timeRecord = timeRecord == 0 || (curTimeRecord != 0 && curTimeRecord < timeRecord) ? curTimeRecord : timeRecord;
 
 						// A replacement object is stored, and preClear is reset to false;
 						// StartRefresh sets it again for the next open act.
