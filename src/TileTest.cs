@@ -232,9 +232,9 @@ public class TileTest : MonoBehaviour
             printText += "id : \n";
             foreach (KeyValuePair<int, ObjectOnTile> tileObj in dicObjects)
             {
-                printText += tileObj.Value.GetItemId.ToString() + " ";
                 if (tileObj.Value != null && tileObj.Value.transform != null)
                 {
+                    printText += tileObj.Value.GetItemId.ToString() + " ";
                     Transform targetTr = tileObj.Value.transform;
                     if (targetTr.childCount > 0)
                     {
