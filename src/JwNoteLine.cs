@@ -185,7 +185,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	public void ScrollToPositionIdx(int _idx, int _idy)
 	{
 		Vector2 vector = m_frameManager.GetFrameSize();
-		JwNoteViewTouch.sum_scroll_Delta = new Vector3((0f - vector.x) * (float)_idx, (0f - vector.y) * (float)_idy);
+		JwNoteViewTouch.sum_scroll_Delta = new Vector3(vector.x * (float)_idx, (0f - vector.y) * (float)_idy);
 	}
 
 	public void DrawLine()
@@ -450,7 +450,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	/// <summary>
 	/// Each save writes to a new date-stamped .txt file under persistentDataPath/SaveNote, holding
-	/// the key list as JSON. Returns true even when the write throws.
+	/// the key list as JSON. Returns false when the write throws.
 	/// </summary>
 	public bool SaveAllNoteLocal()
 	{
@@ -468,6 +468,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		}
 		catch (Exception)
 		{
+			return false;
 		}
 		return true;
 	}

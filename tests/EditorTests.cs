@@ -178,6 +178,33 @@ public class EditorTests
     }
 
     [Fact]
+    public void ASaveThatCannotWriteItsFileSaysSo()
+    {
+        JwNoteLine line = Open();
+        Tap(line, 41, 1);
+        string data = System.Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        string dir = Directory.CreateTempSubdirectory("editor").FullName;
+        File.WriteAllText(Path.Combine(dir, "SaveNote"), "a file where the folder goes");
+        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        try { Assert.False(line.SaveAllNoteLocal()); }
+        finally { System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data); Directory.Delete(dir, true); }
+    }
+
+    [Fact]
+    public void ScrollingToAColumnAndRowPutsThatCellAtTheTopLeft()
+    {
+        JwNoteLine line = Open();
+        Rect area = line.GetViewArea();
+
+        line.ScrollToPositionIdx(3, 41);
+        UnityPlayer.Step();
+
+        Vector3 scroll = JwNoteViewTouch.sum_scroll_Delta;
+        Assert.Equal(3, line.GetFrameManager().GetColSimple(area.x + 1, scroll.x));
+        Assert.Equal(41, line.GetFrameManager().GetRowSimple(area.y - 1, scroll.y));
+    }
+
+    [Fact]
     public void ACellIsFoundFromAPositionWithTheScrollAddedAndItsFrameIsTheUnscrolledCell()
     {
         var frames = new FrameManager();
