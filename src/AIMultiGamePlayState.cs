@@ -29,11 +29,11 @@ public class AIMultiGamePlayState : InGameState
         ingame.ChangeFlow(this, FLOW_STATE.Excute);
 
 
-        // Room is not null-checked here; StartGame can return early with no room and this line
-        // then throws.
+        // StartGame can return early with no room; the stage time is then left to Refresh.
         var scene = MonoSingleton<AIMultiMgr>.instance.GetRoom();
         var inGame = InGameManager.Instance;
 
+        if (scene != null)
         {
             var time = scene.gameTime;
             SingletonGameObject<InGameManager>.Instance.CurStageLastTime = time;

@@ -58,6 +58,7 @@ public class QuickMatchingState : SceneState
         // isWaiting must be true before the handlers are added, because any of them may clear it
         // and end the wait loop.
         isWaiting = true;
+        timeKeeper = 0f;
         AddNetworkEvent();
         AddCustomEvent();
         // The loop runs once per frame; it ends when a handler clears isWaiting or when the
@@ -67,9 +68,9 @@ public class QuickMatchingState : SceneState
             timeKeeper += UnityEngine.Time.deltaTime;
             if (timeKeeper > MaxTime)
             {
-                // timeKeeper is a field and is reset only here, so a wait that ended early carries
-                // its elapsed time into the next attempt. At 60 fps the fallback fires after about
-                // 421 frames.
+                // timeKeeper is a field, reset here and at the start of each wait, so a wait that
+                // ended early carries nothing into the next attempt. At 60 fps the fallback fires
+                // after about 421 frames.
                 timeKeeper = 0f;
                 Disconnect();
                 MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.AI_QUICK_MATCHING);

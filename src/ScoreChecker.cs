@@ -10,9 +10,11 @@ public class ScoreChecker : MonoBehaviour
     private InGameUI ingame_ui;
     private int combo_coroutine_id;
     private int accuracy_coroutine_id;
+    private int friend_accuracy_coroutine_id;
     private int great_cnt;
     private int perfect_cnt;
     private int break_cnt;
+    private int friend_break_cnt;
     public long Score { get; private set; }
     public ComboChecker combo_checker { get; private set; }
     public long FriendScore { get; private set; }
@@ -37,6 +39,7 @@ public class ScoreChecker : MonoBehaviour
         great_cnt = 0;
         perfect_cnt = 0;
         break_cnt = 0;
+        friend_break_cnt = 0;
         Score = 0;
         FriendScore = 0;
         combo_checker.ResetCombo();
@@ -165,10 +168,10 @@ public class ScoreChecker : MonoBehaviour
         addScoreType = accuracy;
         if (accuracy != SCORE_ACCURACY_TYPE.MISS)
         {
-            break_cnt++;
+            friend_break_cnt++;
             // The rewrite to FIRST_BREAK changes only the shown label and the combo rule; the
             // points still use the reported type saved in addScoreType.
-            if (break_cnt % SCORE_POINT == 1)
+            if (friend_break_cnt % SCORE_POINT == 1)
             {
                 accuracy = SCORE_ACCURACY_TYPE.FIRST_BREAK;
             }
@@ -312,8 +315,7 @@ public class ScoreChecker : MonoBehaviour
 
         while (timer < 1.0f)
         {
-            // The same counter is also bumped by PlayFriendAccuracyText, so a friend hit also ends
-            // this run before it clears its label.
+            // A newer own hit ends this run; a friend hit has its own counter and label.
             if (thisCoroutineIndex < accuracy_coroutine_id)
             {
                 yield break;
@@ -329,8 +331,8 @@ public class ScoreChecker : MonoBehaviour
 
     private IEnumerator PlayFriendAccuracyText(SCORE_ACCURACY_TYPE type)
     {
-        accuracy_coroutine_id++;
-        int thisCoroutineIndex = accuracy_coroutine_id;
+        friend_accuracy_coroutine_id++;
+        int thisCoroutineIndex = friend_accuracy_coroutine_id;
         
 
         var timer = 0f;
@@ -345,7 +347,7 @@ public class ScoreChecker : MonoBehaviour
 
         while (timer < 1.0f)
         {
-            if (thisCoroutineIndex < accuracy_coroutine_id)
+            if (thisCoroutineIndex < friend_accuracy_coroutine_id)
             {
                 yield break;
             }

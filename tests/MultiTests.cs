@@ -91,6 +91,40 @@ public class MultiRuleTests
     }
 
     [Fact]
+    public void TheOthersBreaksAreNotCountedAsOnesOwnSoOnesFirstBreakIsStillTheFreeOne()
+    {
+        var checker = BeginMatch(MULTI_GAME_TYPE.MULTI_MATCH).score_checker;
+
+        Update(2, MULTI_SCORE.GREAT);
+        Update(1, MULTI_SCORE.GREAT);
+
+        Assert.Equal(1, checker.BreakCnt);
+        Assert.Equal(0, checker.Score);
+    }
+
+    [Fact]
+    public void TheAIPlayStateEnteredWithoutARoomEntersWithoutFailing()
+    {
+        var manager = Stage.Begin("mary_lamb", GAME_MODE.MULTI);
+        UnityEngine.Object.Destroy(MonoSingleton<TransitionCam>.instance.gameObject);
+        string view = Path.Combine(GameServer.Root, "Assets", "Scenes", "InGame", "TransitionCam.prefab.json");
+        UnityEngine.Object.Instantiate(Assets.LoadPrefab("TransitionCam", File.ReadAllText(view)));
+        UnityPlayer.Step();
+        MonoSingleton<AIMultiMgr>.instance.LeaveRoom();
+        var errors = new List<string>();
+        Action<LogType, string> log = (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+        Debug.logged += log;
+        try
+        {
+            manager.ChangeFlow(new AIMultiGamePlayState { ingame = manager }, FLOW_STATE.Enter);
+            UnityPlayer.RunFrames(5);
+        }
+        finally { Debug.logged -= log; }
+
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void TheResultIsAWinALossOrADrawByTheTwoScores()
     {
         UnityPlayer.Reset();
@@ -255,6 +289,20 @@ public class MultiTests
         // The AI sends an emoji every ten blocks it breaks (its score label shows only its last break).
         Assert.Matches("EmojiText  \"EMOJI_[A-Z]+\"", output);
         Assert.Matches("ResultText  \"(You win!|You lose|Draw)\"|\"Time over\"", LastScreen(output));
+    }
+
+    [Fact]
+    public void AWaitClosedEarlyLeavesNoTimeToTheNextWhoseAIMatchStillComesAfterSevenSeconds()
+    {
+        using var server = Server();
+        using var ann = Player(server, "Ann");
+
+        string output = ann.Play(Lines(ToMatch, "wait 5", "click CloseButton", "wait 1", "click QuestTab", "wait 1", "click MatchTab",
+            "wait 6.5", "screen", "wait 4.5", "screen"));
+
+        string[] screens = StageGameTests.Screens(output);
+        Assert.DoesNotContain("MatchResultUI", screens[0]);
+        Assert.Contains("MatchResultUI", screens[1]);
     }
 
     [Fact]
