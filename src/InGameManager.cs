@@ -1201,7 +1201,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                 if (sumTime >= play_time)
                 {
                     AudioPlay(objects[i].wav);
-                    objects.RemoveAt(i);
+                    objects.RemoveAt(i--);
                 }
             }
         }
@@ -1289,7 +1289,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                 double play_time = objects[i].t * barTime;
                 if (sumTime >= play_time)
                 {
-                    objects.RemoveAt(i);
+                    objects.RemoveAt(i--);
                 }
             }
         }
@@ -1475,13 +1475,13 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                     this.score_checker.SetScore(act.score);
 
                 byte clearCnt = 0;
-                // The mission flags form a bit set: 0x2 completed, 0x4 quality score below the
+                // The mission flags form a bit set: 0x2 completed, 0x4 a stage score over the
                 // recorded score, 0x8 combo rate over 25%. All three give 0x0E, which is 14.
                 clearCnt |= 0x2;
 
                 //사실 애초에 완곡을 하지 못한다면 결과창이 출력되지도 않는 개손해 로직이라 이미 달성된 상태.
                 var isComplete = true;
-                var isOverHighScore = inGameManager.GetQualityScore() < act.score;
+                var isOverHighScore = inGameManager.curStageScore > act.score;
                 var isOver25Perfect = inGameManager.score_checker.GetComboPercentage() > 0.25f;
 
                 if (isComplete)

@@ -222,12 +222,12 @@ public class StageScoringTests
     [Fact]
     public void AClearCompletesTheFirstMissionTheSecondOverARecordAndTheThirdWithCombosOverAQuarter()
     {
-        var first = Clear(0, 0f);
+        var first = Clear(5000, 0f);
         Assert.Equal(0x2, first.MissionClearCnt);
+        Assert.Equal(5000, first.score_checker.Score);
 
-        var perfect = Clear(5000, 0.93f);
+        var perfect = Clear(100, 0.93f);
         Assert.Equal(0x2 | 0x4 | 0x8, perfect.MissionClearCnt);
-        Assert.Equal(5000, perfect.score_checker.Score);
     }
 
     [Fact]
