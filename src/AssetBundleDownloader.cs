@@ -228,7 +228,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            OpenErrorBox(AssetBundleManager.DownloadErrorAssetBundle[assetbundleName], assetbundleName);
+            OpenErrorBox(string.Format("failed download. No network connection. (file: {0})", assetbundleName), assetbundleName);
             yield break;
         }
 

@@ -73,4 +73,27 @@ public class PatchTests
         string retried = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
         Assert.Contains("(host) loaded scene LoginScene", retried);
     }
+
+    [Fact]
+    public void WithoutNetworkABundleShowsTheErrorAndItsRetryDownloadsOnceTheNetworkIsBack()
+    {
+        using var server = new GameServer().Start();
+        LoginTests.Fresh(server);
+        new UnityEngine.GameObject("AssetBundleDownloader").AddComponent<AssetBundleDownloader>();
+        Assert.True(UnityEngine.UnityPlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupUI>()?.msgLabel.text.Contains("byte file download") == true, 60));
+        var popup = UnityEngine.Object.FindObjectOfType<PopupUI>();
+
+        UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable;
+        try
+        {
+            popup.confirmBtn.onClick.Invoke();
+            UnityEngine.UnityPlayer.RunFrames(3);
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Contains("No network", popup.msgLabel.text);
+        }
+        finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork; }
+
+        popup.confirmBtn.onClick.Invoke();
+        Assert.True(UnityEngine.UnityPlayer.RunUntil(() => UnityEngine.UnityPlayer.ActiveScene == "LoginScene", 60));
+    }
 }
