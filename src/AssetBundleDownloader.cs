@@ -142,8 +142,12 @@ public class AssetBundleDownloader : MonoBehaviour
             AssetBundleManager.SetSourceAssetBundleURL( baseDownloadingURL );
 
             // Sizes must be loaded before CheckCachedAssetBudle and DownloadConfirm, which sum
-            // them for the packs that are missing.
+            // them for the packs that are missing. A failed fetch or read has opened the error
+            // box, whose confirm starts the flow again, so this flow ends here.
+            isDownloadError = false;
             yield return DownloadAndSaveXML( AssetBundleManager.BaseDownloadingURL + "ResourcePatchInfo.xml", ParseResourceFileInfoXml);
+            if (isDownloadError == true)
+                yield break;
 
             // Clears errors left from an earlier attempt so CheckDownload does not fail on stale
             // entries.
@@ -460,6 +464,7 @@ public class AssetBundleDownloader : MonoBehaviour
         if (www.error != null)
         {
             OpenErrorBox(www.error);
+            isDownloadError = true;
             yield break;
         }
 
@@ -532,7 +537,14 @@ public class AssetBundleDownloader : MonoBehaviour
         XmlDocument xml = new XmlDocument();
         // No external entities or DTDs are fetched while parsing.
         xml.XmlResolver = null;
-        xml.Load(new StringReader(xmlInfo));
+        try
+        {
+            xml.Load(new StringReader(xmlInfo));
+        }
+        catch (XmlException)
+        {
+            return false;
+        }
 
         XmlNodeList nodelist = xml.SelectNodes("/db/PatchInfo/URLs");
         foreach (XmlNode node in nodelist)
@@ -549,7 +561,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
     /// <summary>
     /// Items without a FileName or with a non-numeric FileSize are skipped. A repeated FileName
-    /// makes Add throw. Malformed XML throws from Load.
+    /// makes Add throw. Malformed XML, such as an error page, returns false.
     /// </summary>
     public bool ParseResourceFileInfoXml(string xmlInfo)
     {
@@ -557,7 +569,14 @@ public class AssetBundleDownloader : MonoBehaviour
 
         XmlDocument xml = new XmlDocument();
         xml.XmlResolver = null;
-        xml.Load(new StringReader(xmlInfo));
+        try
+        {
+            xml.Load(new StringReader(xmlInfo));
+        }
+        catch (XmlException)
+        {
+            return false;
+        }
 
         XmlNodeList nodelist = xml.SelectNodes("/db/Asset/Item");
         foreach (XmlNode node in nodelist)

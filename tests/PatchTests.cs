@@ -75,6 +75,26 @@ public class PatchTests
     }
 
     [Fact]
+    public void APatchInfoThatFailsToDownloadOrToReadShowsTheErrorAndNothingDownloadsUntilItsRetry()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        string info = Path.Combine(server.PatchDir, "ResourcePatchInfo.xml");
+        string saved = File.ReadAllText(info);
+        File.Delete(info);
+
+        string output = game.Play("wait 0.5", "screen", (System.Action)(() => File.WriteAllText(info, "<html><body>Bad Gateway<br></body>")),
+            "click ConfirmButton", "wait 0.5", "screen", (System.Action)(() => File.WriteAllText(info, saved)), "click ConfirmButton", "wait 0.5", "screen");
+
+        string[] parts = output.Split("> click ConfirmButton");
+        Assert.Contains("Message  \"404 Not Found\"", parts[0]);
+        Assert.Contains("Message  \"resource patch read err\"", parts[1]);
+        Assert.Contains("byte file download", parts[2]);
+        Assert.DoesNotContain("loaded scene LoginScene", output);
+        Assert.Equal(0, CachedBundles(game));
+    }
+
+    [Fact]
     public void WithoutNetworkABundleShowsTheErrorAndItsRetryDownloadsOnceTheNetworkIsBack()
     {
         using var server = new GameServer().Start();
