@@ -216,6 +216,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
         UserJsonRoot["user_exp"] = playerExp;
         UserJsonRoot["gold"] = gold;
         UserJsonRoot["cash"] = diamond;
+        UserJsonRoot["heart"] = (long)heart;
         UserJsonRoot["tutoAllComplete"] = (long)completeAllTutorial;
         UserJsonRoot["achieveComplete"] = (long)completeAchieve;
         string save = MiniJSON.Json.Serialize(UserJsonRoot) as string;

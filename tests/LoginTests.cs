@@ -201,6 +201,10 @@ public class LoginTests
         Assert.Equal(30, PlayerInfo.Instance.GetPlayerLevel());
         PlayerInfo.Instance.SetTutoFinish(TUTORIAL_INDEX.NORMAL_TUTORIAL);
         Assert.True(UnityPlayer.RunUntil(() => Api(server, "GAME_REQ_GETUSER", "{\"uuid\":" + uuid + "}").GetProperty("result").GetProperty("user_level").GetInt32() == 30, 10));
+        PlayerInfo.Instance.AddReward(RewardType.ENERGY, 5);
+        Assert.True(UnityPlayer.RunUntil(() => Api(server, "GAME_REQ_GETUSER", "{\"uuid\":" + uuid + "}").GetProperty("result").GetProperty("heart").GetInt32() == 20, 10));
+        UnityPlayer.RunFrames(2);
+        Assert.Equal(20, PlayerInfo.Instance.GetPlayerHeart());
 
         PlayerInfo.Instance.ClearLocalServerData();
         PlayerInfo.Instance.LoadLocal();

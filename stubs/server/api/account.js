@@ -6,7 +6,7 @@ const crypto = require('crypto');
 
 const HEART_MAX = 15;
 const HEART_MINUTES = 10; // one heart back every ten minutes of server time, up to HEART_MAX
-const UPDATABLE = ['user_level', 'user_exp', 'gold', 'cash', 'gender', 'tutoAllComplete', 'achieveComplete'];
+const UPDATABLE = ['user_level', 'user_exp', 'gold', 'cash', 'heart', 'gender', 'tutoAllComplete', 'achieveComplete'];
 
 const fail = code => ({ error: { code } });
 const user = (state, uuid) => state.users.get(String(uuid));
