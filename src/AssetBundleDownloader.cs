@@ -274,6 +274,7 @@ public class AssetBundleDownloader : MonoBehaviour
                 curProgress = 0.0f;
                 waitTime = 0.0f;
                 isDownloadError = true;
+                OpenErrorBox(AssetBundleManager.DownloadErrorAssetBundle[assetbundleName], assetbundleName);
                 yield break;
             }
 
@@ -319,6 +320,7 @@ public class AssetBundleDownloader : MonoBehaviour
                     curProgress = 0.0f;
                     waitTime = 0.0f;
                     isDownloadError = true;
+                    OpenErrorBox(AssetBundleManager.DownloadErrorAssetBundle[assetbundleName], assetbundleName);
                     yield break;
                 }
 
