@@ -467,6 +467,7 @@ public class AssetBundleDownloader : MonoBehaviour
         {
             OpenErrorBox(www.error);
             isDownloadError = true;
+            www.Dispose();
             yield break;
         }
 
@@ -481,6 +482,7 @@ public class AssetBundleDownloader : MonoBehaviour
                 waitTime = 0.0f;
                 oldPercentage = 0.0f;
                 isDownloadError = true;
+                www.Dispose();
                 yield break;
             }
 
