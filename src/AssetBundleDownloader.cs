@@ -658,6 +658,7 @@ public class AssetBundleDownloader : MonoBehaviour
                 popup = PopupUI.ShowPopup(title, contents_end);
                 popup.HideCloseBtn();
 
+                popup.confirmBtn.onClick.RemoveAllListeners();
                 popup.confirmBtn.onClick.AddListener(() =>
                 {
                     Application.Quit();
