@@ -72,7 +72,7 @@ public class AssetBundleDownloader : MonoBehaviour
     {
         get
         {
-            string path = "file:///" + BuiltInAssetBundlesPath;
+            string path = BuiltInAssetBundlesPath;
             return path;
         }
     }
