@@ -461,6 +461,7 @@ public class LogIn : MonoSingleton<LogIn>
 
 	private void SceneLoaded(Scene scene, LoadSceneMode sceneMode)
 	{
+		SceneManager.sceneLoaded -= SceneLoaded;
 		Resources.UnloadUnusedAssets();
 	}
 
