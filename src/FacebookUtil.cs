@@ -97,9 +97,13 @@ public class FacebookUtil : MonoSingleton<FacebookUtil>
 		WWW www = new WWW("https://storage.example/user_pic/" + profilePath);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
+		{
+			www.Dispose();
 	        yield break;
+		}
 		
 		www.LoadImageIntoTexture(tex);
+		www.Dispose();
 		img.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
 
         // The cache key is the path without ".png", so "42.png" is stored under "42"; an existing
