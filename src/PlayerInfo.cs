@@ -201,6 +201,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
         gold = 0;
         diamond = 0;
         completeAllTutorial = 0;
+        completeAchieve = 0;
 
     }
     public void DestroyObject()
