@@ -201,6 +201,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
         gold = 0;
         diamond = 0;
         completeAllTutorial = 0;
+        completeAchieve = 0;
 
     }
     public void DestroyObject()
@@ -216,6 +217,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
         UserJsonRoot["user_exp"] = playerExp;
         UserJsonRoot["gold"] = gold;
         UserJsonRoot["cash"] = diamond;
+        UserJsonRoot["heart"] = (long)heart;
         UserJsonRoot["tutoAllComplete"] = (long)completeAllTutorial;
         UserJsonRoot["achieveComplete"] = (long)completeAchieve;
         string save = MiniJSON.Json.Serialize(UserJsonRoot) as string;

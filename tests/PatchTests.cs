@@ -73,4 +73,47 @@ public class PatchTests
         string retried = game.Play("wait 0.5", "click ConfirmButton", "wait 0.5", "screen");
         Assert.Contains("(host) loaded scene LoginScene", retried);
     }
+
+    [Fact]
+    public void APatchInfoThatFailsToDownloadOrToReadShowsTheErrorAndNothingDownloadsUntilItsRetry()
+    {
+        using var server = new GameServer().Start();
+        using var game = new Game(server.Url);
+        string info = Path.Combine(server.PatchDir, "ResourcePatchInfo.xml");
+        string saved = File.ReadAllText(info);
+        File.Delete(info);
+
+        string output = game.Play("wait 0.5", "screen", (System.Action)(() => File.WriteAllText(info, "<html><body>Bad Gateway<br></body>")),
+            "click ConfirmButton", "wait 0.5", "screen", (System.Action)(() => File.WriteAllText(info, saved)), "click ConfirmButton", "wait 0.5", "screen");
+
+        string[] parts = output.Split("> click ConfirmButton");
+        Assert.Contains("Message  \"404 Not Found\"", parts[0]);
+        Assert.Contains("Message  \"resource patch read err\"", parts[1]);
+        Assert.Contains("byte file download", parts[2]);
+        Assert.DoesNotContain("loaded scene LoginScene", output);
+        Assert.Equal(0, CachedBundles(game));
+    }
+
+    [Fact]
+    public void WithoutNetworkABundleShowsTheErrorAndItsRetryDownloadsOnceTheNetworkIsBack()
+    {
+        using var server = new GameServer().Start();
+        LoginTests.Fresh(server);
+        new UnityEngine.GameObject("AssetBundleDownloader").AddComponent<AssetBundleDownloader>();
+        Assert.True(UnityEngine.UnityPlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupUI>()?.msgLabel.text.Contains("byte file download") == true, 60));
+        var popup = UnityEngine.Object.FindObjectOfType<PopupUI>();
+
+        UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable;
+        try
+        {
+            popup.confirmBtn.onClick.Invoke();
+            UnityEngine.UnityPlayer.RunFrames(3);
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Contains("No network", popup.msgLabel.text);
+        }
+        finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork; }
+
+        popup.confirmBtn.onClick.Invoke();
+        Assert.True(UnityEngine.UnityPlayer.RunUntil(() => UnityEngine.UnityPlayer.ActiveScene == "LoginScene", 60));
+    }
 }
