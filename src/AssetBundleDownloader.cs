@@ -474,7 +474,16 @@ public class AssetBundleDownloader : MonoBehaviour
         if (www.isDone == true)
         {
             string xmlText = www.text;
-            var read_success = delFunc(xmlText);
+            // Malformed XML, such as an error page, is a failed read.
+            bool read_success;
+            try
+            {
+                read_success = delFunc(xmlText);
+            }
+            catch (XmlException)
+            {
+                read_success = false;
+            }
             if (read_success == false)
             {
                 OpenErrorBox("resource patch read err");
@@ -541,14 +550,7 @@ public class AssetBundleDownloader : MonoBehaviour
         XmlDocument xml = new XmlDocument();
         // No external entities or DTDs are fetched while parsing.
         xml.XmlResolver = null;
-        try
-        {
-            xml.Load(new StringReader(xmlInfo));
-        }
-        catch (XmlException)
-        {
-            return false;
-        }
+        xml.Load(new StringReader(xmlInfo));
 
         XmlNodeList nodelist = xml.SelectNodes("/db/PatchInfo/URLs");
         foreach (XmlNode node in nodelist)
@@ -565,7 +567,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
     /// <summary>
     /// Items without a FileName or with a non-numeric FileSize are skipped. A repeated FileName
-    /// makes Add throw. Malformed XML, such as an error page, returns false.
+    /// makes Add throw. Malformed XML throws from Load.
     /// </summary>
     public bool ParseResourceFileInfoXml(string xmlInfo)
     {
@@ -573,14 +575,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
         XmlDocument xml = new XmlDocument();
         xml.XmlResolver = null;
-        try
-        {
-            xml.Load(new StringReader(xmlInfo));
-        }
-        catch (XmlException)
-        {
-            return false;
-        }
+        xml.Load(new StringReader(xmlInfo));
 
         XmlNodeList nodelist = xml.SelectNodes("/db/Asset/Item");
         foreach (XmlNode node in nodelist)

@@ -51,7 +51,9 @@ public class TopPanelUI : MonoBehaviour
 			// Hidden first so that a call with show false leaves a built but invisible panel.
 			gameObject.GetComponentInChildren<TopPanelUI>().HideTopPanel();
 			topPanelUI = gameObject.GetComponentInChildren<TopPanelUI>();
-			topPanelUI.RefreshFriendMail();
+			// A panel shown below asks in ShowTopPanel.
+			if (!show)
+				topPanelUI.RefreshFriendMail();
 		}
 		else
 		{
