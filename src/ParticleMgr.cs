@@ -90,7 +90,7 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
 
         // The plus effect is not pooled; the single template is shown and moved by
         // SetPlusParticlePosition.
-        particleObjects[3].gameObject.SetActive(false);
+        particleObjects[3].SetActive(false);
 
         for(int i =0; i < BREAK_PARTICLE_CNT; i++)
         {
@@ -180,12 +180,12 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
         }
     }
 
-    public void StartParticleChangeColorAni(Vector3 Position)
+    public void StartParticleChangeColorAni(Vector3 position)
     {
         if (!bInit)
             Start();
 
-        particleSystemPoolChangeColor[cur_use_changeColorIndex].transform.position = Position;
+        particleSystemPoolChangeColor[cur_use_changeColorIndex].transform.position = position;
         particleSystemPoolChangeColor[cur_use_changeColorIndex].gameObject.SetActive(true);
         // Simulating to time zero with restart clears particles left from the previous use of this
         // pooled slot before it plays again.
@@ -206,27 +206,27 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
     /// <summary>
     /// The countdown uses the template itself, so only one countdown can show at a time.
     /// </summary>
-    public void StartParticleCountDown(Vector3 Position)
+    public void StartParticleCountDown(Vector3 position)
     {
         if (!bInit)
             Start();
 
-        particleObjects[7].gameObject.SetActive(true);
-        particleObjects[7].transform.position = Position;
-        particleObjects[7].gameObject.GetComponent<AutoStop>().StartAni(PARTICLE_PLAY_TIME[7]);
+        particleObjects[7].SetActive(true);
+        particleObjects[7].transform.position = position;
+        particleObjects[7].GetComponent<AutoStop>().StartAni(PARTICLE_PLAY_TIME[7]);
     }
 
     public void StopCountDownParticle()
     {
-        particleObjects[7].gameObject.SetActive(false);
+        particleObjects[7].SetActive(false);
     }
 
-    public void StartParticleUpgradeAni(Vector3 Position)
+    public void StartParticleUpgradeAni(Vector3 position)
     {
         if (!bInit)
             Start();
 
-        particleSystemPoolUpgrade[cur_use_upgradeIndex].transform.position = Position;
+        particleSystemPoolUpgrade[cur_use_upgradeIndex].transform.position = position;
         particleSystemPoolUpgrade[cur_use_upgradeIndex].gameObject.SetActive(true);
         particleSystemPoolUpgrade[cur_use_upgradeIndex].Simulate(0.0f, true, true);
         var emission = particleSystemPoolUpgrade[cur_use_upgradeIndex].emission;
@@ -299,13 +299,13 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
 
     public void SetPlusParticlePosition(Vector3 worldPos)
     {
-        particleObjects[3].gameObject.SetActive(true);
+        particleObjects[3].SetActive(true);
         particleObjects[3].transform.position = worldPos;
     }
 
     public void StopPlusParticlePosition()
     {
-        particleObjects[3].gameObject.SetActive(false);
+        particleObjects[3].SetActive(false);
     }
 
     void Update()
@@ -317,9 +317,6 @@ public class ParticleMgr : SingletonGameObject<ParticleMgr> {
 
     public void On_TouchDown(Gesture gesture)
     {
-        Vector2 fingerPos = gesture.NormalizedPosition(); ///< Normalized position
-        Vector2 position = gesture.position;    ///< Touch position
-        Vector2 deltaPosition = gesture.deltaPosition ; ///< Delta position
         // Touch is projected 5 units into the world; effects are only shown while the in-game UI
         // state is active.
         Vector3 touchPosition = gesture.GetTouchToWordlPoint(5.0f);
