@@ -7,8 +7,8 @@ public class ShadowObject : MonoBehaviour {
     public const float MIN_SHADOW_ROTATION_X = 18.0f;
     public const float MAX_SHADOW_ROTATION_X = 20.0f;
 
-    public const float MIN_SHADOW_Alpha = 0.15f;
-    public const float MAX_SHADOW_Alpha = 0.3f;
+    public const float MIN_SHADOW_ALPHA = 0.15f;
+    public const float MAX_SHADOW_ALPHA = 0.3f;
 
     public const float MIN_SHADOW_POSX = -0.88f;
     public const float MIN_SHADOW_POSZ = -1.17f;
@@ -105,17 +105,17 @@ public class ShadowObject : MonoBehaviour {
         aniTime += Time.deltaTime * speed;
         // Scale grows 20 times slower than the angle: at aniTime 1 the scale is only 5% of the way
         // from 4 to 100, then it jumps to 100 once aniTime reaches 1.
-        float _tmpScale = Mathf.Lerp(AniStart_shadowScale, AniEnd_shadowScale, aniTime * 0.05f);
+        float clipScale = Mathf.Lerp(AniStart_shadowScale, AniEnd_shadowScale, aniTime * 0.05f);
 
         if (aniTime < 1.0f && this.GetComponent<Projector>().material != null)
-            this.GetComponent<Projector>().material.SetFloat("_ClipScale", _tmpScale);
+            this.GetComponent<Projector>().material.SetFloat("_ClipScale", clipScale);
         else
             this.GetComponent<Projector>().material.SetFloat("_ClipScale", AniEnd_shadowScale);
 
         // With speed 5 the angle settles from 18.5 to 19 degrees in 0.2 seconds.
-        float _tmpPos = Mathf.Lerp(AniStart_shadowLength, shadowLength, aniTime);
+        float rotationX = Mathf.Lerp(AniStart_shadowLength, shadowLength, aniTime);
         if (aniTime < 1.0f)
-            TransformUtil.LocalRotationX(this.transform, _tmpPos);        
+            TransformUtil.LocalRotationX(this.transform, rotationX);        
         else
             TransformUtil.LocalRotationX(this.transform, shadowLength);        
     }
