@@ -86,7 +86,7 @@ public class RTTBlurObject : MonoBehaviour
         {
             // Camera settings and pose are copied every frame so the mirror follows zoom and
             // movement of the main camera.
-            SynchronousCamera(mainCamera.GetComponent<Camera>(), fractionCamera);
+            SynchronousCamera(mainCamera, fractionCamera);
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
         }

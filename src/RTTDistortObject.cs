@@ -81,7 +81,7 @@ public class RTTDistortObject : MonoBehaviour
         {
             // Per-frame copy keeps the fraction camera aligned with the main camera; it is skipped
             // while no fraction camera is set.
-            SynchronousCamera(mainCamera.GetComponent<Camera>(), fractionCamera);
+            SynchronousCamera(mainCamera, fractionCamera);
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
         }

@@ -79,7 +79,7 @@ public class RTTGlowObject : MonoBehaviour
     {
         if (null != fractionCamera)
         {
-            SynchronousCamera(mainCamera.GetComponent<Camera>(), fractionCamera);
+            SynchronousCamera(mainCamera, fractionCamera);
             fractionCamera.transform.position = mainCamera.transform.position;
             fractionCamera.transform.rotation = mainCamera.transform.rotation;
         }
