@@ -105,10 +105,10 @@ public class TweenGroupSet
 		{
 			if (groupList_[index].isSequence_ == false && groupList_[index].groupObject_ != null && groupList_[index].groupObject_.TweenArray != null)
 			{
-				for (int groupIndex = 0; groupIndex < groupList_[index].groupObject_.TweenArray.Length; groupIndex++)
+				for (int tweenIndex = 0; tweenIndex < groupList_[index].groupObject_.TweenArray.Length; tweenIndex++)
 				{
-					groupList_[index].groupObject_.TweenArray[groupIndex].OnReset();
-					groupList_[index].groupObject_.TweenArray[groupIndex].OnStart();
+					groupList_[index].groupObject_.TweenArray[tweenIndex].OnReset();
+					groupList_[index].groupObject_.TweenArray[tweenIndex].OnStart();
 				}
 			}
 		}
@@ -120,9 +120,9 @@ public class TweenGroupSet
 		{
 			if (groupList_[index].isSequence_ == false && groupList_[index].groupObject_ != null && groupList_[index].groupObject_.TweenArray != null)
 			{
-				for (int groupIndex = 0; groupIndex < groupList_[index].groupObject_.TweenArray.Length; groupIndex++)
+				for (int tweenIndex = 0; tweenIndex < groupList_[index].groupObject_.TweenArray.Length; tweenIndex++)
 				{
-					groupList_[index].groupObject_.TweenArray[groupIndex].TweenSkip();
+					groupList_[index].groupObject_.TweenArray[tweenIndex].TweenSkip();
 				}
 			}
 		}
