@@ -25,8 +25,8 @@ public class TransitionCam : MonoSingleton<TransitionCam> {
     /// Call only after Start has run, since camera is null until then; the effect and camera always
     /// switch together.
     /// </summary>
-    public void SetActive(bool Active) {
-        bActive = Active;
+    public void SetActive(bool active) {
+        bActive = active;
         transitionScript.enabled = bActive;
         this.camera.enabled = bActive;
     }
