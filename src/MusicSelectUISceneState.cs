@@ -51,7 +51,7 @@ public class MusicSelectUISceneState : SceneState
     {
         SelectScoreUI.instance.Hide();
         SingletonGameObject<TileMgr>.Instance.SetInGameMode();
-        SingletonGameObject<InGameManager>.Instance.LookupCamera.SetCamerNormalmap();
+        SingletonGameObject<InGameManager>.Instance.LookupCamera.SetCameraNormal();
         yield return null;
     }
 

@@ -23,7 +23,7 @@ namespace UnityStandardAssets.Cameras
             target = null;
         }
 
-        public void SetCamerNormalmap()
+        public void SetCameraNormal()
         {
             transform.localPosition = normalPosition;
             transform.localRotation = normalRotation;
