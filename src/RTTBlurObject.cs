@@ -26,42 +26,42 @@ public class RTTBlurObject : MonoBehaviour
 
     private void Awake()
     {
-        Renderer _Renderer = GetComponent<Renderer>();
+        Renderer renderer = GetComponent<Renderer>();
         // Runs before the early return, as Update follows the main camera whenever a fraction
         // camera is set, even one assigned in the inspector.
         mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
         // Skips setup when this component, its renderer or the renderer's shared material is
         // missing or disabled, so no RTT camera lookup or texture creation happens.
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
-        GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
+        GameObject rttCamera = GameObject.FindWithTag("RTTCamera");
 
         if (null == fractionCamera)
         {
             // A camera assigned in the inspector wins; the tagged camera is only the fallback.
-            fractionCamera = RTTCamera.GetComponent<Camera>();
+            fractionCamera = rttCamera.GetComponent<Camera>();
         }
         // Awake runs before OnEnable, so on first activation this and OnEnable both call
         // InitFraction and the texture is made twice.
-        InitFraction(_Renderer);
+        InitFraction(renderer);
     }
     private void OnEnable()
     {
 
-        Renderer _Renderer = GetComponent<Renderer>();
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        Renderer renderer = GetComponent<Renderer>();
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
-        InitFraction(_Renderer);
+        InitFraction(renderer);
         
     }
     /// <summary>
     /// Every call makes a new texture and destroys the previous one.
     /// </summary>
-    void InitFraction(Renderer _Renderer)
+    void InitFraction(Renderer renderer)
     {
         if (null != fractionCamera)
         {
@@ -77,7 +77,7 @@ public class RTTBlurObject : MonoBehaviour
             fractionCamera.targetTexture = fractionTexture;
             // The material is shared, so every renderer using it receives the same texture, and
             // the last object to initialise decides which one it is.
-            _Renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
+            renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
         }
     }
     private void Update()

@@ -24,38 +24,38 @@ public class RTTDistortObject : MonoBehaviour
 
     private void Awake()
     {
-        Renderer _Renderer = GetComponent<Renderer>();
+        Renderer renderer = GetComponent<Renderer>();
         mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
         // Returns early when the component, renderer or shared material is missing or disabled,
         // leaving the fraction camera as serialized.
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
-        GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
+        GameObject rttCamera = GameObject.FindWithTag("RTTCamera");
 
         if (null == fractionCamera)
         {
             // The tagged "RTTCamera" is used only when no camera was assigned in the inspector; if
             // the tag is absent this line throws.
-            fractionCamera = RTTCamera.GetComponent<Camera>();
+            fractionCamera = rttCamera.GetComponent<Camera>();
         }
-        InitFraction(_Renderer);
+        InitFraction(renderer);
     }
     private void OnEnable()
     {
 
-        Renderer _Renderer = GetComponent<Renderer>();
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        Renderer renderer = GetComponent<Renderer>();
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
-        InitFraction(_Renderer);
+        InitFraction(renderer);
     }
     /// <summary>
     /// Creates a new texture on each enable and destroys the old one.
     /// </summary>
-    void InitFraction(Renderer _Renderer)
+    void InitFraction(Renderer renderer)
     {
         if (null != fractionCamera)
         {
@@ -71,7 +71,7 @@ public class RTTDistortObject : MonoBehaviour
             fractionCamera.targetTexture = fractionTexture;
             // Setting the texture on the shared material affects every renderer using that
             // material, not only this one.
-            _Renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
+            renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
         }
     }
 

@@ -24,37 +24,37 @@ public class RTTGlowObject : MonoBehaviour
 
     private void Awake()
     {
-        Renderer _Renderer = GetComponent<Renderer>();
+        Renderer renderer = GetComponent<Renderer>();
         mainCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
         // Bails out before the RTT camera lookup when this component, the renderer or its shared
         // material is unavailable or disabled.
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
-        GameObject RTTCamera = GameObject.FindWithTag("RTTCamera");
+        GameObject rttCamera = GameObject.FindWithTag("RTTCamera");
 
         if (null == fractionCamera)
         {
             // The fraction camera is resolved once here; OnEnable relies on Awake having done it
             // and otherwise skips setup.
-            fractionCamera = RTTCamera.GetComponent<Camera>();
+            fractionCamera = rttCamera.GetComponent<Camera>();
         }
-        InitFraction(_Renderer);
+        InitFraction(renderer);
     }
     private void OnEnable()
     {
-        Renderer _Renderer = GetComponent<Renderer>();
-        if (!enabled || null == _Renderer || null == _Renderer.sharedMaterial || !_Renderer.enabled)
+        Renderer renderer = GetComponent<Renderer>();
+        if (!enabled || null == renderer || null == renderer.sharedMaterial || !renderer.enabled)
         {
             return;
         }
         // Runs on every re-enable as well as right after Awake, so each activation allocates a
         // fresh texture and destroys the previous one.
-        InitFraction(_Renderer);
+        InitFraction(renderer);
 
     }
-    void InitFraction(Renderer _Renderer)
+    void InitFraction(Renderer renderer)
     {
         if (null != fractionCamera)
         {
@@ -72,7 +72,7 @@ public class RTTGlowObject : MonoBehaviour
             fractionCamera.targetTexture = fractionTexture;
             // The material is shared across renderers, so the most recent InitFraction call from
             // any of them sets the texture they all see.
-            _Renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
+            renderer.sharedMaterial.SetTexture("_RenderTex", fractionTexture);
         }
     }
     private void Update()
