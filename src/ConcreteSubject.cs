@@ -4,20 +4,20 @@ using System.Collections.Generic;
 // 대상 구체 클래스
 public class ConcreteSubject : MonoBehaviour, ISubject
 {
-    private List<IObserver> _observerLIst = new List<IObserver>();
+    private List<IObserver> _observerList = new List<IObserver>();
     private Vector2 pos_vec = new Vector2();
 
     public void AddObserver(IObserver observer)
     {
-        _observerLIst.Add(observer);
+        _observerList.Add(observer);
     }
 
     public void RemoveObserver(IObserver observer)
     {
         // Removes only the first match, so an observer added twice stays registered once.
-        int i = _observerLIst.IndexOf(observer);
+        int i = _observerList.IndexOf(observer);
         if (i >= 0)
-        { _observerLIst.RemoveAt(i); }
+        { _observerList.RemoveAt(i); }
     }
 
     public void NotifyObservers(Vector2 pos)
@@ -28,7 +28,7 @@ public class ConcreteSubject : MonoBehaviour, ISubject
 
         // Observers must not add or remove during this loop, since List enumeration throws if the
         // list is modified.
-        foreach (IObserver observer in _observerLIst)
+        foreach (IObserver observer in _observerList)
         {
             observer.Notify(pos_vec);
         }

@@ -271,7 +271,7 @@ public class EffectsTests
 
         UnityPlayer.RunFrames(1);
 
-        var observers = Private<List<IObserver>>(subject, "_observerLIst");
+        var observers = Private<List<IObserver>>(subject, "_observerList");
         Assert.Equal(3, observers.Count);
         Assert.Equal(2, observers.OfType<ConcreteObserver>().Count());
         Assert.Equal(new[] { new Vector2(1, 2), new Vector2(2, 3) }, probe.Seen);
