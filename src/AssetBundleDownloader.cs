@@ -63,8 +63,7 @@ public class AssetBundleDownloader : MonoBehaviour
     {
         get
         {
-            string path = Path.Combine(StreamingAssetsPath, Utility.GetPlatformName());
-            return path;
+            return Path.Combine(StreamingAssetsPath, Utility.GetPlatformName());
         }
     }
 
@@ -72,8 +71,7 @@ public class AssetBundleDownloader : MonoBehaviour
     {
         get
         {
-            string path = BuiltInAssetBundlesPath;
-            return path;
+            return BuiltInAssetBundlesPath;
         }
     }
 
@@ -125,7 +123,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
             curCheckStep = "Resource Check";
 
-            yield return CheckCachedAssetBudle();
+            yield return CheckCachedAssetBundle();
 
             yield return null;
             curStep = "downloading";
@@ -141,7 +139,7 @@ public class AssetBundleDownloader : MonoBehaviour
             var baseDownloadingURL = string.Format("https://patch-cdn.example/patch/{0}/", patchVer);
             AssetBundleManager.SetSourceAssetBundleURL( baseDownloadingURL );
 
-            // Sizes must be loaded before CheckCachedAssetBudle and DownloadConfirm, which sum
+            // Sizes must be loaded before CheckCachedAssetBundle and DownloadConfirm, which sum
             // them for the packs that are missing. A failed fetch or read has opened the error
             // box, whose confirm starts the flow again, so this flow ends here.
             isDownloadError = false;
@@ -161,7 +159,7 @@ public class AssetBundleDownloader : MonoBehaviour
             yield return null;
 
             curCheckStep = "Resource Check";
-            yield return CheckCachedAssetBudle();
+            yield return CheckCachedAssetBundle();
 
             // Blocks until the player confirms. If there is nothing to download, it returns at
             // once.
@@ -186,7 +184,7 @@ public class AssetBundleDownloader : MonoBehaviour
         {
             bundleCount = downBundleNameList.Count + 1;
             maxDownload = downBundleNameList.Count;
-            // Packs download one at a time, in the order CheckCachedAssetBudle listed them.
+            // Packs download one at a time, in the order CheckCachedAssetBundle listed them.
             for (int i = 0; i < downBundleNameList.Count; ++i)
             {
                 curProgress = 0.0f;
@@ -531,12 +529,11 @@ public class AssetBundleDownloader : MonoBehaviour
     // Append a random number to create an anti-cache URL for the download
     public string URLAntiCacheRandomizer(string url)
     {
-        string AntiCache = string.Empty;
-        AntiCache += UnityEngine.Random.Range(1000000, 8000000).ToString();
-        AntiCache += UnityEngine.Random.Range(1000000, 8000000).ToString();
+        string antiCache = string.Empty;
+        antiCache += UnityEngine.Random.Range(1000000, 8000000).ToString();
+        antiCache += UnityEngine.Random.Range(1000000, 8000000).ToString();
 
-        string ret = url + "?p=" + AntiCache;
-        return ret;
+        return url + "?p=" + antiCache;
     }
 
     /// <summary>
@@ -693,7 +690,7 @@ public class AssetBundleDownloader : MonoBehaviour
     /// those cached but not loaded, which are loaded from cache. With no manifest, both lists stay
     /// empty.
     /// </summary>
-    private IEnumerator CheckCachedAssetBudle()
+    private IEnumerator CheckCachedAssetBundle()
     {
         // Cleared so a rerun does not list packs twice.
         downBundleNameList.Clear();
@@ -701,21 +698,21 @@ public class AssetBundleDownloader : MonoBehaviour
 
         if(AssetBundleManager.AssetBundleManifestObject != null)
         {
-            string[] downBundleNames = AssetBundleManager.AssetBundleManifestObject.GetAllAssetBundles();
-            for (int i = 0; i < downBundleNames.Length; ++i)
+            string[] allBundleNames = AssetBundleManager.AssetBundleManifestObject.GetAllAssetBundles();
+            for (int i = 0; i < allBundleNames.Length; ++i)
             {
-                if (Caching.IsVersionCached(AssetBundleManager.BaseDownloadingURL + downBundleNames[i], 
-                        AssetBundleManager.AssetBundleManifestObject.GetAssetBundleHash(downBundleNames[i]))== false )
+                if (Caching.IsVersionCached(AssetBundleManager.BaseDownloadingURL + allBundleNames[i], 
+                        AssetBundleManager.AssetBundleManifestObject.GetAssetBundleHash(allBundleNames[i]))== false )
                 {
-                    downBundleNameList.Add(downBundleNames[i]);
+                    downBundleNameList.Add(allBundleNames[i]);
                 }
                 else
                 {
                     var error_msg = string.Empty;
-                    var loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(downBundleNames[i], out error_msg);
+                    var loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(allBundleNames[i], out error_msg);
                     if(loadedAssetBundle == null)
                     {
-                        cachedBundleNameList.Add(downBundleNames[i]);
+                        cachedBundleNameList.Add(allBundleNames[i]);
                     }
                 }
             }
@@ -736,9 +733,9 @@ public class AssetBundleDownloader : MonoBehaviour
         var keyValue = patchVer + patchMinorVer.ToString();
 
         float startTime = Time.realtimeSinceStartup;
-        var buildInAssetBundlePath = BuiltInAssetBundlesPathForWebRequest;
+        var builtInAssetBundlePath = BuiltInAssetBundlesPathForWebRequest;
 
-        UnityWebRequest webRequest = UnityWebRequestAssetBundle.GetAssetBundle(Path.Combine(buildInAssetBundlePath, Utility.GetPlatformName()));
+        UnityWebRequest webRequest = UnityWebRequestAssetBundle.GetAssetBundle(Path.Combine(builtInAssetBundlePath, Utility.GetPlatformName()));
         yield return webRequest.SendWebRequest();
         AssetBundle baseBundle = DownloadHandlerAssetBundle.GetContent(webRequest);
         if (baseBundle != null)
@@ -746,7 +743,7 @@ public class AssetBundleDownloader : MonoBehaviour
             var manifest = baseBundle.LoadAsset<AssetBundleManifest>("assetbundlemanifest");
             foreach (var bundleName in manifest.GetAllAssetBundles())
             {
-                var url = Path.Combine(buildInAssetBundlePath, bundleName);
+                var url = Path.Combine(builtInAssetBundlePath, bundleName);
 
                 // Once the key exists, bundles not already cached are skipped instead of copied
                 // again.
