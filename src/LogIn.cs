@@ -74,10 +74,10 @@ public class LogIn : MonoSingleton<LogIn>
 					{
 						if (!FB.IsInitialized)
 						{
-							FB.Init((InitDelegate)delegate
+							FB.Init(delegate
 							{
 								OnInitComplete();
-							}, (HideUnityDelegate)delegate(bool v)
+							}, delegate(bool v)
 							{
 								OnHideUnity(v);
 							});
@@ -156,10 +156,10 @@ public class LogIn : MonoSingleton<LogIn>
 		Dictionary<string, object> dictionary = Json.Deserialize(json) as Dictionary<string, object>;
 		if (dictionary.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (dictionary2 != null && dictionary2.Count > 0 && dictionary2.ContainsKey("is_guest"))
+			Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+			if (userJsonData != null && userJsonData.Count > 0 && userJsonData.ContainsKey("is_guest"))
 			{
-				result = (bool)dictionary2["is_guest"];
+				result = (bool)userJsonData["is_guest"];
 			}
 		}
 		return result;
@@ -170,10 +170,10 @@ public class LogIn : MonoSingleton<LogIn>
 		Dictionary<string, object> dictionary = Json.Deserialize(json) as Dictionary<string, object>;
 		if (dictionary.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (dictionary2 != null && dictionary2.Count > 0 && dictionary2.ContainsKey("social_type"))
+			Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+			if (userJsonData != null && userJsonData.Count > 0 && userJsonData.ContainsKey("social_type"))
 			{
-				return (SOCIAL_TYPE)Enum.Parse(typeof(SOCIAL_TYPE), (string)dictionary2["social_type"]);
+				return (SOCIAL_TYPE)Enum.Parse(typeof(SOCIAL_TYPE), (string)userJsonData["social_type"]);
 			}
 		}
 		return SOCIAL_TYPE.NONE;
@@ -248,10 +248,10 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		else if (dictionary.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (dictionary2 != null && dictionary2.ContainsKey("uuid"))
+			Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+			if (userJsonData != null && userJsonData.ContainsKey("uuid"))
 			{
-				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(dictionary2);
+				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userJsonData);
 				GoToNextScene();
 			}
 		}
@@ -267,10 +267,10 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		else if (dictionary.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (dictionary2 != null && dictionary2.ContainsKey("uuid"))
+			Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+			if (userJsonData != null && userJsonData.ContainsKey("uuid"))
 			{
-				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(dictionary2);
+				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userJsonData);
 				REQ_ConnectFB(SingletonTemplate<PlayerInfo>.Instance.GetUuid, temp_social_id, temp_social_name);
 			}
 		}
@@ -286,10 +286,10 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		else if (dictionary.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (dictionary2 != null && dictionary2.ContainsKey("uuid"))
+			Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+			if (userJsonData != null && userJsonData.ContainsKey("uuid"))
 			{
-				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(dictionary2);
+				SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userJsonData);
 				REQ_ConnectGameCenter(SingletonTemplate<PlayerInfo>.Instance.GetUuid, temp_social_id, temp_social_name);
 			}
 		}
@@ -302,17 +302,17 @@ public class LogIn : MonoSingleton<LogIn>
 		{
 			return;
 		}
-		Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-		if (dictionary2.ContainsKey("err_code"))
+		Dictionary<string, object> userJsonData = dictionary["result"] as Dictionary<string, object>;
+		if (userJsonData.ContainsKey("err_code"))
 		{
-			int num = Convert.ToInt32(dictionary2["err_code"]);
-			if (num == 411)
+			int errCode = Convert.ToInt32(userJsonData["err_code"]);
+			if (errCode == 411)
 			{
 				ShowUI.InstantiateUI<LoginWarningUI>("LoginWarningUI");
 				return;
 			}
 		}
-		SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(dictionary2);
+		SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userJsonData);
 		if (loginType == LOGIN_UI.LOGIN_BY_POPUP)
 		{
 			if (GetSocialType(result) == SOCIAL_TYPE.FACEBOOK)
@@ -338,8 +338,7 @@ public class LogIn : MonoSingleton<LogIn>
 	{
 		if (!SingletonTemplate<PlayerInfo>.Instance.CheckDeviceTimeValid())
 		{
-			UI_InstanceMsg uI_InstanceMsg = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
-			uI_InstanceMsg.SetText("device time changed");
+			ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg").SetText("device time changed");
 			RetryLogin();
 		}
 		else if (loginType == LOGIN_UI.LOGIN_BY_ENTER_SCENE)
@@ -356,10 +355,10 @@ public class LogIn : MonoSingleton<LogIn>
 					List<object> list = dictionary["result"] as List<object>;
 					if (list.Count > 0)
 					{
-						Dictionary<string, object> dictionary2 = list[0] as Dictionary<string, object>;
-						if (dictionary2.ContainsKey("block_info"))
+						Dictionary<string, object> row = list[0] as Dictionary<string, object>;
+						if (row.ContainsKey("block_info"))
 						{
-							SingletonTemplate<SaveBlockShop>.Instance.SaveServerToLocal(dictionary2["block_info"].ToString());
+							SingletonTemplate<SaveBlockShop>.Instance.SaveServerToLocal(row["block_info"].ToString());
 						}
 					}
 				}
@@ -372,25 +371,25 @@ public class LogIn : MonoSingleton<LogIn>
 					List<object> list = dictionary["result"] as List<object>;
 					for (int i = 0; i < list.Count; i++)
 					{
-						Dictionary<string, object> dictionary2 = list[i] as Dictionary<string, object>;
+						Dictionary<string, object> friendJson = list[i] as Dictionary<string, object>;
 						FriendData friendData = new FriendData();
-						ulong result2 = 0uL;
-						ulong.TryParse(dictionary2["uuid"].ToString(), out result2);
-						if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result2))
+						ulong uid = 0uL;
+						ulong.TryParse(friendJson["uuid"].ToString(), out uid);
+						if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 						{
-							friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(result2);
+							friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(uid);
 						}
 						else
 						{
 							SingletonTemplate<PlayerInfo>.Instance.FriendList.Add(friendData);
 						}
-						friendData.UId = result2;
-						friendData.SocialId = dictionary2["social_id"].ToString();
-						friendData.SocialName = dictionary2["social_name"].ToString();
-						friendData.Level = Convert.ToInt32(dictionary2["user_level"]);
-						friendData.ProfileImgName = dictionary2["profile_image"].ToString();
-						friendData.CanSend = (bool)dictionary2["can_send_heart"];
-						friendData.DateLogin = UnityUtil.GetDateTime(dictionary2["updated_at"].ToString());
+						friendData.UId = uid;
+						friendData.SocialId = friendJson["social_id"].ToString();
+						friendData.SocialName = friendJson["social_name"].ToString();
+						friendData.Level = Convert.ToInt32(friendJson["user_level"]);
+						friendData.ProfileImgName = friendJson["profile_image"].ToString();
+						friendData.CanSend = (bool)friendJson["can_send_heart"];
+						friendData.DateLogin = UnityUtil.GetDateTime(friendJson["updated_at"].ToString());
 					}
 				}
 			});
@@ -402,10 +401,10 @@ public class LogIn : MonoSingleton<LogIn>
 					List<object> list = dictionary["result"] as List<object>;
 					if (list.Count > 0)
 					{
-						Dictionary<string, object> dictionary2 = list[0] as Dictionary<string, object>;
-						if (dictionary2.ContainsKey("tile_info"))
+						Dictionary<string, object> row = list[0] as Dictionary<string, object>;
+						if (row.ContainsKey("tile_info"))
 						{
-							SingletonTemplate<SaveTileScene>.Instance.SaveLocal(dictionary2["tile_info"].ToString());
+							SingletonTemplate<SaveTileScene>.Instance.SaveLocal(row["tile_info"].ToString());
 						}
 					}
 				}
@@ -432,8 +431,8 @@ public class LogIn : MonoSingleton<LogIn>
 
 	public void GoToGameScene()
 	{
-		string abName = string.Empty;
-		LoadedAssetBundle loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle("ingame", out abName);
+		string error = string.Empty;
+		LoadedAssetBundle loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle("ingame", out error);
 		if (loadedAssetBundle != null)
 		{
 			string[] allScenePaths = loadedAssetBundle.m_AssetBundle.GetAllScenePaths();
@@ -477,10 +476,10 @@ public class LogIn : MonoSingleton<LogIn>
 		loginType = LOGIN_UI.LOGIN_BY_POPUP;
 		if (!FB.IsInitialized)
 		{
-			FB.Init((InitDelegate)delegate
+			FB.Init(delegate
 			{
 				OnInitCompleteByBtn();
-			}, (HideUnityDelegate)delegate(bool v)
+			}, delegate(bool v)
 			{
 				OnHideUnity(v);
 			});
@@ -541,8 +540,7 @@ public class LogIn : MonoSingleton<LogIn>
 	{
 		if (result == null)
 		{
-			UI_InstanceMsg uI_InstanceMsg = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
-			uI_InstanceMsg.SetText("Null Response\n");
+			ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg").SetText("Null Response\n");
 			if (loginType == LOGIN_UI.LOGIN_BY_ENTER_SCENE)
 			{
 				RetryLogin();
@@ -550,8 +548,7 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		else if (!string.IsNullOrEmpty(result.Error))
 		{
-			UI_InstanceMsg uI_InstanceMsg2 = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
-			uI_InstanceMsg2.SetText(result.Error);
+			ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg").SetText(result.Error);
 			if (loginType == LOGIN_UI.LOGIN_BY_ENTER_SCENE)
 			{
 				RetryLogin();
@@ -580,8 +577,7 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		else
 		{
-			UI_InstanceMsg uI_InstanceMsg3 = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
-			uI_InstanceMsg3.SetText("Empty Response");
+			ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg").SetText("Empty Response");
 			if (loginType == LOGIN_UI.LOGIN_BY_ENTER_SCENE)
 			{
 				RetryLogin();
@@ -753,7 +749,7 @@ public class LogIn : MonoSingleton<LogIn>
 
 	private void HandleFriendsList(IResult result)
 	{
-		string text = string.Empty;
+		string socialIds = string.Empty;
 		if (string.IsNullOrEmpty(result.RawResult))
 		{
 			return;
@@ -769,60 +765,56 @@ public class LogIn : MonoSingleton<LogIn>
 		if (count == 0)
 		{
 			friendDataList = new List<FriendData>();
-			FriendsListUI friendsListUI = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
-			friendsListUI.Init(friendDataList);
+			ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI").Init(friendDataList);
 			return;
 		}
 		for (int i = 0; i < count; i++)
 		{
-			Dictionary<string, object> dictionary2 = list[i] as Dictionary<string, object>;
-			text += dictionary2["id"].ToString();
+			Dictionary<string, object> fbFriend = list[i] as Dictionary<string, object>;
+			socialIds += fbFriend["id"].ToString();
 			if (i < count - 1)
 			{
-				text += ",";
+				socialIds += ",";
 			}
 		}
-		WebManager.Instance.GAME_REQ_GETFRIENDS(SingletonTemplate<PlayerInfo>.Instance.GetUuid, text, delegate(string jsonResult)
+		WebManager.Instance.GAME_REQ_GETFRIENDS(SingletonTemplate<PlayerInfo>.Instance.GetUuid, socialIds, delegate(string jsonResult)
 		{
-			Dictionary<string, object> dictionary3 = Json.Deserialize(jsonResult) as Dictionary<string, object>;
-			if (dictionary3.ContainsKey("result"))
+			Dictionary<string, object> serverRoot = Json.Deserialize(jsonResult) as Dictionary<string, object>;
+			if (serverRoot.ContainsKey("result"))
 			{
-				List<object> list2 = dictionary3["result"] as List<object>;
+				List<object> serverFriends = serverRoot["result"] as List<object>;
 				friendDataList = new List<FriendData>();
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < serverFriends.Count; j++)
 				{
-					Dictionary<string, object> dictionary4 = list2[j] as Dictionary<string, object>;
+					Dictionary<string, object> friendJson = serverFriends[j] as Dictionary<string, object>;
 					FriendData friendData = new FriendData();
-					ulong result2 = 0uL;
-					ulong.TryParse(dictionary4["uuid"].ToString(), out result2);
-					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result2))
+					ulong uid = 0uL;
+					ulong.TryParse(friendJson["uuid"].ToString(), out uid);
+					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 					{
-						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(result2);
+						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(uid);
 					}
 					else
 					{
 						SingletonTemplate<PlayerInfo>.Instance.FriendList.Add(friendData);
 					}
-					ulong result3 = 0uL;
-					ulong.TryParse(dictionary4["uuid"].ToString(), out result3);
-					friendData.UId = result3;
-					friendData.SocialId = dictionary4["social_id"].ToString();
-					friendData.SocialName = dictionary4["social_name"].ToString();
-					friendData.Level = Convert.ToInt32(dictionary4["user_level"]);
-					friendData.ProfileImgName = dictionary4["profile_image"].ToString();
-					friendData.CanSend = (bool)dictionary4["can_send_heart"];
-					friendData.DateLogin = UnityUtil.GetDateTime(dictionary4["updated_at"].ToString());
+					friendData.UId = uid;
+					friendData.SocialId = friendJson["social_id"].ToString();
+					friendData.SocialName = friendJson["social_name"].ToString();
+					friendData.Level = Convert.ToInt32(friendJson["user_level"]);
+					friendData.ProfileImgName = friendJson["profile_image"].ToString();
+					friendData.CanSend = (bool)friendJson["can_send_heart"];
+					friendData.DateLogin = UnityUtil.GetDateTime(friendJson["updated_at"].ToString());
 					friendDataList.Add(friendData);
 				}
-				FriendsListUI friendsListUI2 = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
-				friendsListUI2.Init(SingletonTemplate<PlayerInfo>.Instance.FriendList);
+				ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI").Init(SingletonTemplate<PlayerInfo>.Instance.FriendList);
 			}
 		});
 	}
 
 	private void HandleFriendsListNoWnd(IResult result)
 	{
-		string text = string.Empty;
+		string socialIds = string.Empty;
 		if (string.IsNullOrEmpty(result.RawResult))
 		{
 			return;
@@ -841,48 +833,48 @@ public class LogIn : MonoSingleton<LogIn>
 		}
 		for (int i = 0; i < count; i++)
 		{
-			Dictionary<string, object> dictionary2 = list[i] as Dictionary<string, object>;
-			text += dictionary2["id"].ToString();
+			Dictionary<string, object> fbFriend = list[i] as Dictionary<string, object>;
+			socialIds += fbFriend["id"].ToString();
 			if (i < count - 1)
 			{
-				text += ",";
+				socialIds += ",";
 			}
 		}
-		WebManager.Instance.GAME_REQ_GETFRIENDS(SingletonTemplate<PlayerInfo>.Instance.GetUuid, text, delegate(string jsonResult)
+		WebManager.Instance.GAME_REQ_GETFRIENDS(SingletonTemplate<PlayerInfo>.Instance.GetUuid, socialIds, delegate(string jsonResult)
 		{
-			Dictionary<string, object> dictionary3 = Json.Deserialize(jsonResult) as Dictionary<string, object>;
-			if (dictionary3.ContainsKey("result"))
+			Dictionary<string, object> serverRoot = Json.Deserialize(jsonResult) as Dictionary<string, object>;
+			if (serverRoot.ContainsKey("result"))
 			{
-				List<object> list2 = dictionary3["result"] as List<object>;
+				List<object> serverFriends = serverRoot["result"] as List<object>;
 				friendDataList = new List<FriendData>();
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < serverFriends.Count; j++)
 				{
-					Dictionary<string, object> dictionary4 = list2[j] as Dictionary<string, object>;
+					Dictionary<string, object> friendJson = serverFriends[j] as Dictionary<string, object>;
 					FriendData friendData = new FriendData();
-					ulong result = 0uL;
-					ulong.TryParse(dictionary4["uuid"].ToString(), out result);
-					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result))
+					ulong uid = 0uL;
+					ulong.TryParse(friendJson["uuid"].ToString(), out uid);
+					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 					{
-						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(result);
+						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(uid);
 					}
 					else
 					{
 						SingletonTemplate<PlayerInfo>.Instance.FriendList.Add(friendData);
 					}
-					friendData.UId = result;
-					friendData.SocialId = dictionary4["social_id"].ToString();
-					friendData.SocialName = dictionary4["social_name"].ToString();
-					friendData.Level = Convert.ToInt32(dictionary4["user_level"]);
-					friendData.ProfileImgName = dictionary4["profile_image"].ToString();
-					friendData.CanSend = (bool)dictionary4["can_send_heart"];
-					friendData.DateLogin = UnityUtil.GetDateTime(dictionary4["updated_at"].ToString());
+					friendData.UId = uid;
+					friendData.SocialId = friendJson["social_id"].ToString();
+					friendData.SocialName = friendJson["social_name"].ToString();
+					friendData.Level = Convert.ToInt32(friendJson["user_level"]);
+					friendData.ProfileImgName = friendJson["profile_image"].ToString();
+					friendData.CanSend = (bool)friendJson["can_send_heart"];
+					friendData.DateLogin = UnityUtil.GetDateTime(friendJson["updated_at"].ToString());
 					friendDataList.Add(friendData);
 				}
 			}
 		});
 	}
 
-	private void HandleInvatableList(IResult result)
+	private void HandleInvitableList(IResult result)
 	{
 		if (string.IsNullOrEmpty(result.RawResult))
 		{
@@ -898,7 +890,7 @@ public class LogIn : MonoSingleton<LogIn>
 		int count = list.Count;
 		if (count != 0)
 		{
-			InvitableFriendsListUI invitableFriendsListUI = ShowUI.InstantiateUI<InvitableFriendsListUI>("InvitableFriendsListUI");
+			ShowUI.InstantiateUI<InvitableFriendsListUI>("InvitableFriendsListUI");
 		}
 	}
 
