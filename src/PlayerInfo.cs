@@ -220,7 +220,7 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
         UserJsonRoot["heart"] = (long)heart;
         UserJsonRoot["tutoAllComplete"] = (long)completeAllTutorial;
         UserJsonRoot["achieveComplete"] = (long)completeAchieve;
-        string save = MiniJSON.Json.Serialize(UserJsonRoot) as string;
+        string save = MiniJSON.Json.Serialize(UserJsonRoot);
         PlayerPrefs.SetString("saveData", save);
     }
     public bool HasLocalData()
@@ -244,15 +244,13 @@ public class PlayerInfo : SingletonTemplate<PlayerInfo>
             ClearLocalSave();
             return;
         }
-        string strKey = "tutoAllComplete";
-        if (localRoot.ContainsKey(strKey))
+        if (localRoot.ContainsKey("tutoAllComplete"))
         {
-            completeAllTutorial = System.Convert.ToInt32(localRoot[strKey]);
+            completeAllTutorial = System.Convert.ToInt32(localRoot["tutoAllComplete"]);
         }
-        string strKey1 = "achieveComplete";
-        if (localRoot.ContainsKey(strKey1))
+        if (localRoot.ContainsKey("achieveComplete"))
         {
-            completeAchieve = System.Convert.ToInt32(localRoot[strKey1]);
+            completeAchieve = System.Convert.ToInt32(localRoot["achieveComplete"]);
         }
         if (localRoot.ContainsKey("uuid") == true)
         {
