@@ -16,9 +16,9 @@ public class PopupPrivacy : ShowUI
 	public override void Hide()
 	{
 		// Unity's overloaded null check skips Destroy when the object is already destroyed.
-		if (this != null && base.gameObject != null)
+		if (this != null && gameObject != null)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 		}
 	}
 }
