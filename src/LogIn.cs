@@ -141,10 +141,10 @@ public class LogIn : MonoSingleton<LogIn>
 		Dictionary<string, object> dictionary = Json.Deserialize(json) as Dictionary<string, object>;
 		if (dictionary.ContainsKey("error"))
 		{
-			Dictionary<string, object> obj = dictionary["error"] as Dictionary<string, object>;
-			if (obj.ContainsKey("code"))
+			Dictionary<string, object> error = dictionary["error"] as Dictionary<string, object>;
+			if (error.ContainsKey("code"))
 			{
-				error_code = (int)(long)obj["code"];
+				error_code = (int)(long)error["code"];
 			}
 		}
 		return !dictionary.ContainsKey("result");
