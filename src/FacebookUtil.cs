@@ -53,7 +53,7 @@ public class FacebookUtil : MonoSingleton<FacebookUtil>
     /// Uses the stored profile path when present; otherwise asks the social API, and hides the
     /// image when not logged in.
     /// </summary>
-    public void StartGetProfileImg(Action finishUploadDel = null)
+    public void StartGetProfileImg(Action onLoaded = null)
     {
         ProfilePicture.gameObject.SetActive(true);
 
@@ -72,7 +72,7 @@ public class FacebookUtil : MonoSingleton<FacebookUtil>
         }
         else
         {
-            StartCoroutine(StartGetProfileImg(PlayerInfo.Instance.GetProfileImg, ProfilePicture, finishUploadDel));
+            StartCoroutine(StartGetProfileImg(PlayerInfo.Instance.GetProfileImg, ProfilePicture, onLoaded));
         }
     }
 
@@ -91,7 +91,7 @@ public class FacebookUtil : MonoSingleton<FacebookUtil>
     /// Downloads from storage; on error it stops silently, leaving the sprite unchanged and
     /// skipping the callback.
     /// </summary>
-    public IEnumerator StartGetProfileImg(string profilePath, Image img, Action funcDelegate = null)
+    public IEnumerator StartGetProfileImg(string profilePath, Image img, Action onLoaded = null)
 	{
 		Texture2D tex = new Texture2D(256, 256);
 		WWW www = new WWW("https://storage.example/user_pic/" + profilePath);
@@ -113,9 +113,9 @@ public class FacebookUtil : MonoSingleton<FacebookUtil>
             QuestManager.GetInstance().dicProfileImg.Add(profilePath.Replace(".png", string.Empty), img.sprite);
         }
 
-        if (funcDelegate != null)
+        if (onLoaded != null)
         {
-            funcDelegate();
+            onLoaded();
         }
 
 		yield return null;
