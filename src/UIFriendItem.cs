@@ -116,37 +116,37 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 		bool bSend = false;
 		WebManager.Instance.GAME_REQ_GETMAIL(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string jsonResult)
 		{
-			Dictionary<string, object> dictionary3 = Json.Deserialize(jsonResult) as Dictionary<string, object>;
-			if (dictionary3.ContainsKey("result"))
+			Dictionary<string, object> root = Json.Deserialize(jsonResult) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list3 = dictionary3["result"] as List<object>;
-				bool flag3 = false;
-				for (int l = 0; l < list3.Count; l++)
+				List<object> mails = root["result"] as List<object>;
+				bool hasMail = false;
+				for (int l = 0; l < mails.Count; l++)
 				{
-					Dictionary<string, object> dictionary6 = list3[l] as Dictionary<string, object>;
-					PostMessageData postMessageData2 = TopPanelUI.ObjToPostMessageData(dictionary6);
+					Dictionary<string, object> mailObj = mails[l] as Dictionary<string, object>;
+					PostMessageData mail = TopPanelUI.ObjToPostMessageData(mailObj);
 					// Every matching mail starts its own receive request and its own read popup.
-					if (postMessageData2.FromUser == friendUid && postMessageData2.PostType == "mail")
+					if (mail.FromUser == friendUid && mail.PostType == "mail")
 					{
-						WebManager.Instance.GAME_REQ_RECEIVE_MAIL(postMessageData2.Post_UId, postMessageData2.FromUser, SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate
+						WebManager.Instance.GAME_REQ_RECEIVE_MAIL(mail.Post_UId, mail.FromUser, SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate
 						{
-							PopupReadMail popupReadMail3 = ShowUI.InstantiateUI<PopupReadMail>("PopupReadMail");
-							popupReadMail3.SetContents(friendUid, dictionary6["mail_contents"].ToString());
+							PopupReadMail popupReadMail = ShowUI.InstantiateUI<PopupReadMail>("PopupReadMail");
+							popupReadMail.SetContents(friendUid, mailObj["mail_contents"].ToString());
 							waiting = false;
 							bSend = false;
 						});
-						flag3 = true;
+						hasMail = true;
 					}
 				}
-				if (!flag3)
+				if (!hasMail)
 				{
 					WebManager.Instance.GAME_REQ_CHECK_SEND_MAIL(SingletonTemplate<PlayerInfo>.Instance.GetUuid, friendUid, delegate(string result)
 					{
-						Dictionary<string, object> dictionary = Json.Deserialize(result) as Dictionary<string, object>;
-						if (dictionary.ContainsKey("result"))
+						Dictionary<string, object> sentResult = Json.Deserialize(result) as Dictionary<string, object>;
+						if (sentResult.ContainsKey("result"))
 						{
-							List<object> list = dictionary["result"] as List<object>;
-							if (list.Count > 0)
+							List<object> sentList = sentResult["result"] as List<object>;
+							if (sentList.Count > 0)
 							{
 								waiting = false;
 								bSend = false;
@@ -249,8 +249,8 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 			m_requestAcceptBtn.onClick.AddListener(delegate
 			{
 				// "-" is sent when the player has no profile name.
-				string s = ((!string.IsNullOrEmpty(SingletonTemplate<PlayerInfo>.Instance.GetProfileName)) ? SingletonTemplate<PlayerInfo>.Instance.GetProfileName : "-");
-				WebManager.Instance.GAME_REQ_SEND_FRIEND_REQUEST(SingletonTemplate<PlayerInfo>.Instance.GetUuid, curData.UId, s, delegate(string result)
+				string profileName = ((!string.IsNullOrEmpty(SingletonTemplate<PlayerInfo>.Instance.GetProfileName)) ? SingletonTemplate<PlayerInfo>.Instance.GetProfileName : "-");
+				WebManager.Instance.GAME_REQ_SEND_FRIEND_REQUEST(SingletonTemplate<PlayerInfo>.Instance.GetUuid, curData.UId, profileName, delegate(string result)
 				{
 					ParseResult(result);
 				});
@@ -266,27 +266,27 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 	/// </summary>
 	public void ParseResult(string result)
 	{
-		Dictionary<string, object> dictionary = Json.Deserialize(result) as Dictionary<string, object>;
-		if (dictionary.ContainsKey("result"))
+		Dictionary<string, object> root = Json.Deserialize(result) as Dictionary<string, object>;
+		if (root.ContainsKey("result"))
 		{
-			Dictionary<string, object> dictionary2 = dictionary["result"] as Dictionary<string, object>;
-			if (!dictionary2.ContainsKey("code"))
+			Dictionary<string, object> resultDict = root["result"] as Dictionary<string, object>;
+			if (!resultDict.ContainsKey("code"))
 			{
-				if (dictionary2.ContainsKey("from_uuid") && dictionary2.ContainsKey("to_uuid") && curData != null)
+				if (resultDict.ContainsKey("from_uuid") && resultDict.ContainsKey("to_uuid") && curData != null)
 				{
 					PopupConfirm popupConfirm = ShowUI.InstantiateUI<PopupConfirm>("PopupConfirm");
 					popupConfirm.m_txtContents.text = string.Format(Localization.instance.Get("send_friend_request"), curData.SocialName);
 					popupConfirm.HideYesNoBtn();
 				}
-				if (dictionary2.ContainsKey("uuid") && dictionary2.ContainsKey("friends"))
+				if (resultDict.ContainsKey("uuid") && resultDict.ContainsKey("friends"))
 				{
-					List<object> list = dictionary2["friends"] as List<object>;
+					List<object> friends = resultDict["friends"] as List<object>;
 					SingletonTemplate<PlayerInfo>.Instance.FriendUidList.Clear();
-					foreach (object item in list)
+					foreach (object item in friends)
 					{
-						ulong result2 = 0uL;
-						ulong.TryParse(item.ToString(), out result2);
-						SingletonTemplate<PlayerInfo>.Instance.FriendUidList.Add(result2);
+						ulong uid = 0uL;
+						ulong.TryParse(item.ToString(), out uid);
+						SingletonTemplate<PlayerInfo>.Instance.FriendUidList.Add(uid);
 					}
 					FriendResultUI friendResultUI = ShowUI.InstantiateUI<FriendResultUI>("FriendResultUI");
 					friendResultUI.SetUser(curData.UId);
@@ -298,19 +298,19 @@ public class UIFriendItem : MonoBehaviour, UIButtonInterface
 					});
 				}
 			}
-			else if (dictionary2.ContainsKey("code"))
+			else if (resultDict.ContainsKey("code"))
 			{
-				int num = System.Convert.ToInt32(dictionary2["code"]);
-				if (num == 414)
+				int code = System.Convert.ToInt32(resultDict["code"]);
+				if (code == 414)
 				{
-					PopupConfirm popupConfirm2 = ShowUI.InstantiateUI<PopupConfirm>("PopupConfirm");
-					popupConfirm2.m_txtContents.text = Localization.instance.Get("friend_req_send_already");
-					popupConfirm2.Init(delegate
+					PopupConfirm popupConfirm = ShowUI.InstantiateUI<PopupConfirm>("PopupConfirm");
+					popupConfirm.m_txtContents.text = Localization.instance.Get("friend_req_send_already");
+					popupConfirm.Init(delegate
 					{
 					}, delegate
 					{
 					});
-					popupConfirm2.HideYesNoBtn();
+					popupConfirm.HideYesNoBtn();
 				}
 			}
 		}
