@@ -21,7 +21,7 @@ public class MusicSelectUISceneState : SceneState
     public override IEnumerator Update()
     {
         TopPanelUI topBarUI = TopPanelUI.InstantiateUI (true);
-        topBarUI.SetActiveMIscButtons(false);
+        topBarUI.SetActiveMiscButtons(false);
 
         SingletonGameObject<InGameManager>.Instance.LoadWorld();
         MonoSingleton<InGameBlur>.instance.Hide();

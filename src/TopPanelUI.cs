@@ -112,7 +112,7 @@ public class TopPanelUI : MonoBehaviour
 	{
 	}
 
-	public void SetActiveMIscButtons(bool active)
+	public void SetActiveMiscButtons(bool active)
 	{
 		m_openFriendWndBtn.gameObject.SetActive(active);
 		mailBtn.SetActive(active);
@@ -125,7 +125,7 @@ public class TopPanelUI : MonoBehaviour
 	/// </summary>
 	public void ShowTopPanel()
 	{
-		SetActiveMIscButtons(true);
+		SetActiveMiscButtons(true);
 		m_newMailAlram.SetActive(false);
 		m_newFriendAlram.SetActive(false);
 		RefreshFriendMail();
@@ -197,8 +197,8 @@ public class TopPanelUI : MonoBehaviour
 		else
 		{
 			base.gameObject.AddComponent<LogIn>();
-			LogIn logIn2 = UnityEngine.Object.FindObjectOfType<LogIn>();
-			logIn2.LoginByFbBtn();
+			LogIn logIn = UnityEngine.Object.FindObjectOfType<LogIn>();
+			logIn.LoginByFbBtn();
 		}
 	}
 
@@ -212,8 +212,8 @@ public class TopPanelUI : MonoBehaviour
 		else
 		{
 			base.gameObject.AddComponent<LogIn>();
-			LogIn logIn2 = UnityEngine.Object.FindObjectOfType<LogIn>();
-			logIn2.LoginByGameCenterBtn();
+			LogIn logIn = UnityEngine.Object.FindObjectOfType<LogIn>();
+			logIn.LoginByGameCenterBtn();
 		}
 	}
 
@@ -225,18 +225,16 @@ public class TopPanelUI : MonoBehaviour
 	{
 		WebManager.Instance.GAME_REQ_GET_FRIEND_BY_UID(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string result)
 		{
-			Dictionary<string, object> dictionary2 = Json.Deserialize(result) as Dictionary<string, object>;
-			if (dictionary2.ContainsKey("result"))
+			Dictionary<string, object> root = Json.Deserialize(result) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list = dictionary2["result"] as List<object>;
-				for (int i = 0; i < list.Count; i++)
+				List<object> friends = root["result"] as List<object>;
+				for (int i = 0; i < friends.Count; i++)
 				{
-					Dictionary<string, object> dictionary = list[i] as Dictionary<string, object>;
-					// This FriendData is never filled or stored; only the uuid check matters here.
-					FriendData friendData = new FriendData();
-					ulong result2 = 0uL;
-					ulong.TryParse(dictionary["uuid"].ToString(), out result2);
-					if (!SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result2))
+					Dictionary<string, object> friendObj = friends[i] as Dictionary<string, object>;
+					ulong uid = 0uL;
+					ulong.TryParse(friendObj["uuid"].ToString(), out uid);
+					if (!SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 					{
 						m_newFriendAlram.SetActive(true);
 					}
@@ -254,67 +252,67 @@ public class TopPanelUI : MonoBehaviour
 	{
 		WebManager.Instance.GAME_REQ_GET_REQUEST_LIST(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string result_request)
 		{
-			FriendsListUI friendsListUI4 = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
-			Dictionary<string, object> dictionary3 = Json.Deserialize(result_request) as Dictionary<string, object>;
-			if (dictionary3.ContainsKey("result"))
+			FriendsListUI friendsListUI = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
+			Dictionary<string, object> root = Json.Deserialize(result_request) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list3 = dictionary3["result"] as List<object>;
-				for (int k = 0; k < list3.Count; k++)
+				List<object> requests = root["result"] as List<object>;
+				for (int i = 0; i < requests.Count; i++)
 				{
-					Dictionary<string, object> dictionary4 = list3[k] as Dictionary<string, object>;
+					Dictionary<string, object> request = requests[i] as Dictionary<string, object>;
 					// For a sender who is already a friend, the stored entry is overwritten with
 					// the request's name, image and date. Otherwise a fresh entry is used and
 					// never added to FriendList.
-					FriendData friendData4 = new FriendData();
-					ulong result4 = 0uL;
-					ulong.TryParse(dictionary4["from_uuid"].ToString(), out result4);
-					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result4))
+					FriendData friendData = new FriendData();
+					ulong uid = 0uL;
+					ulong.TryParse(request["from_uuid"].ToString(), out uid);
+					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 					{
-						friendData4 = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(result4);
+						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(uid);
 					}
-					friendData4.UId = result4;
-					friendData4.SocialName = dictionary4["from_name"].ToString();
-					friendData4.ProfileImgName = dictionary4["profile_image"].ToString();
-					friendData4.DateLogin = UnityUtil.GetDateTime(dictionary4["createdAt"].ToString());
-					friendsListUI4.AddFriendRequestToList(friendData4);
+					friendData.UId = uid;
+					friendData.SocialName = request["from_name"].ToString();
+					friendData.ProfileImgName = request["profile_image"].ToString();
+					friendData.DateLogin = UnityUtil.GetDateTime(request["createdAt"].ToString());
+					friendsListUI.AddFriendRequestToList(friendData);
 				}
 			}
 		});
 		WebManager.Instance.GAME_REQ_GET_FRIEND_BY_UID(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string result)
 		{
-			FriendsListUI friendsListUI3 = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
-			Dictionary<string, object> dictionary = Json.Deserialize(result) as Dictionary<string, object>;
-			if (dictionary.ContainsKey("result"))
+			FriendsListUI friendsListUI = ShowUI.InstantiateUI<FriendsListUI>("FriendsListUI");
+			Dictionary<string, object> root = Json.Deserialize(result) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list = dictionary["result"] as List<object>;
-				for (int i = 0; i < list.Count; i++)
+				List<object> friends = root["result"] as List<object>;
+				for (int i = 0; i < friends.Count; i++)
 				{
-					Dictionary<string, object> dictionary2 = list[i] as Dictionary<string, object>;
+					Dictionary<string, object> friendObj = friends[i] as Dictionary<string, object>;
 					FriendData friendData = new FriendData();
-					ulong result2 = 0uL;
-					ulong.TryParse(dictionary2["uuid"].ToString(), out result2);
+					ulong uid = 0uL;
+					ulong.TryParse(friendObj["uuid"].ToString(), out uid);
 					// Known uuids update the shared entry in place, and unknown ones are appended
 					// to FriendList before their fields are set. The same FriendList object is
 					// passed to Init, so the window and PlayerInfo see the same data.
-					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(result2))
+					if (SingletonTemplate<PlayerInfo>.Instance.CheckAlreadyFriend(uid))
 					{
-						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(result2);
+						friendData = SingletonTemplate<PlayerInfo>.Instance.GetFriendByUid(uid);
 					}
 					else
 					{
 						SingletonTemplate<PlayerInfo>.Instance.FriendList.Add(friendData);
 					}
-					friendData.UId = result2;
-					friendData.SocialId = dictionary2["social_id"].ToString();
-					friendData.SocialName = dictionary2["social_name"].ToString();
-					friendData.Level = Convert.ToInt32(dictionary2["user_level"]);
-					friendData.ProfileImgName = dictionary2["profile_image"].ToString();
+					friendData.UId = uid;
+					friendData.SocialId = friendObj["social_id"].ToString();
+					friendData.SocialName = friendObj["social_name"].ToString();
+					friendData.Level = Convert.ToInt32(friendObj["user_level"]);
+					friendData.ProfileImgName = friendObj["profile_image"].ToString();
 					// A direct cast: the server must send can_send_heart as a JSON boolean, or an
 					// InvalidCastException is thrown.
-					friendData.CanSend = (bool)dictionary2["can_send_heart"];
-					friendData.DateLogin = UnityUtil.GetDateTime(dictionary2["updated_at"].ToString());
+					friendData.CanSend = (bool)friendObj["can_send_heart"];
+					friendData.DateLogin = UnityUtil.GetDateTime(friendObj["updated_at"].ToString());
 				}
-				friendsListUI3.Init(SingletonTemplate<PlayerInfo>.Instance.FriendList);
+				friendsListUI.Init(SingletonTemplate<PlayerInfo>.Instance.FriendList);
 			}
 		});
 	}
@@ -333,11 +331,11 @@ public class TopPanelUI : MonoBehaviour
 	{
 		WebManager.Instance.GAME_REQ_GETMAIL(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string jsonResult)
 		{
-			Dictionary<string, object> dictionary2 = Json.Deserialize(jsonResult) as Dictionary<string, object>;
-			if (dictionary2.ContainsKey("result"))
+			Dictionary<string, object> root = Json.Deserialize(jsonResult) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list = dictionary2["result"] as List<object>;
-				if (list.Count > 0)
+				List<object> mails = root["result"] as List<object>;
+				if (mails.Count > 0)
 				{
 					m_newMailAlram.SetActive(true);
 				}
@@ -349,21 +347,21 @@ public class TopPanelUI : MonoBehaviour
 	{
 		WebManager.Instance.GAME_REQ_GETMAIL(SingletonTemplate<PlayerInfo>.Instance.GetUuid, delegate(string jsonResult)
 		{
-			Dictionary<string, object> dictionary3 = Json.Deserialize(jsonResult) as Dictionary<string, object>;
-			if (dictionary3.ContainsKey("result"))
+			Dictionary<string, object> root = Json.Deserialize(jsonResult) as Dictionary<string, object>;
+			if (root.ContainsKey("result"))
 			{
-				List<object> list3 = dictionary3["result"] as List<object>;
-				List<PostMessageData> list4 = new List<PostMessageData>();
-				for (int i = 0; i < list3.Count; i++)
+				List<object> mailObjs = root["result"] as List<object>;
+				List<PostMessageData> mails = new List<PostMessageData>();
+				for (int i = 0; i < mailObjs.Count; i++)
 				{
-					Dictionary<string, object> obj = list3[i] as Dictionary<string, object>;
-					PostMessageData item = ObjToPostMessageData(obj);
-					list4.Add(item);
+					Dictionary<string, object> mailObj = mailObjs[i] as Dictionary<string, object>;
+					PostMessageData mail = ObjToPostMessageData(mailObj);
+					mails.Add(mail);
 				}
 				PostListUI postListUI = ShowUI.InstantiateUI<PostListUI>("PostListUI");
 				// Sorted in place, newest DateSend first; the return value is not needed.
-				SortDescending(list4);
-				postListUI.Init(list4);
+				SortDescending(mails);
+				postListUI.Init(mails);
 			}
 		});
 	}
@@ -376,9 +374,9 @@ public class TopPanelUI : MonoBehaviour
 	{
 		PostMessageData postMessageData = new PostMessageData();
 		postMessageData.Post_UId = obj["_id"].ToString();
-		ulong result = 0uL;
-		ulong.TryParse(obj["from_uuid"].ToString(), out result);
-		postMessageData.FromUser = result;
+		ulong uid = 0uL;
+		ulong.TryParse(obj["from_uuid"].ToString(), out uid);
+		postMessageData.FromUser = uid;
 		postMessageData.ProfileName = obj["from_name"].ToString();
 		postMessageData.DateSend = UnityUtil.GetDateTime(obj["createdAt"].ToString());
 		postMessageData.ProfileImg = obj["profile_image"].ToString();
