@@ -36,16 +36,16 @@ public class UI_InstanceMsg : ShowUI
 
 	public void SetTopAlign(bool isTop)
 	{
-		RectTransform component = m_Popup.GetComponent<RectTransform>();
-		if (component != null)
+		RectTransform rect = m_Popup.GetComponent<RectTransform>();
+		if (rect != null)
 		{
 			if (isTop)
 			{
-				component.localPosition = new Vector3(component.localPosition.x, 280f, component.localPosition.z);
+				rect.localPosition = new Vector3(rect.localPosition.x, 280f, rect.localPosition.z);
 			}
 			else
 			{
-				component.localPosition = new Vector3(component.localPosition.x, 154f, component.localPosition.z);
+				rect.localPosition = new Vector3(rect.localPosition.x, 154f, rect.localPosition.z);
 			}
 		}
 	}
@@ -86,25 +86,25 @@ public class UI_InstanceMsg : ShowUI
 	/// </summary>
 	public void SetPopupSize(string text)
 	{
-		string[] array = text.Split('\n');
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		string[] lines = text.Split('\n');
+		int maxLength = 0;
+		for (int i = 0; i < lines.Length; i++)
 		{
-			if (array[i].Length > num)
+			if (lines[i].Length > maxLength)
 			{
-				num = array[i].Length;
+				maxLength = lines[i].Length;
 			}
 		}
-		int num2 = 0;
-		if (num >= 21)
+		int extraChars = 0;
+		if (maxLength >= 21)
 		{
-			num2 = num - 20;
+			extraChars = maxLength - 20;
 		}
-		num2 = Mathf.Min(num2, 15);
-		RectTransform component = m_Popup.GetComponent<RectTransform>();
-		if (component != null)
+		extraChars = Mathf.Min(extraChars, 15);
+		RectTransform rect = m_Popup.GetComponent<RectTransform>();
+		if (rect != null)
 		{
-			component.sizeDelta = new Vector2(num2 * 30 + 600, 60 * array.Length);
+			rect.sizeDelta = new Vector2(extraChars * 30 + 600, 60 * lines.Length);
 		}
 	}
 
@@ -117,10 +117,10 @@ public class UI_InstanceMsg : ShowUI
 	private IEnumerator AnimationDisable(float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		Animator[] componentsInChildren = GetComponentsInChildren<Animator>(true);
-		if (0 < componentsInChildren.Length)
+		Animator[] animators = GetComponentsInChildren<Animator>(true);
+		if (0 < animators.Length)
 		{
-			componentsInChildren[0].enabled = false;
+			animators[0].enabled = false;
 		}
 	}
 
