@@ -18,7 +18,7 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
 	InGamePauseState ingamePausedScene = new InGamePauseState();
 	InGameResetState ingameReset = new InGameResetState();
 	InGameUIClearSceneState ingameClearScene = new InGameUIClearSceneState();
-	TimeAttackClearSceneState tiimeAttackClearScene = new TimeAttackClearSceneState();
+	TimeAttackClearSceneState timeAttackClearScene = new TimeAttackClearSceneState();
 	InGameUIFailedSceneState ingameFailedScene = new InGameUIFailedSceneState();
 	MusicSelectUISceneState musicSelectScene = new MusicSelectUISceneState();
 	EditorUISceneState editorScene = new EditorUISceneState();
@@ -160,7 +160,7 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
 		UISceneStateArray.Add(multifailedScene);
 		UISceneStateArray.Add(multiTimeOverScene);
 		UISceneStateArray.Add(multiPlayerOutScene);
-		UISceneStateArray.Add(tiimeAttackClearScene);
+		UISceneStateArray.Add(timeAttackClearScene);
 		UISceneStateArray.Add(quickFriendMatchingScene);
 
 		for (int i = 0; i < UISceneStateArray.Count; ++i)
@@ -204,7 +204,7 @@ public class GameSceneChanger : MonoSingleton<GameSceneChanger>, SceneChanger
 			ChangeState(ingameReset);
 			break;
 		case CheckUISceneState.INGAME_TIME_ATTACK_CLEAR:
-			ChangeState(tiimeAttackClearScene);
+			ChangeState(timeAttackClearScene);
 			break;
 		case CheckUISceneState.INGAME_FAILED:
 			ChangeState(ingameFailedScene);
