@@ -36,7 +36,7 @@ public class InGameUIClearSceneState : SceneState
 
         // Scores are reported only in normal mode; other modes show no clear panel from this
         // state.
-        if ((global::GAME_MODE)SingletonGameObject<InGameManager>.Instance.CurGameMode == GAME_MODE.NORMAL)
+        if (SingletonGameObject<InGameManager>.Instance.CurGameMode == GAME_MODE.NORMAL)
         {
             // The clear panel is built only in the success callback of the follow-up score fetch,
             // so it does not appear if either request fails.

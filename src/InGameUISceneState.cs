@@ -43,7 +43,7 @@ public class InGameUISceneState : SceneState
         // countdown, so input is not locked then.
         if (!SingletonTemplate<PlayerInfo>.Instance.IsTutorialFinish(TUTORIAL_INDEX.PERFECT_TUTORIAL))
         {
-            GameObject goObj = ShowUI.InstatiateGameObject("UIRoot_Tuto2");
+            ShowUI.InstatiateGameObject("UIRoot_Tuto2");
             if(MonoSingleton<PopupTuto2TextMgr>.instance != null)
             {
                 MonoSingleton<PopupTuto2TextMgr>.instance.Show();
@@ -83,12 +83,12 @@ public class InGameUISceneState : SceneState
             // reports TimeOver; the loop then stops either way.
             if(SingletonGameObject<InGameManager>.Instance.CurStageLastTime <= 0)
             {
-                if((int)SingletonGameObject<InGameManager>.Instance.CurGameMode == (int)GAME_MODE.NORMAL)
+                if(SingletonGameObject<InGameManager>.Instance.CurGameMode == GAME_MODE.NORMAL)
                 {
                     MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.INGAME_FAILED);
                 }
-                if ((int)SingletonGameObject<InGameManager>.Instance.CurGameMode == (int)GAME_MODE.MULTI
-                    || (int)SingletonGameObject<InGameManager>.Instance.CurGameMode == (int)GAME_MODE.MULTI_EVENT)
+                if (SingletonGameObject<InGameManager>.Instance.CurGameMode == GAME_MODE.MULTI
+                    || SingletonGameObject<InGameManager>.Instance.CurGameMode == GAME_MODE.MULTI_EVENT)
                 {
                     if ((int)MonoSingleton<MultiGameMgr>.instance.GAMETYPE == (int)MULTI_GAME_MODE.AI)
                     {
