@@ -18,7 +18,7 @@ public class InGameUIFailedSceneState : SceneState
     
     public override IEnumerator Update()
     {
-        TopPanelUI topBarUI = TopPanelUI.InstantiateUI (true);
+        TopPanelUI.InstantiateUI (true);
 
         MonoSingleton<InGameBlur>.instance.Show();
 
