@@ -14,7 +14,7 @@ public class FriendsFind : ShowUI
 	/// Matches any character that is not a Hangul syllable, an ASCII letter or a digit. Spaces and
 	/// underscores also match, so they reject a name.
 	/// </summary>
-	private static readonly Regex UnsafeCharsWindows = new Regex("[^가-힣A-Za-z0-9]");
+	private static readonly Regex InvalidNameChars = new Regex("[^가-힣A-Za-z0-9]");
 	public InputField nameInput;
 	FriendData friendData;
 
@@ -42,7 +42,7 @@ public class FriendsFind : ShowUI
 
 		// Accepts only 5 to 10 characters. For example, "abcd" (4 characters) or "ab_cde" shows
 		// the error popup and sends no request.
-		if ((input.text.Length > 10) || (input.text.Length < 5) || UnsafeCharsWindows.IsMatch(input.text)) {
+		if ((input.text.Length > 10) || (input.text.Length < 5) || InvalidNameChars.IsMatch(input.text)) {
 			PopupConfirm msg = InstantiateUI<PopupConfirm>("PopupConfirm");
 			msg.m_txtContents.text = Localization.instance.Get("setting_name_error");
 			msg.Init(() => { },() => { });
@@ -60,10 +60,10 @@ public class FriendsFind : ShowUI
 					// found. A null result shows nothing.
 					if (result_dict != null && result_dict.ContainsKey ("uuid")) {
 						friendData = new FriendData ();
-						UInt64 _uuid = 0;
+						UInt64 uid = 0;
 						// If parsing fails, the uid stays 0.
-						UInt64.TryParse (result_dict ["uuid"].ToString (), out _uuid);
-						friendData.UId = _uuid;
+						UInt64.TryParse (result_dict ["uuid"].ToString (), out uid);
+						friendData.UId = uid;
 						friendData.SocialId = result_dict ["social_id"].ToString ();
 						friendData.SocialName = result_dict ["social_name"].ToString ();
 						friendData.Level = Convert.ToInt32 (result_dict ["user_level"]);
@@ -121,9 +121,9 @@ public class FriendsFind : ShowUI
 					// that fail to parse are added as 0.
 					PlayerInfo.Instance.FriendUidList.Clear ();
 					foreach (var friend in friends) {
-						UInt64 _uuid = 0;
-						UInt64.TryParse (friend.ToString (), out _uuid);
-						PlayerInfo.Instance.FriendUidList.Add(_uuid);
+						UInt64 uid = 0;
+						UInt64.TryParse (friend.ToString (), out uid);
+						PlayerInfo.Instance.FriendUidList.Add(uid);
 					}
 
 					FriendResultUI resultUI = InstantiateUI<FriendResultUI>("FriendResultUI");
