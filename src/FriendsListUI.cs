@@ -104,7 +104,7 @@ public class FriendsListUI : ShowUI
 		// Does nothing unless the Facebook SDK is initialized and logged in. The callback ignores
 		// the result.
 		if(FB.IsInitialized && FB.IsLoggedIn) {
-		FB.API("/me/invitable_friends", HttpMethod.GET, delegate(IGraphResult result) { HandleInvatableList(result.RawResult); });
+		FB.API("/me/invitable_friends", HttpMethod.GET, delegate(IGraphResult result) { HandleInvitableList(result.RawResult); });
 		FB.AppRequest(
 			"Come Play with me!",         
 			null,              
@@ -121,14 +121,14 @@ public class FriendsListUI : ShowUI
 	}
 
 	public void FindFriends() {
-		FriendsFind friend = InstantiateUI<FriendsFind>("FindFriendUI");
+		InstantiateUI<FriendsFind>("FindFriendUI");
 	}
 
 	/// <summary>
 	/// Joins the ids with commas, so ids a, b, c become "a,b,c". An empty "data" list returns
 	/// before any UI is created.
 	/// </summary>
-	void HandleInvatableList(string result) {
+	void HandleInvitableList(string result) {
 		string id_lists = string.Empty;
 		if (!string.IsNullOrEmpty (result)) {
 			Dictionary<string, object> jsonIn = MiniJSON.Json.Deserialize(result) as Dictionary<string, object>;
@@ -147,7 +147,7 @@ public class FriendsListUI : ShowUI
 					}
 				}
 
-				InvitableFriendsListUI list = InstantiateUI<InvitableFriendsListUI> ("InvitableFriendsListUI");
+				InstantiateUI<InvitableFriendsListUI> ("InvitableFriendsListUI");
 			}
 		}
 	}
