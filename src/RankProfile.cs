@@ -136,7 +136,7 @@ public class RankProfile : MonoBehaviour
 	    {
 		    if (LogIn.IsGuest(Result))
 		    {
-			    ParserResult(uuid, Result);
+			    ParseResult(uuid, Result);
 		    }
 		    else
 		    {
@@ -202,7 +202,7 @@ public class RankProfile : MonoBehaviour
 	    yield return null;
     }
 
-    private void ParserResult(ulong uuid,string Result)
+    private void ParseResult(ulong uuid,string Result)
     {
 	    var dic = Json.Deserialize(Result) as Dictionary<string, object>;
 
