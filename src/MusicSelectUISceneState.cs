@@ -29,7 +29,7 @@ public class MusicSelectUISceneState : SceneState
         SingletonGameObject<InGameUI>.Instance.HideAll();
 
         BottomMenuUI bottomUi = ShowUI.InstantiateUI<BottomMenuUI>("UI_Root_BottomMenu");
-        bottomUi.SetToggleOn(0, false);
+        bottomUi.SetToggleOn((int)BOTTOM_MENU_INDEX.QUEST, false);
         bottomUi.Show ();
         SelectScoreUI.instance.Show();
             // Hides in-game UI every frame while this screen stays current, since other code may
