@@ -89,11 +89,11 @@ public class ShowUI : MonoBehaviour
         string error = string.Empty;
         LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
         // Null when the bundle is not loaded, so null is returned.
-        AssetBundle request = bundle != null ? bundle.m_AssetBundle : null;
+        AssetBundle assetBundle = bundle != null ? bundle.m_AssetBundle : null;
         
-        if (request != null)
+        if (assetBundle != null)
         {
-            GameObject go = (GameObject)request.LoadAsset(assetName);
+            GameObject go = (GameObject)assetBundle.LoadAsset(assetName);
             GameObject clone = Instantiate<GameObject>(go);
             return clone;
         }
