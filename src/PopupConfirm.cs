@@ -85,9 +85,9 @@ public class PopupConfirm : ShowUI
 		this.loadingAniObj.gameObject.SetActive(true);
 	}
 
-	public void SetCloseFunc(UnityAction _funcNo)
+	public void SetCloseFunc(UnityAction func)
 	{
-		closeFunc = _funcNo;
+		closeFunc = func;
 	}
 
 	/// <summary>
