@@ -11,7 +11,7 @@ public class ShowUI : MonoBehaviour
     private bool bRenderOnce = false;
     private bool render = false;
     public RawImage rawImg;
-    private RenderTexture Tex1;
+    private RenderTexture blurTex;
     public bool BlurRenderOnce { get => bRenderOnce; set => bRenderOnce = value; }
 
     public static T InstantiateUI<T>(string prefabName) where T : ShowUI
@@ -102,9 +102,9 @@ public class ShowUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (Tex1 != null)
+        if (blurTex != null)
         {
-            Tex1.Release();
+            blurTex.Release();
         }
     }
 
@@ -132,9 +132,9 @@ public class ShowUI : MonoBehaviour
         // An 8x8 target keeps the blur pass cheap, since the image is stretched over rawImg
         // anyway. The first call makes the texture; later calls reuse it, and it is released at
         // destroy.
-        if (Tex1 == null)
+        if (blurTex == null)
         {
-            Tex1 = new RenderTexture(8, 8, 16, RenderTextureFormat.ARGB32);
+            blurTex = new RenderTexture(8, 8, 16, RenderTextureFormat.ARGB32);
         }
         if(rawImg != null)
         {
@@ -149,7 +149,7 @@ public class ShowUI : MonoBehaviour
         if (bShowBlur && blurMaterial != null && !render)
         {
             WriteCoc(source, destination);
-            // With BlurRenderOnce set, the blur is drawn on the first frame only and Tex1 then
+            // With BlurRenderOnce set, the blur is drawn on the first frame only and blurTex then
             // keeps that frame; otherwise it is redrawn every frame.
             render = bRenderOnce;
         }
@@ -157,12 +157,12 @@ public class ShowUI : MonoBehaviour
 
     private void WriteCoc(RenderTexture fromTo, RenderTexture destination)
     {
-        // Pass 1 of blurMaterial writes into Tex1, not into the camera output, so the screen
+        // Pass 1 of blurMaterial writes into blurTex, not into the camera output, so the screen
         // itself stays sharp.
-        Graphics.Blit(fromTo, Tex1, blurMaterial, 1);
+        Graphics.Blit(fromTo, blurTex, blurMaterial, 1);
         if (rawImg != null)
         {
-            rawImg.texture = Tex1;
+            rawImg.texture = blurTex;
         }
     }
 
