@@ -47,10 +47,10 @@ public class TopPanelUI : MonoBehaviour
 		TopPanelUI topPanelUI = null;
 		if (UnityEngine.Object.FindObjectOfType(typeof(TopPanelUI)) == null)
 		{
-			GameObject gameObject = ShowUI.InstatiateGameObject("UI_Root_Top");
+			GameObject root = ShowUI.InstatiateGameObject("UI_Root_Top");
 			// Hidden first so that a call with show false leaves a built but invisible panel.
-			gameObject.GetComponentInChildren<TopPanelUI>().HideTopPanel();
-			topPanelUI = gameObject.GetComponentInChildren<TopPanelUI>();
+			root.GetComponentInChildren<TopPanelUI>().HideTopPanel();
+			topPanelUI = root.GetComponentInChildren<TopPanelUI>();
 			// A panel shown below asks in ShowTopPanel.
 			if (!show)
 				topPanelUI.RefreshFriendMail();
