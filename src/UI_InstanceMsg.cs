@@ -50,9 +50,9 @@ public class UI_InstanceMsg : ShowUI
 		}
 	}
 
-	public void SetTextKey(string str)
+	public void SetTextKey(string key)
 	{
-		m_Text.text = Localization.instance.Get(str);
+		m_Text.text = Localization.instance.Get(key);
 		SetPopupSize(m_Text.text);
 	}
 
