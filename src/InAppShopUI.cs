@@ -29,7 +29,7 @@ public class InAppShopUI : ShowUI
             {
                 continue;
             }
-            GameObject obj = InstatiateGameObject("InappItem");
+            GameObject obj = InstantiateGameObject("InappItem");
             obj.transform.SetParent(m_itemParent, false);
             obj.name = "InappItem" + data.Id;
             InappItemUI item = obj.GetComponent<InappItemUI>();

@@ -130,7 +130,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         if (FindObjectOfType(typeof(InGameUI)) == null)
         {
-            GameObject newUIObject = ShowUI.InstatiateGameObject("UI_Root");
+            GameObject newUIObject = ShowUI.InstantiateGameObject("UI_Root");
             // Waits until the instantiated UI root exposes an InGameUI before anything below reads
             // ingameUI.
             while (FindObjectOfType(typeof(InGameUI)) == null)
@@ -628,7 +628,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     {
         UnityUtil.SetLayerRecursively(SingletonGameObject<InGameUI>.Instance.gameObject, 9);
         shadowObj.gameObject.SetActive(true);
-        GameObject tutoUI = ShowUI.InstatiateGameObject("UIRoot_Tuto");
+        GameObject tutoUI = ShowUI.InstantiateGameObject("UIRoot_Tuto");
         m_popupTutoMgr = tutoUI.GetComponent<PopupTutoTextMgr>();
         if (m_popupTutoMgr != null)
         {

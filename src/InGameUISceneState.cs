@@ -43,7 +43,7 @@ public class InGameUISceneState : SceneState
         // countdown, so input is not locked then.
         if (!SingletonTemplate<PlayerInfo>.Instance.IsTutorialFinish(TUTORIAL_INDEX.PERFECT_TUTORIAL))
         {
-            ShowUI.InstatiateGameObject("UIRoot_Tuto2");
+            ShowUI.InstantiateGameObject("UIRoot_Tuto2");
             if(MonoSingleton<PopupTuto2TextMgr>.instance != null)
             {
                 MonoSingleton<PopupTuto2TextMgr>.instance.Show();

@@ -78,7 +78,7 @@ public class ShowUI : MonoBehaviour
         return ui;
     }
 
-    public static GameObject InstatiateGameObject(string assetName)
+    public static GameObject InstantiateGameObject(string assetName)
     {
         GameObject go = InstantiateGameObjectDevice("ui_bundle", assetName);
         return go;

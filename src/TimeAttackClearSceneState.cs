@@ -26,7 +26,7 @@ public class TimeAttackClearSceneState : SceneState
     public override IEnumerator Update()
     {
         MonoSingleton<InGameBlur>.instance.Show();
-        panel = ShowUI.InstatiateGameObject("TimeAttackClearPanel");
+        panel = ShowUI.InstantiateGameObject("TimeAttackClearPanel");
 
         float finish = InGameTimeAttackState.FinishTime;
         panel.transform.Find("Time").GetComponent<Text>().text = string.Format("{0:00}:{1:00}:{2:00}",

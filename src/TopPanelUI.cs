@@ -47,7 +47,7 @@ public class TopPanelUI : MonoBehaviour
 		TopPanelUI topPanelUI = null;
 		if (UnityEngine.Object.FindObjectOfType(typeof(TopPanelUI)) == null)
 		{
-			GameObject root = ShowUI.InstatiateGameObject("UI_Root_Top");
+			GameObject root = ShowUI.InstantiateGameObject("UI_Root_Top");
 			// Hidden first so that a call with show false leaves a built but invisible panel.
 			root.GetComponentInChildren<TopPanelUI>().HideTopPanel();
 			topPanelUI = root.GetComponentInChildren<TopPanelUI>();

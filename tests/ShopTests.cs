@@ -256,7 +256,7 @@ public class ShopTests
         var user = LoginTests.NewUser(server);
         user["gold"] = 500L;
         PlayerInfo.Instance.SetUserInfoJson(user);
-        var item = ShowUI.InstatiateGameObject("InappItem").GetComponent<InappItemUI>();
+        var item = ShowUI.InstantiateGameObject("InappItem").GetComponent<InappItemUI>();
         var logged = new System.Collections.Generic.List<string>();
         Action<UnityEngine.LogType, string> log = (type, line) => logged.Add(line);
         IapMgr.curGameItemId = 0;
