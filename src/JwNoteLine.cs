@@ -122,38 +122,38 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		m_touchChecker = base.gameObject.AddComponent<JwNoteViewTouch>();
 		// Half of one instrument-bar cell width is taken off the grid height for the bar below the
 		// grid.
-		float num = m_screenWidth / JwInstBar.maxRows * 0.5f;
-		gridViewSize = new Vector2(m_screenWidth, m_screenHeight - num);
-		float num2 = gridViewSize.x / 16f;
-		float num3 = gridViewSize.y / 6f;
+		float instBarHalfCell = m_screenWidth / JwInstBar.maxRows * 0.5f;
+		gridViewSize = new Vector2(m_screenWidth, m_screenHeight - instBarHalfCell);
+		float columnWidth = gridViewSize.x / i_viewableColumns;
+		float rowHeight = gridViewSize.y / i_viewableRows;
 		// Rect height is negative because the grid grows downward from its top-left corner; the
 		// top half-row is left for the timeline button.
-		rect_viewableArea = new Rect(- m_screenWidth / 2f, m_screenHeight / 2f - num3 * 0.5f, gridViewSize.x, -gridViewSize.y + num3 * 0.5f);
-		x_noteLinePadding = num2;
+		rect_viewableArea = new Rect(- m_screenWidth / 2f, m_screenHeight / 2f - rowHeight * 0.5f, gridViewSize.x, -gridViewSize.y + rowHeight * 0.5f);
+		x_noteLinePadding = columnWidth;
 		// Negated because the rect height is negative, so row padding comes out positive.
-		y_noteLinePadding = 0f - rect_viewableArea.height / 6f;
+		y_noteLinePadding = 0f - rect_viewableArea.height / i_viewableRows;
 		m_btnCustomTiled = m_TimelineBtn.GetComponent<UISprite>();
 		// The timeline button sits in the half-row strip above the grid and spans its full width.
-		m_TimelineBtn.transform.localPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y + num3 * 0.5f, 0f);
-		m_TimelineBtn.transform.localScale = new Vector3(rect_viewableArea.width, num3 * 0.5f, 1f);
-		for (int i = 0; i < 16; i++)
+		m_TimelineBtn.transform.localPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y + rowHeight * 0.5f, 0f);
+		m_TimelineBtn.transform.localScale = new Vector3(rect_viewableArea.width, rowHeight * 0.5f, 1f);
+		for (int i = 0; i < i_viewableColumns; i++)
 		{
-			vec_line.AddColLine(0, i, new Vector3(rect_viewableArea.x + (float)(i + 1) * x_noteLinePadding, rect_viewableArea.y, 0f), new Vector3(rect_viewableArea.x + (float)(i + 1) * x_noteLinePadding, rect_viewableArea.y + rect_viewableArea.height, 0f));
+			vec_line.AddColLine(0, i, new Vector3(rect_viewableArea.x + (i + 1) * x_noteLinePadding, rect_viewableArea.y, 0f), new Vector3(rect_viewableArea.x + (i + 1) * x_noteLinePadding, rect_viewableArea.y + rect_viewableArea.height, 0f));
 		}
-		for (int j = 0; j < 6; j++)
+		for (int j = 0; j < i_viewableRows; j++)
 		{
-			vec_line.AddRowLine(0, j, new Vector3(rect_viewableArea.x, rect_viewableArea.y - (float)(j + 1) * y_noteLinePadding, 0f), new Vector3(rect_viewableArea.x + gridViewSize.x, rect_viewableArea.y - (float)(j + 1) * y_noteLinePadding, 0f));
+			vec_line.AddRowLine(0, j, new Vector3(rect_viewableArea.x, rect_viewableArea.y - (j + 1) * y_noteLinePadding, 0f), new Vector3(rect_viewableArea.x + gridViewSize.x, rect_viewableArea.y - (j + 1) * y_noteLinePadding, 0f));
 		}
 		m_playBar.MakeButton();
-		Vector3 vector = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
-		Vector2 v = new Vector2(x_noteLinePadding, rect_viewableArea.height);
-		m_playBar.SetPositionAndScale(vector, v, JwQuad.Side.TopLeft);
+		Vector3 barPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
+		Vector2 barScale = new Vector2(x_noteLinePadding, rect_viewableArea.height);
+		m_playBar.SetPositionAndScale(barPosition, barScale, JwQuad.Side.TopLeft);
 		m_frameManager.SetViewArea(rect_viewableArea);
 		m_frameManager.SetFrameSize(new Vector2(x_noteLinePadding, y_noteLinePadding));
 		Vector3 pivotPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
 		// Markers are pooled for the 16 by 6 visible cells only, anchored at the grid's top-left
 		// corner.
-		m_markerPool.MakeMarkerPool(16, 6, pivotPosition, new Vector2(x_noteLinePadding, y_noteLinePadding));
+		m_markerPool.MakeMarkerPool(i_viewableColumns, i_viewableRows, pivotPosition, new Vector2(x_noteLinePadding, y_noteLinePadding));
 	}
 
 	private void Update()
