@@ -15,7 +15,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	public const int i_viewableColumns = 16;
 
-	private int i_curPlayBarRowId;
+	private int i_curPlayBarColId;
 
 	private float m_screenWidth;
 
@@ -198,7 +198,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		Vector2 scale = m_playBar.GetScale();
 		// The bar's x is its column index times the bar width, shifted by the scroll sum so it
 		// scrolls with the grid.
-		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * (float)i_curPlayBarRowId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
+		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * i_curPlayBarColId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
 		m_playBar.SetPositionAndScale(pivotPosition, scale, JwQuad.Side.TopLeft);
 	}
 
@@ -320,11 +320,11 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		}
 	}
 
-	public void SetPlayBarPosition(int rowIdx)
+	public void SetPlayBarPosition(int colIdx)
 	{
-		i_curPlayBarRowId = rowIdx;
+		i_curPlayBarColId = colIdx;
 		Vector2 scale = m_playBar.GetScale();
-		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * (float)i_curPlayBarRowId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
+		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * i_curPlayBarColId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
 		m_playBar.SetPosition(pivotPosition);
 	}
 
@@ -335,13 +335,13 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	private IEnumerator PlayTimelineBarStart()
 	{
-		float xPerBpm = 0f;
-		int oldIdx = i_curPlayBarRowId;
-		int curIdx = i_curPlayBarRowId;
+		float elapsed = 0f;
+		int oldIdx = i_curPlayBarColId;
+		int curIdx = i_curPlayBarColId;
 		while (m_bCurPlay)
 		{
-			xPerBpm += Time.deltaTime;
-			float xpos = Mathf.Round(xPerBpm * 4f) + (float)i_curPlayBarRowId;
+			elapsed += Time.deltaTime;
+			float xpos = Mathf.Round(elapsed * 4f) + i_curPlayBarColId;
 			curIdx = (int)xpos;
 			if (curIdx != oldIdx)
 			{
