@@ -158,8 +158,6 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	private void Update()
 	{
-		int rowSimple = GetFrameManager().GetRowSimple(0f, 0f);
-		int colSimple = GetFrameManager().GetColSimple(0f, 0f);
 		vec_line.ZoomIn(41, 8, JwNoteViewTouch.zoomPinch);
 		m_markerPool.ZoomIn(41, 8, JwNoteViewTouch.zoomPinch);
 		DrawLine();
@@ -184,8 +182,8 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	public void ScrollToPositionIdx(int _idx, int _idy)
 	{
-		Vector2 vector = m_frameManager.GetFrameSize();
-		JwNoteViewTouch.sum_scroll_Delta = new Vector3(vector.x * (float)_idx, (0f - vector.y) * (float)_idy);
+		Vector2 frameSize = m_frameManager.GetFrameSize();
+		JwNoteViewTouch.sum_scroll_Delta = new Vector3(frameSize.x * _idx, (0f - frameSize.y) * _idy);
 	}
 
 	public void DrawLine()
@@ -264,15 +262,15 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	private bool IsRowMaximum(int colId)
 	{
-		int num = 0;
+		int noteCount = 0;
 		for (int i = 0; i < m_instrumentManager.GetKeyMaxLength(); i++)
 		{
 			if (GetFrameManager().GetFrame(i, colId) != null)
 			{
-				num++;
+				noteCount++;
 			}
 		}
-		if (num >= 10)
+		if (noteCount >= 10)
 		{
 			return true;
 		}
@@ -365,18 +363,18 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	{
 		if (history.Count > 0)
 		{
-			JwNoteLineCommand value = history.Last.Value;
-			if (value.commandName == JwNoteLineCommandName.Add)
+			JwNoteLineCommand command = history.Last.Value;
+			if (command.commandName == JwNoteLineCommandName.Add)
 			{
-				value.commandName = JwNoteLineCommandName.Remove;
+				command.commandName = JwNoteLineCommandName.Remove;
 			}
-			else if (value.commandName == JwNoteLineCommandName.Remove)
+			else if (command.commandName == JwNoteLineCommandName.Remove)
 			{
-				value.commandName = JwNoteLineCommandName.Add;
+				command.commandName = JwNoteLineCommandName.Add;
 			}
-			redoList.AddFirst(value);
+			redoList.AddFirst(command);
 			history.RemoveLast();
-			ProcessUndoRedo(value);
+			ProcessUndoRedo(command);
 		}
 		return true;
 	}
@@ -401,18 +399,18 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	{
 		if (redoList.Count > 0)
 		{
-			JwNoteLineCommand value = redoList.First.Value;
-			if (value.commandName == JwNoteLineCommandName.Add)
+			JwNoteLineCommand command = redoList.First.Value;
+			if (command.commandName == JwNoteLineCommandName.Add)
 			{
-				value.commandName = JwNoteLineCommandName.Remove;
+				command.commandName = JwNoteLineCommandName.Remove;
 			}
-			else if (value.commandName == JwNoteLineCommandName.Remove)
+			else if (command.commandName == JwNoteLineCommandName.Remove)
 			{
-				value.commandName = JwNoteLineCommandName.Add;
+				command.commandName = JwNoteLineCommandName.Add;
 			}
-			history.AddLast(value);
+			history.AddLast(command);
 			redoList.RemoveFirst();
-			ProcessUndoRedo(value);
+			ProcessUndoRedo(command);
 		}
 		return true;
 	}
@@ -454,14 +452,12 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	public bool SaveAllNoteLocal()
 	{
-		string str = string.Empty;
-		string text = string.Empty;
-		text = Application.persistentDataPath + "/SaveNote/";
-		str = text + GetSaveFileName(string.Empty) + ".txt";
+		string directory = Application.persistentDataPath + "/SaveNote/";
+		string filePath = directory + GetSaveFileName(string.Empty) + ".txt";
 		try
 		{
-			Directory.CreateDirectory(text);
-			StreamWriter streamWriter = new StreamWriter(str, false, Encoding.UTF8);
+			Directory.CreateDirectory(directory);
+			StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.UTF8);
 			streamWriter.BaseStream.Seek(0L, SeekOrigin.Begin);
 			streamWriter.WriteLine(NoteToJson.KeyListToJson(GetKeyList()));
 			streamWriter.Close();
