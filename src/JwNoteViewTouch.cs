@@ -11,9 +11,9 @@ public class JwNoteViewTouch : MonoBehaviour {
 	BoxCollider			view_collider;
 	GameObject			m_MarkerPrefab;
 	JwNoteLine			jwNote;
-	int					maxViewRows			= 6;
+	int					maxViewRows			= JwNoteLine.i_viewableRows;
 	int					maxViewColumns		= 12;
-	int					maxRows				= 88;
+	int					maxRows				= PianoUtil.Idx_maxCount;
 	private static Vector3 old_scroll_DeltaPosition	= Vector3.zero;
 	public static Vector3 scroll_deltaPosition		= Vector3.zero;
 	public static Vector3 sum_scroll_Delta			= Vector3.zero;
@@ -113,7 +113,6 @@ public class JwNoteViewTouch : MonoBehaviour {
 			GuiTest.AddGuiTestString ("position", "position " + pos.x.ToString ());
 			GuiTest.AddGuiTestString ("old_scroll_DeltaPosition", "old_scroll_DeltaPosition " + old_scroll_DeltaPosition.x.ToString ());
 			old_scroll_DeltaPosition = pos;
-			float f = gesture.GetSwipeOrDragAngle ();
 		}
 		m_pre_touchState = TOUCH_STATE_CUSTOM.ON_DRAG_STAY;
 	}
@@ -160,7 +159,6 @@ public class JwNoteViewTouch : MonoBehaviour {
 			// The zoom step is scaled by frame time, so the zoom speed does not depend on frame
 			// rate.
 			float factor = Time.deltaTime * gesture.deltaPinch;
-			Vector3 localScale 		= this.transform.localScale;
 			jwNote.PinchIn (key_row, key_col, factor);
 		}
 	}
@@ -168,7 +166,6 @@ public class JwNoteViewTouch : MonoBehaviour {
 	void On_PinchOut(Gesture gesture){
 		if (gesture.pickObject != null && gesture.pickObject.GetComponent<JwNoteLine>() != null) {
 			float factor = Time.deltaTime * gesture.deltaPinch;
-			Vector3 localScale 		= this.transform.localScale;
 			jwNote.PinchIn (0, 0, -factor);
 		}
 
@@ -241,14 +238,14 @@ public class JwNoteViewTouch : MonoBehaviour {
 		y_sidePadding = sizeArea.y/maxViewColumns;
 
 		jwNote = gameObject.transform.GetComponent<JwNoteLine>();
-		Rect t_view = jwNote.GetViewArea ();
+		Rect viewArea = jwNote.GetViewArea ();
 		// A collider is added only if none is assigned. It is sized to the note view area so
 		// touches on the grid resolve to this object.
 		if (view_collider == null){
 			view_collider = this.gameObject.AddComponent<BoxCollider> ();
 		}
-		view_collider.center = new Vector3(t_view.center.x, t_view.center.y, 1);
-		view_collider.size = new Vector3 (t_view.width, t_view.height, 1);
+		view_collider.center = new Vector3(viewArea.center.x, viewArea.center.y, 1);
+		view_collider.size = new Vector3 (viewArea.width, viewArea.height, 1);
 
 
 	}
