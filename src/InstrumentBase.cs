@@ -9,7 +9,7 @@ public abstract class InstrumentBase : MonoBehaviour {
     protected int maxKey;
     public int MaxKey { get{ return maxKey; } }
     // 악기 초기화
-    public abstract void InitIntrument();
+    public abstract void InitInstrument();
     // 데모로 연주
     public abstract void PlayKey(int ikey);
     // 인게임에서 연주

@@ -58,7 +58,7 @@ public class InstrumentManager : MonoBehaviour {
         m_instrumentStyle = instrumentStyle;
         for (int i = 0; i < m_curIntrument.Length; i++)
         {
-            m_curIntrument[i].InitIntrument();
+            m_curIntrument[i].InitInstrument();
         }
 
         if (JwNoteLine.Instance != null)
@@ -89,12 +89,12 @@ public class InstrumentManager : MonoBehaviour {
     {
         // Sound defaults to on when the "music_on" preference was never saved; only an explicit 0
         // mutes.
-        int _turnOnOff = 1;
+        int musicOn = 1;
         if (PlayerPrefs.HasKey("music_on"))
         {
-            _turnOnOff = PlayerPrefs.GetInt("music_on");
+            musicOn = PlayerPrefs.GetInt("music_on");
         }
-        if (_turnOnOff == 0) return;
+        if (musicOn == 0) return;
 
         // Unlike the other calls there is no empty-array check and a -1 row is passed on; instIdx
         // and partIdx are not used.

@@ -13,7 +13,7 @@ public class Piano : InstrumentBase
 
     private AudioSource[] m_keys;
 
-    public override void InitIntrument()
+    public override void InitInstrument()
     {
         maxKey = PianoUtil.Idx_maxCount;
         if (m_keys != null)
