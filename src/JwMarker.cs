@@ -21,7 +21,7 @@ public class JwMarker : JwQuad
         get { return m_origin; }
     }
 
-    public void SetOrignPosition(Vector2 origin)
+    public void SetOriginPosition(Vector2 origin)
     {
         m_origin = origin;
     }

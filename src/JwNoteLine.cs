@@ -248,7 +248,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		mListKey.Add(new JwKey(rowId, colId, 60));
 		JwMarker marker = GetMarkerPool().GetMarker(rowId, colId);
 		Rect frameRect = GetFrameManager().GetFrame(rowId, colId).frameRect;
-		marker.SetOrignPosition(new Vector2(frameRect.x, frameRect.y));
+		marker.SetOriginPosition(new Vector2(frameRect.x, frameRect.y));
 		curCommand = new JwNoteLineCommand(0, rowId, colId, JwNoteLineCommandName.Add);
 		if (bSave)
 		{
