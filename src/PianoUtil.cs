@@ -12,23 +12,23 @@ public class PianoUtil
         // returns null.
         if (noteName_normal.IndexOf(step.ToUpper()) > -1)
         {
-            int tmpIndex = noteName_normal.IndexOf(step.ToUpper());
-            if (tmpIndex + alter >= 0 && tmpIndex + alter < noteName_normal.Count)
+            int stepIndex = noteName_normal.IndexOf(step.ToUpper());
+            if (stepIndex + alter >= 0 && stepIndex + alter < noteName_normal.Count)
             {
                 // Result puts the octave before the note name, e.g. "4C#".
-                return octave + noteName_normal[tmpIndex + alter];
+                return octave + noteName_normal[stepIndex + alter];
             }
-            else if (tmpIndex + alter < 0)
+            else if (stepIndex + alter < 0)
             {
-                int tmp = noteName_normal.Count + (tmpIndex + alter);
+                int noteIndex = noteName_normal.Count + (stepIndex + alter);
                 octave--;
-                return octave + noteName_normal[tmp];
+                return octave + noteName_normal[noteIndex];
             }
-            else if (tmpIndex + alter >= noteName_normal.Count)
+            else if (stepIndex + alter >= noteName_normal.Count)
             {
-                int tmp = (tmpIndex + alter) - noteName_normal.Count;
+                int noteIndex = (stepIndex + alter) - noteName_normal.Count;
                 octave++;
-                return octave + noteName_normal[tmp];
+                return octave + noteName_normal[noteIndex];
             }
         }
         return null;
@@ -42,8 +42,8 @@ public class PianoUtil
         // rejected.
         if (rowId < Idx_maxCount)
         {
-            int tmpIdx = (rowId + Idx_start) % noteName_normal.Count;
-            return noteName_normal[tmpIdx];
+            int noteIndex = (rowId + Idx_start) % noteName_normal.Count;
+            return noteName_normal[noteIndex];
         }
         return null;
     }
