@@ -15,7 +15,7 @@ namespace Mid2BMS
 		List<BMSObject> m_listBmo = new List<BMSObject> ();
 		Dictionary<string, AudioSource> dic_Audio = new Dictionary<string, AudioSource> ();
 
-		BMSParser sample_bmsparser;
+		BMSParser bmsParser;
 
 		/// <summary>
 		/// Compatibility jamo (U+3131–U+3163). The order must match ChoSungEng, because lookups
@@ -282,19 +282,19 @@ namespace Mid2BMS
 
 		public void LoadFile (string fileName, System.Action delFunc)
 		{
-			sample_bmsparser = this.gameObject.GetComponent<BMSParser> ();
-			if (sample_bmsparser == null) { 
-				sample_bmsparser = this.gameObject.AddComponent<BMSParser> (); 
+			bmsParser = this.gameObject.GetComponent<BMSParser> ();
+			if (bmsParser == null) { 
+				bmsParser = this.gameObject.AddComponent<BMSParser> (); 
 			}
-			sample_bmsparser.BMSLoadFile (fileName, delegate() {
+			bmsParser.BMSLoadFile (fileName, delegate() {
 			});
 
 			// The list is read as soon as the call returns, so it holds only what BMSLoadFile has
 			// filled in by then.
-			m_listBmo = sample_bmsparser.Getm_listBmo ();
+			m_listBmo = bmsParser.Getm_listBmo ();
 
 			// The BPM is truncated to a whole number before use.
-			bpm = new Frac (60, (long)sample_bmsparser.BPM);
+			bpm = new Frac (60, (long)bmsParser.BPM);
 
 			// A bar is four beats. At 120 BPM, 60/120 gives 0.5 s per beat and 2.0 s per bar.
 			barTime = 4.0f * (double)bpm;
@@ -305,10 +305,10 @@ namespace Mid2BMS
 
 		public BMSParser GetBMSParser ()
 		{
-			if (sample_bmsparser == null) {
+			if (bmsParser == null) {
 				return null;
 			}
-			return sample_bmsparser;
+			return bmsParser;
 		}
 
 		/// <summary>
@@ -557,18 +557,18 @@ namespace Mid2BMS
 		}
 
 		// 오디오 이름에 해당하는 오브젝트 재생시간 리턴
-		float GetAudioPlayTime (string idx)
+		float GetAudioPlayTime (string audioName)
 		{
 			// Returns -1 when no sources are stored or the name is missing, because the lookup
 			// exception is swallowed.
 			if (dic_Audio.Count > 0) {
-				AudioSource a = null;
+				AudioSource source = null;
 				try {
-					a = dic_Audio [idx];
+					source = dic_Audio [audioName];
 				} catch {
 				}
-				if (a != null) {
-					return a.time;
+				if (source != null) {
+					return source.time;
 				}
 			}
 			return -1;
