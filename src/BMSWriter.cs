@@ -11,12 +11,12 @@ public class BMSWriter
     {
     }
 
-    public void AddBPMValue(int Bpm)
+    public void AddBPMValue(int bpm)
     {
         // Clamps to 0–1000: 1500 is stored as "1000", -5 as "0".
-        int v = Math.Min(1000, Bpm);
-        v = Math.Max(0, v);
-        SafeAddBMSHeaderDic(GetBPMKey(), v.ToString());
+        int clampedBpm = Math.Min(1000, bpm);
+        clampedBpm = Math.Max(0, clampedBpm);
+        SafeAddBMSHeaderDic(GetBPMKey(), clampedBpm.ToString());
     }
 
     private string GetBPMKey()
