@@ -19,8 +19,6 @@ public class MusicXmlLoaderHelper : MonoBehaviour
 
     public IEnumerator LoadXml_LocalDevice(string fileName)
     {
-        string filePath = string.Empty;
-
         // fileName has no extension: Resources.Load takes the path without one. The asset must
         // exist, since Load returns null otherwise.
         TextAsset textBundle = (TextAsset)Resources.Load("MusicXml/" + fileName);
