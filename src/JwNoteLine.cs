@@ -113,7 +113,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		mRoot = NGUITools.FindInParents<UIRoot>(base.gameObject);
 		// Screen width scaled into UIRoot units so that grid math uses the same units as the NGUI
 		// active height.
-		m_screenWidth = (float)Screen.width * ((float)mRoot.activeHeight / (float)Screen.height);
+		m_screenWidth = Screen.width * ((float)mRoot.activeHeight / Screen.height);
 		m_screenHeight = mRoot.activeHeight;
 		vec_line = new JwVecLineMgr();
 		m_frameManager = new FrameManager();

@@ -228,7 +228,7 @@ public class JwNoteViewTouch : MonoBehaviour {
 		UIRoot uiRoot 	= NGUITools.FindInParents<UIRoot> (gameObject);
 		// Converts the screen width into NGUI virtual units, which keeps the aspect ratio at the
 		// root's fixed activeHeight.
-		m_screenWidth	= Screen.width * ((float)uiRoot.activeHeight / (float)Screen.height);
+		m_screenWidth	= Screen.width * ((float)uiRoot.activeHeight / Screen.height);
 		m_screenHeight	= uiRoot.activeHeight;
 
 		float toolbarW	= m_screenWidth / JwToolBar.ToolbarBtnCnt;
