@@ -15,7 +15,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	public const int i_viewableColumns = 16;
 
-	private int i_curPlayBarRowId;
+	private int i_curPlayBarColId;
 
 	private float m_screenWidth;
 
@@ -113,7 +113,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		mRoot = NGUITools.FindInParents<UIRoot>(base.gameObject);
 		// Screen width scaled into UIRoot units so that grid math uses the same units as the NGUI
 		// active height.
-		m_screenWidth = (float)Screen.width * ((float)mRoot.activeHeight / (float)Screen.height);
+		m_screenWidth = Screen.width * ((float)mRoot.activeHeight / Screen.height);
 		m_screenHeight = mRoot.activeHeight;
 		vec_line = new JwVecLineMgr();
 		m_frameManager = new FrameManager();
@@ -122,44 +122,42 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		m_touchChecker = base.gameObject.AddComponent<JwNoteViewTouch>();
 		// Half of one instrument-bar cell width is taken off the grid height for the bar below the
 		// grid.
-		float num = m_screenWidth / JwInstBar.maxRows * 0.5f;
-		gridViewSize = new Vector2(m_screenWidth, m_screenHeight - num);
-		float num2 = gridViewSize.x / 16f;
-		float num3 = gridViewSize.y / 6f;
+		float instBarHalfCell = m_screenWidth / JwInstBar.maxRows * 0.5f;
+		gridViewSize = new Vector2(m_screenWidth, m_screenHeight - instBarHalfCell);
+		float columnWidth = gridViewSize.x / i_viewableColumns;
+		float rowHeight = gridViewSize.y / i_viewableRows;
 		// Rect height is negative because the grid grows downward from its top-left corner; the
 		// top half-row is left for the timeline button.
-		rect_viewableArea = new Rect(- m_screenWidth / 2f, m_screenHeight / 2f - num3 * 0.5f, gridViewSize.x, -gridViewSize.y + num3 * 0.5f);
-		x_noteLinePadding = num2;
+		rect_viewableArea = new Rect(- m_screenWidth / 2f, m_screenHeight / 2f - rowHeight * 0.5f, gridViewSize.x, -gridViewSize.y + rowHeight * 0.5f);
+		x_noteLinePadding = columnWidth;
 		// Negated because the rect height is negative, so row padding comes out positive.
-		y_noteLinePadding = 0f - rect_viewableArea.height / 6f;
+		y_noteLinePadding = 0f - rect_viewableArea.height / i_viewableRows;
 		m_btnCustomTiled = m_TimelineBtn.GetComponent<UISprite>();
 		// The timeline button sits in the half-row strip above the grid and spans its full width.
-		m_TimelineBtn.transform.localPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y + num3 * 0.5f, 0f);
-		m_TimelineBtn.transform.localScale = new Vector3(rect_viewableArea.width, num3 * 0.5f, 1f);
-		for (int i = 0; i < 16; i++)
+		m_TimelineBtn.transform.localPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y + rowHeight * 0.5f, 0f);
+		m_TimelineBtn.transform.localScale = new Vector3(rect_viewableArea.width, rowHeight * 0.5f, 1f);
+		for (int i = 0; i < i_viewableColumns; i++)
 		{
-			vec_line.AddColLine(0, i, new Vector3(rect_viewableArea.x + (float)(i + 1) * x_noteLinePadding, rect_viewableArea.y, 0f), new Vector3(rect_viewableArea.x + (float)(i + 1) * x_noteLinePadding, rect_viewableArea.y + rect_viewableArea.height, 0f));
+			vec_line.AddColLine(0, i, new Vector3(rect_viewableArea.x + (i + 1) * x_noteLinePadding, rect_viewableArea.y, 0f), new Vector3(rect_viewableArea.x + (i + 1) * x_noteLinePadding, rect_viewableArea.y + rect_viewableArea.height, 0f));
 		}
-		for (int j = 0; j < 6; j++)
+		for (int j = 0; j < i_viewableRows; j++)
 		{
-			vec_line.AddRowLine(0, j, new Vector3(rect_viewableArea.x, rect_viewableArea.y - (float)(j + 1) * y_noteLinePadding, 0f), new Vector3(rect_viewableArea.x + gridViewSize.x, rect_viewableArea.y - (float)(j + 1) * y_noteLinePadding, 0f));
+			vec_line.AddRowLine(0, j, new Vector3(rect_viewableArea.x, rect_viewableArea.y - (j + 1) * y_noteLinePadding, 0f), new Vector3(rect_viewableArea.x + gridViewSize.x, rect_viewableArea.y - (j + 1) * y_noteLinePadding, 0f));
 		}
 		m_playBar.MakeButton();
-		Vector3 vector = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
-		Vector2 v = new Vector2(x_noteLinePadding, rect_viewableArea.height);
-		m_playBar.SetPositionAndScale(vector, v, JwQuad.Side.TopLeft);
+		Vector3 barPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
+		Vector2 barScale = new Vector2(x_noteLinePadding, rect_viewableArea.height);
+		m_playBar.SetPositionAndScale(barPosition, barScale, JwQuad.Side.TopLeft);
 		m_frameManager.SetViewArea(rect_viewableArea);
 		m_frameManager.SetFrameSize(new Vector2(x_noteLinePadding, y_noteLinePadding));
 		Vector3 pivotPosition = new Vector3(rect_viewableArea.x, rect_viewableArea.y, 0f);
 		// Markers are pooled for the 16 by 6 visible cells only, anchored at the grid's top-left
 		// corner.
-		m_markerPool.MakeMarkerPool(16, 6, pivotPosition, new Vector2(x_noteLinePadding, y_noteLinePadding));
+		m_markerPool.MakeMarkerPool(i_viewableColumns, i_viewableRows, pivotPosition, new Vector2(x_noteLinePadding, y_noteLinePadding));
 	}
 
 	private void Update()
 	{
-		int rowSimple = GetFrameManager().GetRowSimple(0f, 0f);
-		int colSimple = GetFrameManager().GetColSimple(0f, 0f);
 		vec_line.ZoomIn(41, 8, JwNoteViewTouch.zoomPinch);
 		m_markerPool.ZoomIn(41, 8, JwNoteViewTouch.zoomPinch);
 		DrawLine();
@@ -184,8 +182,8 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 
 	public void ScrollToPositionIdx(int _idx, int _idy)
 	{
-		Vector2 vector = m_frameManager.GetFrameSize();
-		JwNoteViewTouch.sum_scroll_Delta = new Vector3(vector.x * (float)_idx, (0f - vector.y) * (float)_idy);
+		Vector2 frameSize = m_frameManager.GetFrameSize();
+		JwNoteViewTouch.sum_scroll_Delta = new Vector3(frameSize.x * _idx, (0f - frameSize.y) * _idy);
 	}
 
 	public void DrawLine()
@@ -198,7 +196,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		Vector2 scale = m_playBar.GetScale();
 		// The bar's x is its column index times the bar width, shifted by the scroll sum so it
 		// scrolls with the grid.
-		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * (float)i_curPlayBarRowId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
+		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * i_curPlayBarColId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
 		m_playBar.SetPositionAndScale(pivotPosition, scale, JwQuad.Side.TopLeft);
 	}
 
@@ -250,7 +248,7 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		mListKey.Add(new JwKey(rowId, colId, 60));
 		JwMarker marker = GetMarkerPool().GetMarker(rowId, colId);
 		Rect frameRect = GetFrameManager().GetFrame(rowId, colId).frameRect;
-		marker.SetOrignPosition(new Vector2(frameRect.x, frameRect.y));
+		marker.SetOriginPosition(new Vector2(frameRect.x, frameRect.y));
 		curCommand = new JwNoteLineCommand(0, rowId, colId, JwNoteLineCommandName.Add);
 		if (bSave)
 		{
@@ -264,15 +262,15 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	private bool IsRowMaximum(int colId)
 	{
-		int num = 0;
+		int noteCount = 0;
 		for (int i = 0; i < m_instrumentManager.GetKeyMaxLength(); i++)
 		{
 			if (GetFrameManager().GetFrame(i, colId) != null)
 			{
-				num++;
+				noteCount++;
 			}
 		}
-		if (num >= 10)
+		if (noteCount >= 10)
 		{
 			return true;
 		}
@@ -320,11 +318,11 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 		}
 	}
 
-	public void SetPlayBarPosition(int rowIdx)
+	public void SetPlayBarPosition(int colIdx)
 	{
-		i_curPlayBarRowId = rowIdx;
+		i_curPlayBarColId = colIdx;
 		Vector2 scale = m_playBar.GetScale();
-		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * (float)i_curPlayBarRowId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
+		Vector3 pivotPosition = new Vector3(rect_viewableArea.x + scale.x * i_curPlayBarColId - JwNoteViewTouch.sum_scroll_Delta.x, rect_viewableArea.y, 0f);
 		m_playBar.SetPosition(pivotPosition);
 	}
 
@@ -335,13 +333,13 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	private IEnumerator PlayTimelineBarStart()
 	{
-		float xPerBpm = 0f;
-		int oldIdx = i_curPlayBarRowId;
-		int curIdx = i_curPlayBarRowId;
+		float elapsed = 0f;
+		int oldIdx = i_curPlayBarColId;
+		int curIdx = i_curPlayBarColId;
 		while (m_bCurPlay)
 		{
-			xPerBpm += Time.deltaTime;
-			float xpos = Mathf.Round(xPerBpm * 4f) + (float)i_curPlayBarRowId;
+			elapsed += Time.deltaTime;
+			float xpos = Mathf.Round(elapsed * 4f) + i_curPlayBarColId;
 			curIdx = (int)xpos;
 			if (curIdx != oldIdx)
 			{
@@ -365,18 +363,18 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	{
 		if (history.Count > 0)
 		{
-			JwNoteLineCommand value = history.Last.Value;
-			if (value.commandName == JwNoteLineCommandName.Add)
+			JwNoteLineCommand command = history.Last.Value;
+			if (command.commandName == JwNoteLineCommandName.Add)
 			{
-				value.commandName = JwNoteLineCommandName.Remove;
+				command.commandName = JwNoteLineCommandName.Remove;
 			}
-			else if (value.commandName == JwNoteLineCommandName.Remove)
+			else if (command.commandName == JwNoteLineCommandName.Remove)
 			{
-				value.commandName = JwNoteLineCommandName.Add;
+				command.commandName = JwNoteLineCommandName.Add;
 			}
-			redoList.AddFirst(value);
+			redoList.AddFirst(command);
 			history.RemoveLast();
-			ProcessUndoRedo(value);
+			ProcessUndoRedo(command);
 		}
 		return true;
 	}
@@ -401,18 +399,18 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	{
 		if (redoList.Count > 0)
 		{
-			JwNoteLineCommand value = redoList.First.Value;
-			if (value.commandName == JwNoteLineCommandName.Add)
+			JwNoteLineCommand command = redoList.First.Value;
+			if (command.commandName == JwNoteLineCommandName.Add)
 			{
-				value.commandName = JwNoteLineCommandName.Remove;
+				command.commandName = JwNoteLineCommandName.Remove;
 			}
-			else if (value.commandName == JwNoteLineCommandName.Remove)
+			else if (command.commandName == JwNoteLineCommandName.Remove)
 			{
-				value.commandName = JwNoteLineCommandName.Add;
+				command.commandName = JwNoteLineCommandName.Add;
 			}
-			history.AddLast(value);
+			history.AddLast(command);
 			redoList.RemoveFirst();
-			ProcessUndoRedo(value);
+			ProcessUndoRedo(command);
 		}
 		return true;
 	}
@@ -454,14 +452,12 @@ public class JwNoteLine : MonoBehaviour, interfaceCommand
 	/// </summary>
 	public bool SaveAllNoteLocal()
 	{
-		string str = string.Empty;
-		string text = string.Empty;
-		text = Application.persistentDataPath + "/SaveNote/";
-		str = text + GetSaveFileName(string.Empty) + ".txt";
+		string directory = Application.persistentDataPath + "/SaveNote/";
+		string filePath = directory + GetSaveFileName(string.Empty) + ".txt";
 		try
 		{
-			Directory.CreateDirectory(text);
-			StreamWriter streamWriter = new StreamWriter(str, false, Encoding.UTF8);
+			Directory.CreateDirectory(directory);
+			StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.UTF8);
 			streamWriter.BaseStream.Seek(0L, SeekOrigin.Begin);
 			streamWriter.WriteLine(NoteToJson.KeyListToJson(GetKeyList()));
 			streamWriter.Close();
