@@ -31,7 +31,7 @@ public class DragObject : MonoBehaviour
         enabled = true;
     }
 
-    public void SetDisenable()
+    public void SetDisable()
     {
         enabled = false;
     }

@@ -597,7 +597,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             if (obj.Value.GetDragObject != null)
             {
-                obj.Value.GetDragObject.SetDisenable();
+                obj.Value.GetDragObject.SetDisable();
             }
         }
     }
