@@ -1066,7 +1066,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         // in that case.
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstatiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject btnObj = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
         btnObj.transform.SetParent(tileObjectParentObj.transform);
         btnObj.transform.localScale = new Vector3(1, 2f, 1);      
@@ -1077,7 +1077,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         if (objectScale.x == objectScale.y && !IsPresetTile(itemId) && !btnObj.name.Contains("road") && !btnObj.name.Contains("quest"))
         {
             //착지용 평지 생성
-            GameObject floorObj = InstatiateGameObject("Floor_Grass_" + objectScale.x + "x" + objectScale.y);
+            GameObject floorObj = InstantiateGameObject("Floor_Grass_" + objectScale.x + "x" + objectScale.y);
             floorObj.transform.parent = btnObj.transform;
             float ratio = 0.0523f;
             if (objectScale.x == 1)
@@ -1184,7 +1184,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     {
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstatiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject btnObj = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
         btnObj.transform.SetParent(tileObjectParentObj.transform);
         btnObj.transform.localScale = new Vector3(1, 2f, 1);
@@ -1396,10 +1396,9 @@ public class TileMgr : SingletonGameObject<TileMgr>
     #endregion
 
     #region AssetBundle 부분
-    public static GameObject InstatiateGameObject(string assetName)
+    public static GameObject InstantiateGameObject(string assetName)
     {
-        var gameObject = InstantiateGameObjectDevice("tile_object_bundle", assetName);
-        return gameObject;
+        return InstantiateGameObjectDevice("tile_object_bundle", assetName);
     }
 
     public static GameObject InstantiateGameObjectDevice(string assetBundleName, string assetName)
