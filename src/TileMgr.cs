@@ -351,7 +351,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         CurSelectZoneID = zoneId;
         if (!dicZoneId.ContainsKey(zoneId)) return;
 
-        Vector2 _pos = Vector2.zero;
+        Vector2 pos = Vector2.zero;
         Vector2 scale = Vector2.zero;
 
         int curitemUId = GetUIdByZoneId(zoneId);
@@ -365,22 +365,22 @@ public class TileMgr : SingletonGameObject<TileMgr>
         }
         // Reads dicPreset even when the key is missing, so a full zone (int.MinValue unique id)
         // throws here.
-        _pos = new Vector2(dicPreset[curitemUId].Position_x, dicPreset[curitemUId].Position_y);
+        pos = new Vector2(dicPreset[curitemUId].Position_x, dicPreset[curitemUId].Position_y);
         scale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
-        GameObject tileObj = AddObject(curitemUId, itemId, _pos, null, 1, zoneId);
+        GameObject newObject = AddObject(curitemUId, itemId, pos, null, 1, zoneId);
 
         CurSelectZoneID = zoneId;
         CurSelectUID = curitemUId;
-        curMakingObj = tileObj.GetComponent<ObjectOnTile>();
+        curMakingObj = newObject.GetComponent<ObjectOnTile>();
         curMakingObj.ChangeAlphaObj();
 
 
-        if (tileObj.GetComponent<DragObject>() != null)
+        if (newObject.GetComponent<DragObject>() != null)
         {
-            tileObj.GetComponent<DragObject>().enabled = false;
+            newObject.GetComponent<DragObject>().enabled = false;
         }
         // Points the camera at the new object using its preset position and size.
-        SingletonGameObject<InGameManager>.Instance.LookupCamera.LookupTile(tileObj.transform, _pos.x, _pos.y,scale.x, scale.y);
+        SingletonGameObject<InGameManager>.Instance.LookupCamera.LookupTile(newObject.transform, pos.x, pos.y,scale.x, scale.y);
     }
 
     void CastRay()
@@ -792,7 +792,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         List<QuestMapPresetData> curPresetList = dicQuestPreset[mapIndex];
         for (int i = 0; i < curPresetList.Count; i++)
         {
-            GameObject tileObj = AddQuestObject(
+            GameObject newObject = AddQuestObject(
                 curPresetList[i].Uid,
                 curPresetList[i].Id,
                 new Vector2(curPresetList[i].Position_x, curPresetList[i].Position_y),
@@ -802,7 +802,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
             if (!dicQuestObjectOnTiles.ContainsKey(curPresetList[i].Uid))
             {
-                dicQuestObjectOnTiles.Add(curPresetList[i].Uid, tileObj.GetComponent<ObjectOnTile>());
+                dicQuestObjectOnTiles.Add(curPresetList[i].Uid, newObject.GetComponent<ObjectOnTile>());
             }
         }
 
@@ -1066,19 +1066,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
         // in that case.
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject newObject = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
-        btnObj.transform.SetParent(tileObjectParentObj.transform);
-        btnObj.transform.localScale = new Vector3(1, 2f, 1);      
+        newObject.transform.SetParent(tileObjectParentObj.transform);
+        newObject.transform.localScale = new Vector3(1, 2f, 1);      
         Vector2 objectScale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
 
         // Only square, non-preset objects whose resource name has neither "road" nor "quest" get a
         // grass floor; sizes other than 1, 2 or 3 get a floor with default transform values.
-        if (objectScale.x == objectScale.y && !IsPresetTile(itemId) && !btnObj.name.Contains("road") && !btnObj.name.Contains("quest"))
+        if (objectScale.x == objectScale.y && !IsPresetTile(itemId) && !newObject.name.Contains("road") && !newObject.name.Contains("quest"))
         {
             //착지용 평지 생성
             GameObject floorObj = InstantiateGameObject("Floor_Grass_" + objectScale.x + "x" + objectScale.y);
-            floorObj.transform.parent = btnObj.transform;
+            floorObj.transform.parent = newObject.transform;
             float ratio = 0.0523f;
             if (objectScale.x == 1)
             {
@@ -1134,19 +1134,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
             }
         }
 
-        if (btnObj.GetComponent<ObjectOnTile>() == null)
+        if (newObject.GetComponent<ObjectOnTile>() == null)
         {
-            btnObj.AddComponent<ObjectOnTile>();
+            newObject.AddComponent<ObjectOnTile>();
         }
-        if (btnObj.GetComponent<DragObject>() == null)
+        if (newObject.GetComponent<DragObject>() == null)
         {
-            btnObj.AddComponent<DragObject>();
+            newObject.AddComponent<DragObject>();
         }
-        if (btnObj.GetComponent<TileObjectScaler>() == null)
+        if (newObject.GetComponent<TileObjectScaler>() == null)
         {
-            btnObj.AddComponent<TileObjectScaler>();
+            newObject.AddComponent<TileObjectScaler>();
         }
-        obj = btnObj.GetComponent<ObjectOnTile>();
+        obj = newObject.GetComponent<ObjectOnTile>();
         obj.SetItemUID(UId);
         obj.SetItemId(itemId);
         obj.SetItemZoneId(zoneId);
@@ -1177,46 +1177,46 @@ public class TileMgr : SingletonGameObject<TileMgr>
                 }
             }
         }
-        return btnObj;
+        return newObject;
     }
 
     public GameObject AddQuestObject(int UId, int itemId, Vector2 worldPosIdx, ObjectOnTile obj, int level = 1, QuestMapPresetData data = null)
     {
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject newObject = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
-        btnObj.transform.SetParent(tileObjectParentObj.transform);
-        btnObj.transform.localScale = new Vector3(1, 2f, 1);
+        newObject.transform.SetParent(tileObjectParentObj.transform);
+        newObject.transform.localScale = new Vector3(1, 2f, 1);
         Vector2 objectScale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
 
-        QuestDragObject obj_drag = null;
+        QuestDragObject questDragObj = null;
 
-        if (btnObj.GetComponent<ObjectOnTile>() == null)
+        if (newObject.GetComponent<ObjectOnTile>() == null)
         {
-            btnObj.AddComponent<ObjectOnTile>();
+            newObject.AddComponent<ObjectOnTile>();
         }
-        if (btnObj.GetComponent<DragObject>() != null)
+        if (newObject.GetComponent<DragObject>() != null)
         {
             if (GameSceneChanger.CurUISceneState != CheckUISceneState.EDITOR)
-                btnObj.GetComponent<DragObject>().enabled = false;
+                newObject.GetComponent<DragObject>().enabled = false;
         }
-        if (btnObj.GetComponent<QuestDragObject>() == null)
+        if (newObject.GetComponent<QuestDragObject>() == null)
         {
-            obj_drag = btnObj.AddComponent<QuestDragObject>();
+            questDragObj = newObject.AddComponent<QuestDragObject>();
         }
         else
         {
-            obj_drag = btnObj.GetComponent<QuestDragObject>();
+            questDragObj = newObject.GetComponent<QuestDragObject>();
         }
 
         if (data != null)
         {
-            obj_drag.actIdx = data.Unlock_lv;
-            obj_drag.scoreId = data.Score;
+            questDragObj.actIdx = data.Unlock_lv;
+            questDragObj.scoreId = data.Score;
         }
 
-        obj = btnObj.GetComponent<ObjectOnTile>();
+        obj = newObject.GetComponent<ObjectOnTile>();
         obj.SetItemUID(UId);
         obj.SetItemId(itemId);
         if (data != null)
@@ -1228,7 +1228,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
         obj.ObjectToPosition(worldPosIdx + new Vector2(tileParentObj.transform.localPosition.x, tileParentObj.transform.localPosition.y));
 
-        return btnObj;
+        return newObject;
     }
     /// <summary>
     /// Re-links the object to the tiles at its stored index without checking the tile state;
