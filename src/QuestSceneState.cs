@@ -3,7 +3,6 @@ using System.Collections;
 
 public class QuestSceneState : SceneState
 {
-    ShopPanelUI objPanel;
     TopPanelUI topBarUI;
 
     public QuestSceneState()

@@ -11,8 +11,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public readonly int startLevel = 0;
     public readonly int endLevel = 2;
 
-    private float startScale = 0.9f;
-
     public GameObject tileObj;
     public GameObject tileParentObj;
     public GameObject tileObjectParentObj;
@@ -273,7 +271,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     /// </summary>
     public int GetCurLv(int zoneId)
     {
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -494,7 +491,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public bool CanMakeObj(int zoneId)
     {
 
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -515,7 +511,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     /// </summary>
     public int GetUIdByZoneId(int zoneId)
     {
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -1036,7 +1031,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
                 foreach (ObjectOnTile obj in dicObjectOnTiles.Values)
                 {
                     var objIndex = obj.GetOnTileWorldIndex;
-                    var objIndexScale = obj.GetObjectScale;
 
 
                     if ((int)objIndex.x == i && (int)objIndex.y == j)

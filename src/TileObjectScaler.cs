@@ -3,7 +3,6 @@ using UnityEngine;
 public class TileObjectScaler : MonoBehaviour {
 
     Vector3 startScale;
-    float DelayTime;
     
     void Start()
     {
