@@ -752,9 +752,9 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             if (!dicQuestPreset.ContainsKey(scriptObj.dataArray[i].Zone_id))
             {
-                List<QuestMapPresetData> newIds = new List<QuestMapPresetData>();
-                newIds.Add(scriptObj.dataArray[i]);
-                dicQuestPreset.Add(scriptObj.dataArray[i].Zone_id, newIds);
+                List<QuestMapPresetData> newPresets = new List<QuestMapPresetData>();
+                newPresets.Add(scriptObj.dataArray[i]);
+                dicQuestPreset.Add(scriptObj.dataArray[i].Zone_id, newPresets);
             }
             else
             {
@@ -770,7 +770,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
 
         // A quest index of 0 means no quest objects are shown.
-        if (QuestManager.GetInstance().CurSelectQuestIdx != 0)
+        if (QuestManager.GetInstance().CurSelectQuestIdx != QUEST_ID_RESET_VALUE)
         {
             List<QuestMapPresetData> presetList = dicQuestPreset[QuestManager.GetInstance().CurSelectQuestIdx];
             for (int i = 0; i < presetList.Count; i++)
@@ -809,7 +809,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
     public void HideQuestMapPreset()
     {
-        if (QuestManager.GetInstance().CurSelectQuestIdx == 0) return;
+        if (QuestManager.GetInstance().CurSelectQuestIdx == QUEST_ID_RESET_VALUE) return;
 
         if (!dicQuestPreset.ContainsKey(QuestManager.GetInstance().CurSelectQuestIdx))
         {
@@ -822,7 +822,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
             RemoveQuestObject(presetList[i].Uid, 1);
         }
 
-        QuestManager.GetInstance().CurSelectQuestIdx = 0;
+        QuestManager.GetInstance().CurSelectQuestIdx = QUEST_ID_RESET_VALUE;
     }
     #endregion
 
@@ -974,7 +974,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     {
         // An id whose integer division by 100000 gives 2 (200000 to 299999) counts as a preset
         // tile.
-        return (id / 100000 == 2) ? true : false;
+        return id / 100000 == 2;
     }
     public Tile GetTile(Vector2 worldIdx, int level = 1)
     {
@@ -1018,7 +1018,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public Vector2 GetEmptyPosition()
     {
         Vector2 pos = new Vector2(0, 0);
-        bool check = false;
+        bool isEmpty = false;
 
 
         // Scans x from -7 to 7 and, within each x, y from -7 to 7; only each object's anchor index
@@ -1027,7 +1027,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             for (int j = -7; j <= 7; j++)
             {
-                check = true;
+                isEmpty = true;
                 foreach (ObjectOnTile obj in dicObjectOnTiles.Values)
                 {
                     var objIndex = obj.GetOnTileWorldIndex;
@@ -1035,11 +1035,11 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
                     if ((int)objIndex.x == i && (int)objIndex.y == j)
                     {
-                        check = false;
+                        isEmpty = false;
                     }
                 }
 
-                if (check == true)
+                if (isEmpty)
                 {
                     return new Vector2(i, j);
                 }
