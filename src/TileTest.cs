@@ -51,7 +51,7 @@ public class TileTest : MonoBehaviour
     void LoadPreset()
     {
         SingletonGameObject<TileMgr>.Instance.RemoveAllObject();
-        var mapPreset = Resources.Load<global::MapPreset>("Data/MapPreset");
+        var mapPreset = Resources.Load<MapPreset>("Data/MapPreset");
         for (int i = 0; i < mapPreset.dataArray.Length; i++)
         {
             GameObject obj = SingletonGameObject<TileMgr>.Instance.AddObject(mapPreset.dataArray[i].Uid, mapPreset.dataArray[i].Id, new Vector2(mapPreset.dataArray[i].Position_x, mapPreset.dataArray[i].Position_y), null, 1, mapPreset.dataArray[i].Zone_id, 1);
@@ -70,7 +70,7 @@ public class TileTest : MonoBehaviour
             if (mapPreset.dataArray[i].Zone_id == zoneId)
             {
                 GameObject obj = SingletonGameObject<TileMgr>.Instance.AddQuestObject(mapPreset.dataArray[i].Uid, mapPreset.dataArray[i].Id, new Vector2(mapPreset.dataArray[i].Position_x, mapPreset.dataArray[i].Position_y), null, 1);
-                UnityUtil.SetLayerRecursively(obj, 0);
+                UnityUtil.SetLayerRecursively(obj, (int)LAYER.ALL_CAMERA);
                 if (obj.GetComponent<ObjectOnTile>() != null)
                 {
                     SingletonGameObject<TileMgr>.Instance.DicObjects.Add(mapPreset.dataArray[i].Uid, obj.GetComponent<ObjectOnTile>());
@@ -143,15 +143,15 @@ public class TileTest : MonoBehaviour
 
         if (openTiles && tileInfoScript != null)
         {
-            _changelogScrollPos = GUILayout.BeginScrollView(_changelogScrollPos);
+            tileListScrollPos = GUILayout.BeginScrollView(tileListScrollPos);
             for (int i = 0; i < tileInfoScript.dataArray.Length; ++i)
             {
                 if(GUILayout.Button(tileInfoScript.dataArray[i].Name))
                 {
                     Vector2 pos = SingletonGameObject<TileMgr>.Instance.GetEmptyPosition();
-                    GameObject railObject = SingletonGameObject<TileMgr>.Instance.MakeObjectToPos(tileInfoScript.dataArray[i].Id, pos);
-                    railObject.GetComponent<BoxCollider>().enabled = true;
-                    UnityUtil.SetLayerRecursively(railObject, 0);
+                    GameObject newObject = SingletonGameObject<TileMgr>.Instance.MakeObjectToPos(tileInfoScript.dataArray[i].Id, pos);
+                    newObject.GetComponent<BoxCollider>().enabled = true;
+                    UnityUtil.SetLayerRecursively(newObject, (int)LAYER.ALL_CAMERA);
                 }
             }
             GUILayout.EndScrollView();
@@ -165,25 +165,25 @@ public class TileTest : MonoBehaviour
         if (openExistTiles)
         {
             Dictionary<int, ObjectOnTile> dicObjects = SingletonGameObject<TileMgr>.Instance.DicObjects;
-            _changelogScrollPos = GUILayout.BeginScrollView(_changelogScrollPos);
-            foreach (var exitsTile in dicObjects.Values)
+            tileListScrollPos = GUILayout.BeginScrollView(tileListScrollPos);
+            foreach (var existTile in dicObjects.Values)
             {
-                if (exitsTile != null)
+                if (existTile != null)
                 {
-                    if (GUILayout.Button("delete : " + exitsTile.transform.name))
+                    if (GUILayout.Button("delete : " + existTile.transform.name))
                     {
-                        exitsTile.ClearConnectTile();
+                        existTile.ClearConnectTile();
                         int id = 0;
-                        int.TryParse(exitsTile.name, out id);
+                        int.TryParse(existTile.name, out id);
                         if (id != 0)
                         {
-                            dicObjects.Remove(int.Parse(exitsTile.name));
+                            dicObjects.Remove(int.Parse(existTile.name));
                         }
                         else
                         {
-                            dicObjects.Remove(exitsTile.GetItemUId);
+                            dicObjects.Remove(existTile.GetItemUId);
                         }
-                        Destroy(exitsTile.gameObject);
+                        Destroy(existTile.gameObject);
                         break;
                     }
                 }
@@ -252,7 +252,7 @@ public class TileTest : MonoBehaviour
 
         GUILayout.EndVertical();
     }
-    private Vector2 _changelogScrollPos;
+    private Vector2 tileListScrollPos;
     private bool openTiles;
     private bool openExistTiles;
 }
