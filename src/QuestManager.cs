@@ -24,7 +24,7 @@ using MiniJSON;
 	public const int FIRST_ACT_ID = 1;
 	public const int ActCount = 12;
 	public const int ActMissionCnt = 12; 
-	public const int TurorialActId = 1; //튜토리얼 악보 | 튜토리얼은 한곡만 플레이 할수 있게 하기위한 예외처리용 아이디
+	public const int TutorialActId = 1; //튜토리얼 악보 | 튜토리얼은 한곡만 플레이 할수 있게 하기위한 예외처리용 아이디
 
 	private const string PlayerPrefsKey = "quest_info";
 	Camera transitionCam;
@@ -62,25 +62,25 @@ using MiniJSON;
 
 	public static QuestManager GetInstance()
 	{
-		QuestManager retGetter = null;
+		QuestManager manager = null;
 		if (FindObjectOfType(typeof(QuestManager)) == null)
 		{
-			GameObject getWindow = Instantiate(Resources.Load("Prefabs/Mgr/QuestManager") as GameObject);
-			retGetter = getWindow.GetComponentInChildren<QuestManager>();
-			retGetter.InitData();
+			GameObject managerObj = Instantiate(Resources.Load("Prefabs/Mgr/QuestManager") as GameObject);
+			manager = managerObj.GetComponentInChildren<QuestManager>();
+			manager.InitData();
 		}
 		else
 		{
-			retGetter = FindObjectOfType(typeof(QuestManager)) as QuestManager;
+			manager = FindObjectOfType(typeof(QuestManager)) as QuestManager;
 		}
 
 		if (MonoSingleton<TransitionCam>.instance != null)
 		{
-			retGetter.transitionCam = MonoSingleton<TransitionCam>.instance.camera;
+			manager.transitionCam = MonoSingleton<TransitionCam>.instance.camera;
 		}
 
-		DontDestroyOnLoad(retGetter.gameObject);
-		return retGetter;
+		DontDestroyOnLoad(manager.gameObject);
+		return manager;
 	}
 		
 	/// <summary>
@@ -144,14 +144,14 @@ using MiniJSON;
 	{
 		// The payload must be a JSON object; a result entry whose score_id matches no act is
 		// skipped.
-		var dic = Json.Deserialize(result) as Dictionary<string, object>;
-		if (dic.ContainsKey("result"))
+		var response = Json.Deserialize(result) as Dictionary<string, object>;
+		if (response.ContainsKey("result"))
 		{
-			List<object> jsonResult = dic["result"] as List<object>;
+			List<object> jsonResult = response["result"] as List<object>;
 			for (int i = 0; i < jsonResult.Count; ++i)
 			{
 				var jsonValue = jsonResult[i] as Dictionary<string, object>;
-				int music_uuid = (int)(long)jsonValue["score_id"];
+				int scoreId = (int)(long)jsonValue["score_id"];
 				long score = (long)(jsonValue["score"]);
 				long timeRecord = (long)(jsonValue["time_record"]);
 				byte missionClear = (byte)(long)jsonValue["mission_clear"];
@@ -163,7 +163,7 @@ using MiniJSON;
 				long curTimeRecord = long.MaxValue;
 				for (int j = 0; j < questSaveData.listAct.Count; ++j)
 				{
-					if (questSaveData.listAct[j].scoreId == music_uuid)
+					if (questSaveData.listAct[j].scoreId == scoreId)
 					{
 						actId = questSaveData.listAct[j].actIdx;
 						curMissionClear = questSaveData.listAct[j].actMissionClear;
@@ -177,11 +177,11 @@ using MiniJSON;
 
 						// A replacement object is stored, and preClear is reset to false;
 						// StartRefresh sets it again for the next open act.
-						QuestActObj actObj = new QuestActObj(actId, music_uuid, missionClear == 0 ? false : true, missionClear, GetTileUid(music_uuid), false, score, timeRecord);
+						QuestActObj actObj = new QuestActObj(actId, scoreId, missionClear != 0, missionClear, GetTileUid(scoreId), false, score, timeRecord);
 						questSaveData.listAct[j] = actObj;
 						// The progress marker follows the last matching server record in the
 						// result order, not the highest act.
-						SetCurQuestAct(music_uuid);	//현재 진행도 set
+						SetCurQuestAct(scoreId);	//현재 진행도 set
 					}
 				}
 			}
