@@ -188,11 +188,11 @@ using MiniJSON;
 		}
 	}
 
-	public QuestActObj GetActData(int music_scoreId)
+	public QuestActObj GetActData(int scoreId)
 	{
 		for (int i = 0; i < questSaveData.listAct.Count; ++i)
 		{
-			if (questSaveData.listAct[i].scoreId == music_scoreId)
+			if (questSaveData.listAct[i].scoreId == scoreId)
 			{
 				return questSaveData.listAct[i];
 			}
@@ -200,11 +200,11 @@ using MiniJSON;
 		return null;
 	}
 
-	public int GetTileUid(int music_scoreId)
+	public int GetTileUid(int scoreId)
 	{
 		for (int i = 0; i < listQuestPreset.Count; ++i)
 		{
-			if (listQuestPreset[i].Score == music_scoreId)
+			if (listQuestPreset[i].Score == scoreId)
 			{
 				return listQuestPreset[i].Uid;
 			}
@@ -502,7 +502,6 @@ using MiniJSON;
 		{
 			return;
 		}
-		float angle = gesture.GetSwipeOrDragAngle();
 
 		if(gesture.swipe == EasyTouch.SwipeType.Left)
 		{
