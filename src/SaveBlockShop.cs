@@ -50,21 +50,21 @@ public class SaveBlockShop : SingletonTemplate<SaveBlockShop>
     {
         SaveBlockInfo(obj.m_uniqueId, obj.m_zoneId, obj.m_equip);
     }
-    public void SaveBlockInfo(int Uid, int zoneId, bool equip)
+    public void SaveBlockInfo(int uniqueId, int zoneId, bool equip)
     {
         ObjBlockInfo tmpInfo = null;
 
-        if (dicBlockObj.ContainsKey(Uid))
+        if (dicBlockObj.ContainsKey(uniqueId))
         {
-            tmpInfo = dicBlockObj[Uid];
-            tmpInfo.ChangeData(Uid, zoneId, equip);
+            tmpInfo = dicBlockObj[uniqueId];
+            tmpInfo.ChangeData(uniqueId, zoneId, equip);
         }
         else
         {
-            tmpInfo = new ObjBlockInfo(Uid, zoneId, equip);
+            tmpInfo = new ObjBlockInfo(uniqueId, zoneId, equip);
             loadedBlockObjList.Add(tmpInfo);
 
-            dicBlockObj.Add(Uid, tmpInfo);
+            dicBlockObj.Add(uniqueId, tmpInfo);
         }
 
         // Equipping one block clears the flag on the previous one, so at most one stays equipped.
@@ -83,19 +83,19 @@ public class SaveBlockShop : SingletonTemplate<SaveBlockShop>
     {
         PlayerPrefs.DeleteKey(PlayerBlockPrefsKey);
     }
-    public bool HasItem(int index)
+    public bool HasItem(int uniqueId)
     {
-        if (dicBlockObj.ContainsKey(index))
+        if (dicBlockObj.ContainsKey(uniqueId))
         {
             return true;
         }
         return false;
     }
-    public ObjBlockInfo GetData(int index)
+    public ObjBlockInfo GetData(int uniqueId)
     {
-        if (dicBlockObj.ContainsKey(index))
+        if (dicBlockObj.ContainsKey(uniqueId))
         {
-            return dicBlockObj[index];
+            return dicBlockObj[uniqueId];
         }
         return null;
     }
@@ -108,10 +108,9 @@ public class SaveBlockShop : SingletonTemplate<SaveBlockShop>
         loadedBlockObjList.Clear();
         dicBlockObj.Clear();
 
-        ObjBlockInfoSave loadData = new ObjBlockInfoSave();
         string json = PlayerPrefs.GetString(PlayerBlockPrefsKey);
         // An empty or missing save makes FromJson return null, which leaves the cleared list.
-        loadData = JsonUtility.FromJson<ObjBlockInfoSave>(json);
+        ObjBlockInfoSave loadData = JsonUtility.FromJson<ObjBlockInfoSave>(json);
         if (loadData != null)
             loadedBlockObjList = loadData.ObjList;
 
@@ -141,10 +140,10 @@ public class SaveBlockShop : SingletonTemplate<SaveBlockShop>
 [System.Serializable]
 public class ObjTileInfo
 {
-    public ObjTileInfo(int objId, int Uid, int zoneId, int zoneLv, Vector2 pos)
+    public ObjTileInfo(int itemId, int uniqueId, int zoneId, int zoneLv, Vector2 pos)
     {
-        m_itemId = objId;
-        m_uniqueId = Uid;
+        m_itemId = itemId;
+        m_uniqueId = uniqueId;
         m_zoneId = zoneId;
         m_zoneLv = zoneLv;
         m_posVec2 = pos;
@@ -161,10 +160,10 @@ public class ObjTileInfo
     public Vector2 m_posVec2;
 
 
-    public void ChangeData(int objId, int Uid, int zoneId, int zoneLv, Vector2 pos)
+    public void ChangeData(int itemId, int uniqueId, int zoneId, int zoneLv, Vector2 pos)
     {
-        m_itemId = objId;
-        m_uniqueId = Uid;
+        m_itemId = itemId;
+        m_uniqueId = uniqueId;
         m_zoneId = zoneId;
         m_zoneLv = zoneLv;
         m_posVec2 = pos;
