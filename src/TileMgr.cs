@@ -38,19 +38,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
     Dictionary<int, TileInfoData> dicObjDataInfo = new Dictionary<int, TileInfoData>();
     TileInfo tileInfoScript;
     
-    Vector3[] vectorTileArray = new Vector3[]{
+    Vector3[] vectorTileArray3x3 = new Vector3[]{
         new Vector3(-1f,0,1),new Vector3(0,0,1),new Vector3(1,0,1),
         new Vector3(-1,0,0),new Vector3(0,0,0),new Vector3(1,0,0),
         new Vector3(-1,0,-1),new Vector3(0,0,-1),new Vector3(1,0,-1)
     };
 
-    Vector2[] tileIndexArray = new Vector2[]{
+    Vector2[] tileIndexArray3x3 = new Vector2[]{
         new Vector2(-1f,1),new Vector2(0,1),new Vector2(1,1),
         new Vector2(-1,0),new Vector2(0,0),new Vector2(1,0),
         new Vector2(-1,-1),new Vector2(0,-1),new Vector2(1,-1)
     };
 
-    Vector3[] vectorTileArray0 = new Vector3[]{
+    Vector3[] vectorTileArray5x5 = new Vector3[]{
         new Vector3(-2f,0,2),new Vector3(-1,0,2),new Vector3(0,0,2),new Vector3(1,0,2),new Vector3(2,0,2),
         new Vector3(-2,0,1),new Vector3(-1,0,1),new Vector3(0,0,1),new Vector3(1,0,1),new Vector3(2,0,1),
         new Vector3(-2,0,0),new Vector3(-1,0,0),new Vector3(0,0,0),new Vector3(1,0,0),new Vector3(2,0,0),
@@ -58,7 +58,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         new Vector3(-2,0,-2),new Vector3(-1,0,-2),new Vector3(0,0,-2),new Vector3(1,0,-2),new Vector3(2,0,-2)
     };
 
-    Vector2[] tileIndexArray0 = new Vector2[]{
+    Vector2[] tileIndexArray5x5 = new Vector2[]{
         new Vector2(-2f,2),new Vector2(-1,2),new Vector2(0,2),new Vector2(1,2),new Vector2(2,2),
         new Vector2(-2,1),new Vector2(-1,1),new Vector2(0,1),new Vector2(1,1),new Vector2(2,1),
         new Vector2(-2,0),new Vector2(-1,0),new Vector2(0,0),new Vector2(1,0),new Vector2(2,0),
@@ -875,13 +875,13 @@ public class TileMgr : SingletonGameObject<TileMgr>
         // before this check, so level 0 input builds the 5x5 ring.
         if (level == 1)
         {
-            vTileArray = vectorTileArray0;
-            vIndexArray = tileIndexArray0;
+            vTileArray = vectorTileArray5x5;
+            vIndexArray = tileIndexArray5x5;
         }
         else if (level > 1)
         {
-            vTileArray = vectorTileArray;
-            vIndexArray = tileIndexArray;
+            vTileArray = vectorTileArray3x3;
+            vIndexArray = tileIndexArray3x3;
         }
 
         for (int i = 0; i < vTileArray.Length; i++)
