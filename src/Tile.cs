@@ -9,7 +9,7 @@ public class Tile : MonoBehaviour
 {
     Vector2 localIndex;
     Vector2 worldIndex;
-    List<Tile> childs = new List<Tile>();
+    List<Tile> children = new List<Tile>();
     TILE_STATE state = TILE_STATE.TILE_NONE;
     ObjectOnTile connectObj;
 
@@ -26,12 +26,12 @@ public class Tile : MonoBehaviour
 
     public void SetParent(Tile parent)
     {
-        parent.childs.Add(this);
+        parent.children.Add(this);
     }
 
-    public List<Tile> GetChilds()
+    public List<Tile> GetChildren()
     {
-        return childs;
+        return children;
     }
 
     /// <summary>Null frees the cell.</summary>

@@ -1001,12 +1001,12 @@ public class TileMgr : SingletonGameObject<TileMgr>
                     && parentWorldIdx.y + 1 >= worldIdx.y
                     && parentWorldIdx.y - 1 <= worldIdx.y)
                 {
-                    List<Tile> childs = parentTile.GetChilds();
-                    for (int j = 0; j < childs.Count; ++j)
+                    List<Tile> children = parentTile.GetChildren();
+                    for (int j = 0; j < children.Count; ++j)
                     {
-                        if (childs[j].GetWorldIndex == new Vector2(x, y))
+                        if (children[j].GetWorldIndex == new Vector2(x, y))
                         {
-                            return childs[j];
+                            return children[j];
                         }
                     }
                 }
