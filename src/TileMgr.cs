@@ -1397,16 +1397,15 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
     public static GameObject InstantiateGameObjectDevice(string assetBundleName, string assetName)
     {
-        string bundleName = string.Empty;
+        string error = string.Empty;
         // Assumes the bundle is already loaded; a null entry throws before the bundle null check.
-        var loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out bundleName);
+        var loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
         var bundle = loadedAssetBundle.m_AssetBundle;
         if (bundle != null)
         {
             var obj = bundle.LoadAsset(assetName) as GameObject;
-            var inst = Instantiate(obj);
 
-            return inst;
+            return Instantiate(obj);
         }
         return null;
     }
