@@ -29,7 +29,7 @@ public class ObjectOnTile : MonoBehaviour
     public bool ObjectActive { get { return gameObject.activeSelf; } }
     public DragObject GetDragObject { get { return GetComponent<DragObject>(); } }
 
-    public void SetItemUID(int uid) { itemUId = uid; }
+    public void SetItemUId(int uid) { itemUId = uid; }
     public void SetItemId(int id) { itemId = id; }
     public void SetItemZoneId(int id) { zoneId = id; }
     public void SetItemZoneLv(int lv) { zoneLv = lv; }

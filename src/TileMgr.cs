@@ -351,23 +351,23 @@ public class TileMgr : SingletonGameObject<TileMgr>
         Vector2 pos = Vector2.zero;
         Vector2 scale = Vector2.zero;
 
-        int curitemUId = GetUIdByZoneId(zoneId);
+        int itemUId = GetUIdByZoneId(zoneId);
         int itemId = 0;
-        if (dicPreset.ContainsKey(curitemUId))
+        if (dicPreset.ContainsKey(itemUId))
         {
-            itemId = dicPreset[curitemUId].Id;
+            itemId = dicPreset[itemUId].Id;
         }
         else
         { 
         }
         // Reads dicPreset even when the key is missing, so a full zone (int.MinValue unique id)
         // throws here.
-        pos = new Vector2(dicPreset[curitemUId].Position_x, dicPreset[curitemUId].Position_y);
+        pos = new Vector2(dicPreset[itemUId].Position_x, dicPreset[itemUId].Position_y);
         scale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
-        GameObject newObject = AddObject(curitemUId, itemId, pos, null, 1, zoneId);
+        GameObject newObject = AddObject(itemUId, itemId, pos, null, 1, zoneId);
 
         CurSelectZoneID = zoneId;
-        CurSelectUID = curitemUId;
+        CurSelectUID = itemUId;
         curMakingObj = newObject.GetComponent<ObjectOnTile>();
         curMakingObj.ChangeAlphaObj();
 
@@ -1141,7 +1141,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
             newObject.AddComponent<TileObjectScaler>();
         }
         obj = newObject.GetComponent<ObjectOnTile>();
-        obj.SetItemUID(UId);
+        obj.SetItemUId(UId);
         obj.SetItemId(itemId);
         obj.SetItemZoneId(zoneId);
         obj.SetItemZoneLv(zoneLv);
@@ -1211,7 +1211,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         }
 
         obj = newObject.GetComponent<ObjectOnTile>();
-        obj.SetItemUID(UId);
+        obj.SetItemUId(UId);
         obj.SetItemId(itemId);
         if (data != null)
             obj.SetItemZoneId(data.Zone_id);
