@@ -11,8 +11,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public readonly int startLevel = 0;
     public readonly int endLevel = 2;
 
-    private float startScale = 0.9f;
-
     public GameObject tileObj;
     public GameObject tileParentObj;
     public GameObject tileObjectParentObj;
@@ -40,19 +38,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
     Dictionary<int, TileInfoData> dicObjDataInfo = new Dictionary<int, TileInfoData>();
     TileInfo tileInfoScript;
     
-    Vector3[] vectorTileArray = new Vector3[]{
+    Vector3[] vectorTileArray3x3 = new Vector3[]{
         new Vector3(-1f,0,1),new Vector3(0,0,1),new Vector3(1,0,1),
         new Vector3(-1,0,0),new Vector3(0,0,0),new Vector3(1,0,0),
         new Vector3(-1,0,-1),new Vector3(0,0,-1),new Vector3(1,0,-1)
     };
 
-    Vector2[] tileIndexArray = new Vector2[]{
+    Vector2[] tileIndexArray3x3 = new Vector2[]{
         new Vector2(-1f,1),new Vector2(0,1),new Vector2(1,1),
         new Vector2(-1,0),new Vector2(0,0),new Vector2(1,0),
         new Vector2(-1,-1),new Vector2(0,-1),new Vector2(1,-1)
     };
 
-    Vector3[] vectorTileArray0 = new Vector3[]{
+    Vector3[] vectorTileArray5x5 = new Vector3[]{
         new Vector3(-2f,0,2),new Vector3(-1,0,2),new Vector3(0,0,2),new Vector3(1,0,2),new Vector3(2,0,2),
         new Vector3(-2,0,1),new Vector3(-1,0,1),new Vector3(0,0,1),new Vector3(1,0,1),new Vector3(2,0,1),
         new Vector3(-2,0,0),new Vector3(-1,0,0),new Vector3(0,0,0),new Vector3(1,0,0),new Vector3(2,0,0),
@@ -60,7 +58,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         new Vector3(-2,0,-2),new Vector3(-1,0,-2),new Vector3(0,0,-2),new Vector3(1,0,-2),new Vector3(2,0,-2)
     };
 
-    Vector2[] tileIndexArray0 = new Vector2[]{
+    Vector2[] tileIndexArray5x5 = new Vector2[]{
         new Vector2(-2f,2),new Vector2(-1,2),new Vector2(0,2),new Vector2(1,2),new Vector2(2,2),
         new Vector2(-2,1),new Vector2(-1,1),new Vector2(0,1),new Vector2(1,1),new Vector2(2,1),
         new Vector2(-2,0),new Vector2(-1,0),new Vector2(0,0),new Vector2(1,0),new Vector2(2,0),
@@ -273,7 +271,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     /// </summary>
     public int GetCurLv(int zoneId)
     {
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -351,36 +348,36 @@ public class TileMgr : SingletonGameObject<TileMgr>
         CurSelectZoneID = zoneId;
         if (!dicZoneId.ContainsKey(zoneId)) return;
 
-        Vector2 _pos = Vector2.zero;
+        Vector2 pos = Vector2.zero;
         Vector2 scale = Vector2.zero;
 
-        int curitemUId = GetUIdByZoneId(zoneId);
+        int itemUId = GetUIdByZoneId(zoneId);
         int itemId = 0;
-        if (dicPreset.ContainsKey(curitemUId))
+        if (dicPreset.ContainsKey(itemUId))
         {
-            itemId = dicPreset[curitemUId].Id;
+            itemId = dicPreset[itemUId].Id;
         }
         else
         { 
         }
         // Reads dicPreset even when the key is missing, so a full zone (int.MinValue unique id)
         // throws here.
-        _pos = new Vector2(dicPreset[curitemUId].Position_x, dicPreset[curitemUId].Position_y);
+        pos = new Vector2(dicPreset[itemUId].Position_x, dicPreset[itemUId].Position_y);
         scale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
-        GameObject tileObj = AddObject(curitemUId, itemId, _pos, null, 1, zoneId);
+        GameObject newObject = AddObject(itemUId, itemId, pos, null, 1, zoneId);
 
         CurSelectZoneID = zoneId;
-        CurSelectUID = curitemUId;
-        curMakingObj = tileObj.GetComponent<ObjectOnTile>();
+        CurSelectUID = itemUId;
+        curMakingObj = newObject.GetComponent<ObjectOnTile>();
         curMakingObj.ChangeAlphaObj();
 
 
-        if (tileObj.GetComponent<DragObject>() != null)
+        if (newObject.GetComponent<DragObject>() != null)
         {
-            tileObj.GetComponent<DragObject>().enabled = false;
+            newObject.GetComponent<DragObject>().enabled = false;
         }
         // Points the camera at the new object using its preset position and size.
-        SingletonGameObject<InGameManager>.Instance.LookupCamera.LookupTile(tileObj.transform, _pos.x, _pos.y,scale.x, scale.y);
+        SingletonGameObject<InGameManager>.Instance.LookupCamera.LookupTile(newObject.transform, pos.x, pos.y,scale.x, scale.y);
     }
 
     void CastRay()
@@ -494,7 +491,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public bool CanMakeObj(int zoneId)
     {
 
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -515,7 +511,6 @@ public class TileMgr : SingletonGameObject<TileMgr>
     /// </summary>
     public int GetUIdByZoneId(int zoneId)
     {
-        int cnt = 0;
         if (dicZoneId.ContainsKey(zoneId))
         {
             List<int> ids = dicZoneId[zoneId];
@@ -597,7 +592,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             if (obj.Value.GetDragObject != null)
             {
-                obj.Value.GetDragObject.SetDisenable();
+                obj.Value.GetDragObject.SetDisable();
             }
         }
     }
@@ -757,9 +752,9 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             if (!dicQuestPreset.ContainsKey(scriptObj.dataArray[i].Zone_id))
             {
-                List<QuestMapPresetData> newIds = new List<QuestMapPresetData>();
-                newIds.Add(scriptObj.dataArray[i]);
-                dicQuestPreset.Add(scriptObj.dataArray[i].Zone_id, newIds);
+                List<QuestMapPresetData> newPresets = new List<QuestMapPresetData>();
+                newPresets.Add(scriptObj.dataArray[i]);
+                dicQuestPreset.Add(scriptObj.dataArray[i].Zone_id, newPresets);
             }
             else
             {
@@ -775,7 +770,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
 
         // A quest index of 0 means no quest objects are shown.
-        if (QuestManager.GetInstance().CurSelectQuestIdx != 0)
+        if (QuestManager.GetInstance().CurSelectQuestIdx != QUEST_ID_RESET_VALUE)
         {
             List<QuestMapPresetData> presetList = dicQuestPreset[QuestManager.GetInstance().CurSelectQuestIdx];
             for (int i = 0; i < presetList.Count; i++)
@@ -792,7 +787,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
         List<QuestMapPresetData> curPresetList = dicQuestPreset[mapIndex];
         for (int i = 0; i < curPresetList.Count; i++)
         {
-            GameObject tileObj = AddQuestObject(
+            GameObject newObject = AddQuestObject(
                 curPresetList[i].Uid,
                 curPresetList[i].Id,
                 new Vector2(curPresetList[i].Position_x, curPresetList[i].Position_y),
@@ -802,7 +797,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
             if (!dicQuestObjectOnTiles.ContainsKey(curPresetList[i].Uid))
             {
-                dicQuestObjectOnTiles.Add(curPresetList[i].Uid, tileObj.GetComponent<ObjectOnTile>());
+                dicQuestObjectOnTiles.Add(curPresetList[i].Uid, newObject.GetComponent<ObjectOnTile>());
             }
         }
 
@@ -814,7 +809,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
     public void HideQuestMapPreset()
     {
-        if (QuestManager.GetInstance().CurSelectQuestIdx == 0) return;
+        if (QuestManager.GetInstance().CurSelectQuestIdx == QUEST_ID_RESET_VALUE) return;
 
         if (!dicQuestPreset.ContainsKey(QuestManager.GetInstance().CurSelectQuestIdx))
         {
@@ -827,7 +822,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
             RemoveQuestObject(presetList[i].Uid, 1);
         }
 
-        QuestManager.GetInstance().CurSelectQuestIdx = 0;
+        QuestManager.GetInstance().CurSelectQuestIdx = QUEST_ID_RESET_VALUE;
     }
     #endregion
 
@@ -880,13 +875,13 @@ public class TileMgr : SingletonGameObject<TileMgr>
         // before this check, so level 0 input builds the 5x5 ring.
         if (level == 1)
         {
-            vTileArray = vectorTileArray0;
-            vIndexArray = tileIndexArray0;
+            vTileArray = vectorTileArray5x5;
+            vIndexArray = tileIndexArray5x5;
         }
         else if (level > 1)
         {
-            vTileArray = vectorTileArray;
-            vIndexArray = tileIndexArray;
+            vTileArray = vectorTileArray3x3;
+            vIndexArray = tileIndexArray3x3;
         }
 
         for (int i = 0; i < vTileArray.Length; i++)
@@ -979,7 +974,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     {
         // An id whose integer division by 100000 gives 2 (200000 to 299999) counts as a preset
         // tile.
-        return (id / 100000 == 2) ? true : false;
+        return id / 100000 == 2;
     }
     public Tile GetTile(Vector2 worldIdx, int level = 1)
     {
@@ -1006,12 +1001,12 @@ public class TileMgr : SingletonGameObject<TileMgr>
                     && parentWorldIdx.y + 1 >= worldIdx.y
                     && parentWorldIdx.y - 1 <= worldIdx.y)
                 {
-                    List<Tile> childs = parentTile.GetChilds();
-                    for (int j = 0; j < childs.Count; ++j)
+                    List<Tile> children = parentTile.GetChildren();
+                    for (int j = 0; j < children.Count; ++j)
                     {
-                        if (childs[j].GetWorldIndex == new Vector2(x, y))
+                        if (children[j].GetWorldIndex == new Vector2(x, y))
                         {
-                            return childs[j];
+                            return children[j];
                         }
                     }
                 }
@@ -1023,7 +1018,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
     public Vector2 GetEmptyPosition()
     {
         Vector2 pos = new Vector2(0, 0);
-        bool check = false;
+        bool isEmpty = false;
 
 
         // Scans x from -7 to 7 and, within each x, y from -7 to 7; only each object's anchor index
@@ -1032,20 +1027,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
         {
             for (int j = -7; j <= 7; j++)
             {
-                check = true;
+                isEmpty = true;
                 foreach (ObjectOnTile obj in dicObjectOnTiles.Values)
                 {
                     var objIndex = obj.GetOnTileWorldIndex;
-                    var objIndexScale = obj.GetObjectScale;
 
 
                     if ((int)objIndex.x == i && (int)objIndex.y == j)
                     {
-                        check = false;
+                        isEmpty = false;
                     }
                 }
 
-                if (check == true)
+                if (isEmpty)
                 {
                     return new Vector2(i, j);
                 }
@@ -1066,19 +1060,19 @@ public class TileMgr : SingletonGameObject<TileMgr>
         // in that case.
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstatiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject newObject = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
-        btnObj.transform.SetParent(tileObjectParentObj.transform);
-        btnObj.transform.localScale = new Vector3(1, 2f, 1);      
+        newObject.transform.SetParent(tileObjectParentObj.transform);
+        newObject.transform.localScale = new Vector3(1, 2f, 1);      
         Vector2 objectScale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
 
         // Only square, non-preset objects whose resource name has neither "road" nor "quest" get a
         // grass floor; sizes other than 1, 2 or 3 get a floor with default transform values.
-        if (objectScale.x == objectScale.y && !IsPresetTile(itemId) && !btnObj.name.Contains("road") && !btnObj.name.Contains("quest"))
+        if (objectScale.x == objectScale.y && !IsPresetTile(itemId) && !newObject.name.Contains("road") && !newObject.name.Contains("quest"))
         {
             //착지용 평지 생성
-            GameObject floorObj = InstatiateGameObject("Floor_Grass_" + objectScale.x + "x" + objectScale.y);
-            floorObj.transform.parent = btnObj.transform;
+            GameObject floorObj = InstantiateGameObject("Floor_Grass_" + objectScale.x + "x" + objectScale.y);
+            floorObj.transform.parent = newObject.transform;
             float ratio = 0.0523f;
             if (objectScale.x == 1)
             {
@@ -1134,20 +1128,20 @@ public class TileMgr : SingletonGameObject<TileMgr>
             }
         }
 
-        if (btnObj.GetComponent<ObjectOnTile>() == null)
+        if (newObject.GetComponent<ObjectOnTile>() == null)
         {
-            btnObj.AddComponent<ObjectOnTile>();
+            newObject.AddComponent<ObjectOnTile>();
         }
-        if (btnObj.GetComponent<DragObject>() == null)
+        if (newObject.GetComponent<DragObject>() == null)
         {
-            btnObj.AddComponent<DragObject>();
+            newObject.AddComponent<DragObject>();
         }
-        if (btnObj.GetComponent<TileObjectScaler>() == null)
+        if (newObject.GetComponent<TileObjectScaler>() == null)
         {
-            btnObj.AddComponent<TileObjectScaler>();
+            newObject.AddComponent<TileObjectScaler>();
         }
-        obj = btnObj.GetComponent<ObjectOnTile>();
-        obj.SetItemUID(UId);
+        obj = newObject.GetComponent<ObjectOnTile>();
+        obj.SetItemUId(UId);
         obj.SetItemId(itemId);
         obj.SetItemZoneId(zoneId);
         obj.SetItemZoneLv(zoneLv);
@@ -1177,47 +1171,47 @@ public class TileMgr : SingletonGameObject<TileMgr>
                 }
             }
         }
-        return btnObj;
+        return newObject;
     }
 
     public GameObject AddQuestObject(int UId, int itemId, Vector2 worldPosIdx, ObjectOnTile obj, int level = 1, QuestMapPresetData data = null)
     {
         if (!dicObjDataInfo.ContainsKey(itemId)) return null;
 
-        GameObject btnObj = InstatiateGameObject(dicObjDataInfo[itemId].Res_name);
+        GameObject newObject = InstantiateGameObject(dicObjDataInfo[itemId].Res_name);
 
-        btnObj.transform.SetParent(tileObjectParentObj.transform);
-        btnObj.transform.localScale = new Vector3(1, 2f, 1);
+        newObject.transform.SetParent(tileObjectParentObj.transform);
+        newObject.transform.localScale = new Vector3(1, 2f, 1);
         Vector2 objectScale = new Vector2(dicObjDataInfo[itemId].Size_x, dicObjDataInfo[itemId].Size_y);
 
-        QuestDragObject obj_drag = null;
+        QuestDragObject questDragObj = null;
 
-        if (btnObj.GetComponent<ObjectOnTile>() == null)
+        if (newObject.GetComponent<ObjectOnTile>() == null)
         {
-            btnObj.AddComponent<ObjectOnTile>();
+            newObject.AddComponent<ObjectOnTile>();
         }
-        if (btnObj.GetComponent<DragObject>() != null)
+        if (newObject.GetComponent<DragObject>() != null)
         {
             if (GameSceneChanger.CurUISceneState != CheckUISceneState.EDITOR)
-                btnObj.GetComponent<DragObject>().enabled = false;
+                newObject.GetComponent<DragObject>().enabled = false;
         }
-        if (btnObj.GetComponent<QuestDragObject>() == null)
+        if (newObject.GetComponent<QuestDragObject>() == null)
         {
-            obj_drag = btnObj.AddComponent<QuestDragObject>();
+            questDragObj = newObject.AddComponent<QuestDragObject>();
         }
         else
         {
-            obj_drag = btnObj.GetComponent<QuestDragObject>();
+            questDragObj = newObject.GetComponent<QuestDragObject>();
         }
 
         if (data != null)
         {
-            obj_drag.actIdx = data.Unlock_lv;
-            obj_drag.scoreId = data.Score;
+            questDragObj.actIdx = data.Unlock_lv;
+            questDragObj.scoreId = data.Score;
         }
 
-        obj = btnObj.GetComponent<ObjectOnTile>();
-        obj.SetItemUID(UId);
+        obj = newObject.GetComponent<ObjectOnTile>();
+        obj.SetItemUId(UId);
         obj.SetItemId(itemId);
         if (data != null)
             obj.SetItemZoneId(data.Zone_id);
@@ -1228,7 +1222,7 @@ public class TileMgr : SingletonGameObject<TileMgr>
 
         obj.ObjectToPosition(worldPosIdx + new Vector2(tileParentObj.transform.localPosition.x, tileParentObj.transform.localPosition.y));
 
-        return btnObj;
+        return newObject;
     }
     /// <summary>
     /// Re-links the object to the tiles at its stored index without checking the tile state;
@@ -1396,24 +1390,22 @@ public class TileMgr : SingletonGameObject<TileMgr>
     #endregion
 
     #region AssetBundle 부분
-    public static GameObject InstatiateGameObject(string assetName)
+    public static GameObject InstantiateGameObject(string assetName)
     {
-        var gameObject = InstantiateGameObjectDevice("tile_object_bundle", assetName);
-        return gameObject;
+        return InstantiateGameObjectDevice("tile_object_bundle", assetName);
     }
 
     public static GameObject InstantiateGameObjectDevice(string assetBundleName, string assetName)
     {
-        string bundleName = string.Empty;
+        string error = string.Empty;
         // Assumes the bundle is already loaded; a null entry throws before the bundle null check.
-        var loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out bundleName);
+        var loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
         var bundle = loadedAssetBundle.m_AssetBundle;
         if (bundle != null)
         {
             var obj = bundle.LoadAsset(assetName) as GameObject;
-            var inst = Instantiate(obj);
 
-            return inst;
+            return Instantiate(obj);
         }
         return null;
     }
