@@ -64,7 +64,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     /// <summary>
     /// 멀티게임 패널티 적용 핵심 변수. 5초가 지나면 미스 처리된다
     /// </summary>
-    private float f_paneltyTime = 0.0f;
+    private float f_penaltyTime = 0.0f;
     private float fCurStageTime = 0.0f;
     public float fSpeed = 1f;
     private bool bPause = false;
@@ -83,7 +83,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     private const int FirstBtnIdx = 11;
     private const int curBtnCnt = 9;
     public const int TIME_ATTACK_SCORE_ADD_IDX = 10000000;
-    private const float MINUS_TIME_MUTI = 5f;
+    private const float MINUS_TIME_MULTI = 5f;
 
     public UnityStandardAssets.Cameras.LookatBlockTarget LookupCamera { get { return m_lookTargetCamera; } }
     public GAME_MODE CurGameMode { get { return m_gameMode; } }
@@ -846,7 +846,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             BreakBlock_Multi();
 
                             //패널티 체크 시간 재시작
-                            f_paneltyTime = 0f;
+                            f_penaltyTime = 0f;
                         }
                     }
                     else
@@ -896,7 +896,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         TransformUtil.LocalPositionX(ingameUI.m_glitchMultiEffect.transform, 0f);
         ingameUI.m_glitchMultiEffect.PlayGlitch(0.5f, new Vector3(0f, -40f, 0f), 0f);
     }
-    public void PrintMsgMuti(string text)
+    public void PrintMsgMulti(string text)
     {
         ingameUI.m_multi_miss_label.text = text;
         TransformUtil.LocalPositionX(ingameUI.m_glitchMultiEffect.transform, 0f);
@@ -1123,16 +1123,16 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             m_blockMgr.GetFirstBlockColor() == (BLOCK_COLOR)(colorIdx + 1))
                 {
                     //패널티 체크
-                    f_paneltyTime += Time.deltaTime;
+                    f_penaltyTime += Time.deltaTime;
 
                     // After more than five seconds without a correct hit on an own block, a miss
                     // is sent and the timer restarts.
-                    if (f_paneltyTime > 5.0f)
+                    if (f_penaltyTime > 5.0f)
                     {
                         MissBlock_Multi();
                         UI_InstanceMsg miss = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
                         miss.SetTextKey("multi_game_timemiss");
-                        f_paneltyTime = 0;
+                        f_penaltyTime = 0;
                     }
                 }
             }
@@ -1662,10 +1662,10 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     }
 
     /// <summary>
-    /// Builds a display tower for the shop in single mode. delegatFunc runs after the blocks are
+    /// Builds a display tower for the shop in single mode. delegateFunc runs after the blocks are
     /// connected and shaded.
     /// </summary>
-    public void MakeObjForShop(int blockIdx, Action delegatFunc = null)
+    public void MakeObjForShop(int blockIdx, Action delegateFunc = null)
     {
         if (this.gameObject.GetComponent<BlockMgr>() == null)
         {
@@ -1679,7 +1679,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             m_blockMgr.ConnectBlockObj();
             m_blockMgr.SetFaceDumpShopBlock();
             UpdateShadow();
-            if (delegatFunc != null) delegatFunc();
+            if (delegateFunc != null) delegateFunc();
 
         }, blockIdx);
     }
