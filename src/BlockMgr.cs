@@ -229,7 +229,7 @@ public class BlockMgr : MonoBehaviour
     /// <summary>
     /// The concert hall match gives the blocks to the players in runs of four.
     /// </summary>
-    public void ChangeSettingMutiBlockColor()
+    public void ChangeSettingMultiBlockColor()
     {
         for (int i = 0; i < BlockList.Count; i++)
         {
@@ -240,7 +240,7 @@ public class BlockMgr : MonoBehaviour
     /// <summary>
     /// A match gives the blocks to the two players in turn: player 2's blocks take colours 2 and 3.
     /// </summary>
-    public void ChangeSettingMutiBlockColor2()
+    public void ChangeSettingMultiBlockColor2()
     {
         for (int i = 0; i < BlockList.Count; i++)
         {

@@ -385,14 +385,14 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             {
                 m_blockMgr.ResizeRange(50);
                 m_blockMgr.MakeRepeatBlocksMulti();
-                m_blockMgr.ChangeSettingMutiBlockColor2();
+                m_blockMgr.ChangeSettingMultiBlockColor2();
             }
             //NOTE: 매직월드 콘서트홀
             else if (CurGameMode == GAME_MODE.MULTI_EVENT)
             {
                 m_blockMgr.ResizeRange(80);
                 m_blockMgr.ResizeRangeMulti();
-                m_blockMgr.ChangeSettingMutiBlockColor();
+                m_blockMgr.ChangeSettingMultiBlockColor();
             }
             m_blockMgr.ConnectBlockObj();
             UpdateShadow();
