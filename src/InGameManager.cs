@@ -400,7 +400,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             SetScoreChecker();
             InitButtonUI();
             SetCamera();
-            ingameUI.SetSytemText(string.Empty);
+            ingameUI.SetSystemText(string.Empty);
 
             // b_init is raised only after blocks, score checker, buttons and camera are ready.
             // Update and IsInitComplete do nothing until then.

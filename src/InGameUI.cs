@@ -58,7 +58,7 @@ public class InGameUI : SingletonGameObject<InGameUI>
         m_ingamePanel.SetActive(false);
     }
 
-    public void SetSytemText(string text)
+    public void SetSystemText(string text)
     {
         m_system_label.text = text;
     }
