@@ -1210,42 +1210,42 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     /// <summary>
     /// Returns on an empty name and otherwise does nothing.
     /// </summary>
-    public void AudioPianoPlay(string idx)
+    public void AudioPianoPlay(string soundName)
     {
-        if (idx == string.Empty || idx == null)
+        if (soundName == string.Empty || soundName == null)
         {
             return;
         }
     }
     public void AudioPlay(int id)
     {
-        string idx = m_parserLoader.GetBMSParser().GetWaveFileName(id);
-        AudioPlay(idx);
+        string soundName = m_parserLoader.GetBMSParser().GetWaveFileName(id);
+        AudioPlay(soundName);
     }
 
 
-    public void AudioPlay(string idx, int partIdx = 0)
+    public void AudioPlay(string soundName, int partIdx = 0)
     {
-        if (string.IsNullOrEmpty(idx))
+        if (string.IsNullOrEmpty(soundName))
         {
             return;
         }
 
         if (InstrumentManager.Instance != null)
         {
-            string idxName = idx;
+            string noteName = soundName;
 
             // The instrument path takes note names without the ".wav" extension. The AudioSource
             // fallback looks up the raw name.
-            if (idxName.Contains(".wav"))
+            if (noteName.Contains(".wav"))
             {
-                idxName = idxName.Replace(".wav", string.Empty);
+                noteName = noteName.Replace(".wav", string.Empty);
             }
-            InstrumentManager.Instance.PlayKeyIngame(idxName, true, 0, partIdx);
+            InstrumentManager.Instance.PlayKeyIngame(noteName, true, 0, partIdx);
         }
         else
         {
-            if (idx == string.Empty || idx == null || dic_Audio == null)
+            if (soundName == string.Empty || soundName == null || dic_Audio == null)
             {
                 return;
             }
@@ -1256,7 +1256,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                 {
                     // A name missing from dic_Audio throws KeyNotFoundException. The exception is
                     // swallowed, so the sound is silently skipped.
-                    sound = dic_Audio[idx];
+                    sound = dic_Audio[soundName];
                 }
                 catch
                 {
@@ -1718,7 +1718,6 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         {
             m_TimeLapObj.Add(blockCnt.ToString(), InGameTimeAttackState.CurTime.ToString());
         }
-        string strLapTimeInfo = MiniJSON.Json.Serialize(m_TimeLapObj);
 
         CompareToMyLapTime(blockCnt);
     }
@@ -1793,9 +1792,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             return string.Empty;
         }
 
-        string strLapTimeInfo = MiniJSON.Json.Serialize(m_TimeLapObj);
-
-        return strLapTimeInfo;
+        return MiniJSON.Json.Serialize(m_TimeLapObj);
     }
     /// <summary>
     /// Only the first result entry's time_lap_info is used. It is a JSON object of block count to
@@ -1848,7 +1845,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         if (obj != null)
         {
             GameObject prefab = (GameObject)obj.LoadAsset(assetName);
-            GameObject makeObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject makeObject = UnityEngine.Object.Instantiate(prefab);
         }
     }
 
@@ -1871,7 +1868,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         // Get the asset.
         GameObject prefab = request.GetAsset<GameObject>();
         // Instantiate the prefab.
-        GameObject makeObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject makeObject = UnityEngine.Object.Instantiate(prefab);
 
         // Calculate the elapsed time.
         float elapsedTime = Time.realtimeSinceStartup - startTime;
