@@ -108,26 +108,26 @@ public class ClearPanel : ShowUI
 		simpleScoreWnd.SetUI(SelectScoreUI.instance.GetCurScore().ID, cur_clearFlag, false);
 
 		WebManager.Instance.GAME_REQ_GETRANK(clearedMusicScoredata.ID, (Result) => {
-			var Dict = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
-			if (Dict.ContainsKey("result"))
+			var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
+			if (response.ContainsKey("result"))
 			{
-				List<System.Object> temp = Dict["result"] as List<System.Object>;
-				for (int i = 0; i < temp.Count; i++)
+				List<System.Object> ranking = response["result"] as List<System.Object>;
+				for (int i = 0; i < ranking.Count; i++)
 				{
 					// The global ranking arrives as a flat list of alternating id and score
 					// entries, so pair idx covers items 2*idx and 2*idx+1; e.g. six items fill
 					// ranks 1 to 3.
 					var idx = i / 2;
-					// Acting only on odd i guarantees temp[i - 1] exists, and a trailing unpaired
+					// Acting only on odd i guarantees ranking[i - 1] exists, and a trailing unpaired
 					// id is never read.
 					if (simpleScoreWnd != null && simpleScoreWnd.rankProfileObj.Length > idx && i % 2 == 1)
 					{
 						ulong uuid = 0;
 						// An id that fails to parse leaves uuid at 0 rather than throwing; the
 						// score on the next line is parsed strictly.
-						ulong.TryParse(temp[i - 1].ToString(), out uuid);
+						ulong.TryParse(ranking[i - 1].ToString(), out uuid);
 
-						simpleScoreWnd.rankProfileObj[idx].SetIcon("-", idx + 1, long.Parse(temp[i].ToString()), uuid);
+						simpleScoreWnd.rankProfileObj[idx].SetIcon("-", idx + 1, long.Parse(ranking[i].ToString()), uuid);
 					}
 				}
 			}
@@ -144,26 +144,26 @@ public class ClearPanel : ShowUI
 				uuids += ",";
         }
 		WebManager.Instance.GAME_REQ_GetFriendRanking(clearedMusicScoredata.ID, uuids, (Result) => {
-			var Dict = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
-			if (Dict.ContainsKey("result"))
+			var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
+			if (response.ContainsKey("result"))
 			{
-				List<System.Object> temp = Dict["result"] as List<System.Object>;
+				List<System.Object> ranking = response["result"] as List<System.Object>;
 				// idx advances only for entries that pass every check, so friend slots fill in
 				// order without gaps left by skipped entries.
 				int idx = 0;
-				for (int i = 0; i < temp.Count; i++)
+				for (int i = 0; i < ranking.Count; i++)
 				{
-					var element = temp[i] as Dictionary<string, object>;
+					var element = ranking[i] as Dictionary<string, object>;
 					if (element.ContainsKey("id") && element.ContainsKey("score") && element.ContainsKey("rank") &&
 						SimpleScoreWnd.isShow && simpleScoreWnd != null && simpleScoreWnd.rankProfileObj_friend.Length > idx && element["score"] != null)
 					{
-						long uuid = 0;
-						long.TryParse(element["score"].ToString(), out uuid);
+						long score = 0;
+						long.TryParse(element["score"].ToString(), out score);
 
-						ulong getId = 0;
-						ulong.TryParse(element["id"].ToString(), out getId);
+						ulong uuid = 0;
+						ulong.TryParse(element["id"].ToString(), out uuid);
 
-						simpleScoreWnd.rankProfileObj_friend[idx].SetIcon("-", idx + 1, uuid, getId);
+						simpleScoreWnd.rankProfileObj_friend[idx].SetIcon("-", idx + 1, score, uuid);
 						idx++;
 					}
 				}
