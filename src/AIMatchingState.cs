@@ -195,8 +195,8 @@ public class AIMatchingState : SceneState
 
             // Throws if the payload is not a JSON array; each element is passed on with player1's
             // socket id.
-            List<object> result_data = Json.Deserialize(data) as List<object>;
-            foreach (var item in result_data)
+            List<object> players = Json.Deserialize(data) as List<object>;
+            foreach (var item in players)
             {
                 MonoSingleton<AIMultiMgr>.instance.JsonToPlayer(item as Dictionary<string, object>, playerSocketId);
             }
@@ -238,11 +238,11 @@ public class AIMatchingState : SceneState
         InstantiateGameObject(assetBundleName, assetName);
         // Counts AI matches played; a missing key reads as 0, and negative stored values reset to
         // 0 before incrementing.
-        int saveIndex = PlayerPrefs.GetInt("AI_MATCH_COUNT");
-        if (saveIndex < 0)
-            saveIndex = 0;
-        saveIndex++;
-        PlayerPrefs.SetInt("AI_MATCH_COUNT", saveIndex);
+        int matchCount = PlayerPrefs.GetInt("AI_MATCH_COUNT");
+        if (matchCount < 0)
+            matchCount = 0;
+        matchCount++;
+        PlayerPrefs.SetInt("AI_MATCH_COUNT", matchCount);
         yield return null;
     }
 
@@ -266,10 +266,10 @@ public class AIMatchingState : SceneState
     {
         string error = string.Empty;
         LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
-        AssetBundle loadAsset = bundle.m_AssetBundle;
-        if (null != loadAsset)
+        AssetBundle assetBundle = bundle.m_AssetBundle;
+        if (null != assetBundle)
         {
-            TextAsset text = (TextAsset)loadAsset.LoadAsset(assetName);
+            TextAsset text = (TextAsset)assetBundle.LoadAsset(assetName);
 
             result_text = text.text;
         }
@@ -311,10 +311,10 @@ public class AIMatchingState : SceneState
     {
         string error = string.Empty;
         LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);
-        AssetBundle loadAsset = bundle.m_AssetBundle;
-        if (null != loadAsset)
+        AssetBundle assetBundle = bundle.m_AssetBundle;
+        if (null != assetBundle)
         {
-            Texture2D tex = (Texture2D)loadAsset.LoadAsset(assetName);
+            Texture2D tex = (Texture2D)assetBundle.LoadAsset(assetName);
             Sprite spr = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
             if (!QuestManager.GetInstance().dicProfileImg.ContainsKey(uuid))
             {
