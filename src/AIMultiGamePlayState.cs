@@ -30,12 +30,12 @@ public class AIMultiGamePlayState : InGameState
 
 
         // StartGame can return early with no room; the stage time is then left to Refresh.
-        var scene = MonoSingleton<AIMultiMgr>.instance.GetRoom();
+        var room = MonoSingleton<AIMultiMgr>.instance.GetRoom();
         var inGame = InGameManager.Instance;
 
-        if (scene != null)
+        if (room != null)
         {
-            var time = scene.gameTime;
+            var time = room.gameTime;
             SingletonGameObject<InGameManager>.Instance.CurStageLastTime = time;
             inGame.StageTime = time;
         }        
