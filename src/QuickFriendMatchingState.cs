@@ -133,8 +133,8 @@ public class QuickFriendMatchingState : SceneState
                 popup.Hide();
             }
 
-            IDictionary dictionary = MiniJSON.Json.Deserialize(data) as IDictionary;
-            MonoSingleton<MultiGameMgr>.instance.EnterRoom(dictionary as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
+            IDictionary room = MiniJSON.Json.Deserialize(data) as IDictionary;
+            MonoSingleton<MultiGameMgr>.instance.EnterRoom(room as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
         });
 
         MonoSingleton<MultiGameMgr>.instance.CurSocket.On("roomOut", (data) => {
@@ -194,8 +194,8 @@ public class QuickFriendMatchingState : SceneState
         MonoSingleton<MultiGameMgr>.instance.CurSocket.On("update", (data) => {
             MonoSingleton<LockObject>.instance.UnlockGameObject();
             // The payload is a JSON array, and each element is applied as one player's state.
-            IList list = MiniJSON.Json.Deserialize(data) as IList;
-            foreach (object item in list)
+            IList players = MiniJSON.Json.Deserialize(data) as IList;
+            foreach (object item in players)
                 MonoSingleton<MultiGameMgr>.instance.JsonToPlayer(item as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
         });
     }
@@ -226,11 +226,9 @@ public class QuickFriendMatchingState : SceneState
             to_uuid = ulong.Parse(InGameManager.friend_uuid);
 
         ulong player_uuid = SingletonTemplate<PlayerInfo>.Instance.GetUuid;
-        string socket_id = socketId;
-        ulong opponent_uuid = to_uuid;
         int block_id = SingletonTemplate<PlayerInfo>.Instance.GetBlockId();
 
-        WebManager.Instance.GAME_REQ_ENTER_FRIEND_LOBBY(player_uuid, socket_id, opponent_uuid, block_id, 0, delegate (string result) {});
+        WebManager.Instance.GAME_REQ_ENTER_FRIEND_LOBBY(player_uuid, socketId, to_uuid, block_id, 0, delegate (string result) {});
     }
 
     void Disconnect()

@@ -156,10 +156,10 @@ public class QuickMatchingState : SceneState
                 popup.Hide();
             }
 
-            IDictionary dictionary = MiniJSON.Json.Deserialize(data) as IDictionary;
+            IDictionary room = MiniJSON.Json.Deserialize(data) as IDictionary;
             // Stops the AI fallback timer before the room is entered.
             isWaiting = false;
-            MonoSingleton<MultiGameMgr>.instance.EnterRoom(dictionary as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
+            MonoSingleton<MultiGameMgr>.instance.EnterRoom(room as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
         });
 
         MonoSingleton<MultiGameMgr>.instance.CurSocket.On("roomOut", (data) => {
@@ -219,8 +219,8 @@ public class QuickMatchingState : SceneState
         
         MonoSingleton<MultiGameMgr>.instance.CurSocket.On("update", (data) => {
             MonoSingleton<LockObject>.instance.UnlockGameObject();
-            IList list = MiniJSON.Json.Deserialize(data) as IList;
-            foreach (object item in list)
+            IList players = MiniJSON.Json.Deserialize(data) as IList;
+            foreach (object item in players)
                 MonoSingleton<MultiGameMgr>.instance.JsonToPlayer(item as System.Collections.Generic.Dictionary<string, object>, playerSocketId);
         });
     }
@@ -245,9 +245,8 @@ public class QuickMatchingState : SceneState
         }
 
         ulong player_uuid = SingletonTemplate<PlayerInfo>.Instance.GetUuid;
-        string socket_id = socketId;
 
-        WebManager.Instance.GAME_REQ_ENTERLOBBY(player_uuid, socket_id, delegate (string result) {});
+        WebManager.Instance.GAME_REQ_ENTERLOBBY(player_uuid, socketId, delegate (string result) {});
     }
 
     void Disconnect()
