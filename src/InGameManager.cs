@@ -1755,9 +1755,9 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         // "00", "-03", "-05", which becomes "-00:03:05". For 2.5 it becomes "+00:02:05".
         string minutes = ((int)timeVal / 60).ToString("00");
         string seconds = Mathf.Floor(timeVal % 60).ToString("00");
-        string milliseconds = ((timeVal * 10) % 10).ToString("00");
+        string tenths = ((timeVal * 10) % 10).ToString("00");
 
-        ingameUI.m_timeLap_label.text = string.Format("{0}:{1}:{2}", minutes, seconds, milliseconds);
+        ingameUI.m_timeLap_label.text = string.Format("{0}:{1}:{2}", minutes, seconds, tenths);
 
         ingameUI.m_timeLap_label.text = ingameUI.m_timeLap_label.text.Replace("-",string.Empty);
         if (timeVal >= 0)

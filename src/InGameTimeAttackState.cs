@@ -7,19 +7,19 @@ using System.Collections;
 /// </summary>
 public class InGameTimeAttackState : SceneState
 {
-    static float deltaTime = 0;
-    static float finishDeltaTime = 0;
+    static float elapsedTime = 0;
+    static float finishTime = 0;
 
     /// <summary>
     /// Elapsed seconds of the current run, updated every frame while unpaused.
     /// </summary>
     public static float CurTime
     {
-        get { return deltaTime; }
+        get { return elapsedTime; }
     }
     public static float FinishTime
     {
-        get { return finishDeltaTime; }
+        get { return finishTime; }
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ public class InGameTimeAttackState : SceneState
     /// </summary>
     public static void SetFinishTime()
     {
-        finishDeltaTime = deltaTime;
+        finishTime = elapsedTime;
     }
     
     /// <summary>
@@ -37,8 +37,8 @@ public class InGameTimeAttackState : SceneState
     /// </summary>
     public InGameTimeAttackState ()
     {
-        deltaTime = 0.0f;
-        finishDeltaTime = 0.0f;
+        elapsedTime = 0.0f;
+        finishTime = 0.0f;
         state = CheckUISceneState.INGAME_TIME_ATTACK;
     }
 
@@ -66,7 +66,7 @@ public class InGameTimeAttackState : SceneState
         timeCounter.timeTxt.text = "00:00:00";
 
         // Clears the count on every entry so a retry starts from zero.
-        deltaTime = 0;
+        elapsedTime = 0;
 
         while (!SingletonGameObject<InGameManager>.Instance.IsInitComplete() ||
             !SingletonGameObject<InGameUI>.Instance.IsInit)
@@ -89,16 +89,16 @@ public class InGameTimeAttackState : SceneState
         {
             if (!SingletonGameObject<InGameManager>.Instance.bPauseGame)
             {
-                deltaTime += Time.deltaTime;
+                elapsedTime += Time.deltaTime;
             }
 
             // Display is minutes:seconds:tenths; e.g. 75.34 seconds gives "01:15:03", with the
             // tenth padded to two digits.
-            string minutes = ((int)(deltaTime / 60) % 60).ToString("00");
-            string seconds = ((int)(deltaTime % 60)).ToString("00");
-            string milliseconds = ((int)(deltaTime * 10) % 10).ToString("00");
+            string minutes = ((int)(elapsedTime / 60) % 60).ToString("00");
+            string seconds = ((int)(elapsedTime % 60)).ToString("00");
+            string tenths = ((int)(elapsedTime * 10) % 10).ToString("00");
 
-            timeCounter.timeTxt.text = string.Format("{0}:{1}:{2}", minutes, seconds, milliseconds);
+            timeCounter.timeTxt.text = string.Format("{0}:{1}:{2}", minutes, seconds, tenths);
             
             // While no pause UI is open, input lock follows the glitch effect: locked while it
             // plays, unlocked otherwise.
