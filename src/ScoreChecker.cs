@@ -144,9 +144,9 @@ public class ScoreChecker : MonoBehaviour
             }
         }
 
-        // Local play needs a higher enum value to keep the combo going (>= 3) than multiplayer
-        // does (>= 2).
-        if ((int) addScoreType >= 2)
+        // Local play needs a higher enum value to keep the combo going (GREAT or better) than
+        // multiplayer does (GOOD or better).
+        if (addScoreType >= SCORE_ACCURACY_TYPE.GOOD)
         {
             combo_checker.AddCombo();
         }
@@ -188,7 +188,7 @@ public class ScoreChecker : MonoBehaviour
 
         StartCoroutine(PlayFriendAccuracyText(accuracy));
 
-        if ((int) accuracy >= 2)
+        if (accuracy >= SCORE_ACCURACY_TYPE.GOOD)
         {
             Friend_Combo_checker.AddCombo();
         }
@@ -230,7 +230,7 @@ public class ScoreChecker : MonoBehaviour
             StartCoroutine(PlayAccuracyText());
         }
 
-        if ((int) addScoreType >= 3)
+        if (addScoreType >= SCORE_ACCURACY_TYPE.GREAT)
         {
             combo_checker.AddCombo();
         }
@@ -303,9 +303,9 @@ public class ScoreChecker : MonoBehaviour
             great_cnt++;
         }
 
-        // Only types above 2 set the text, so lower types leave whatever label was last shown
+        // Only types above GOOD set the text, so lower types leave whatever label was last shown
         // until the timer clears it.
-        if ((int) addScoreType > 2)
+        if (addScoreType > SCORE_ACCURACY_TYPE.GOOD)
         {
             ingame_ui.m_accuracy_label.text = addScoreType.ToString();
         }
@@ -337,7 +337,7 @@ public class ScoreChecker : MonoBehaviour
 
         var timer = 0f;
 
-        if ((int) type > 2)
+        if (type > SCORE_ACCURACY_TYPE.GOOD)
         {
             ingame_ui.m_friend_accuracy_label.text = type.ToString();
         }
@@ -370,7 +370,7 @@ public class ScoreChecker : MonoBehaviour
 
         // This is the share of breaks rated GREAT or PERFECT; 8 of 10 breaks gives 0.8. Those
         // counts are only raised inside PlayAccuracyText.
-        return (float) (great_cnt + perfect_cnt) / (float) break_cnt;
+        return (float) (great_cnt + perfect_cnt) / break_cnt;
     }
 
     public float GetComboPercentage()
@@ -381,7 +381,7 @@ public class ScoreChecker : MonoBehaviour
         }
 
         // This is the best combo over total breaks; a best combo of 5 over 10 breaks gives 0.5.
-        return (float) combo_checker.BestCombo / (float) break_cnt;
+        return (float) combo_checker.BestCombo / break_cnt;
     }
 
     public bool IsMoveLine()
