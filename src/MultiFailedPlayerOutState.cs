@@ -30,10 +30,10 @@ public class MultiFailedPlayerOutState : SceneState
         failedPanel.SetActiveRestartBtn(false);
         // The exit button is the only way out: it closes the socket, then returns to the quest
         // screen.
-        failedPanel.SetExitBtnListener(new UnityEngine.Events.UnityAction(() => {
+        failedPanel.SetExitBtnListener(() => {
             MonoSingleton<MultiGameMgr>.instance.DisconnectSocket();
             MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.QUEST);
-        }));
+        });
 
 
         yield return null;

@@ -34,10 +34,10 @@ public class MultiFailedState : SceneState
         failedPanel.SetActiveRestartBtn(false);
         // Exit closes the socket before moving to the quest screen, so the match connection does
         // not outlive the screen.
-        failedPanel.SetExitBtnListener(new UnityEngine.Events.UnityAction(() => {
+        failedPanel.SetExitBtnListener(() => {
             MonoSingleton<MultiGameMgr>.instance.DisconnectSocket();
             MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.QUEST);
-        }));
+        });
         
 
         yield return null;

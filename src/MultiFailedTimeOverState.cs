@@ -32,10 +32,10 @@ public class MultiFailedTimeOverState : SceneState
         failedPanel.SetActiveRestartBtn(false);
         // Leaving disconnects first, then switches to quest; the order keeps the socket from
         // staying open on the quest screen.
-        failedPanel.SetExitBtnListener(new UnityEngine.Events.UnityAction(() => {
+        failedPanel.SetExitBtnListener(() => {
             MonoSingleton<MultiGameMgr>.instance.DisconnectSocket();
             MonoSingleton<GameSceneChanger>.instance.ChangeState(CheckUISceneState.QUEST);
-        }));
+        });
 
 
         yield return null;
