@@ -923,13 +923,13 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         score_checker.combo_checker.ResetCombo();
 
-        MusicScoreData eachScore = SelectScoreUI.instance.GetCurScore();
+        MusicScoreData curScore = SelectScoreUI.instance.GetCurScore();
 
         if (CurGameMode == GAME_MODE.SINGLE)
         {
             // The time loss scales with song difficulty. DIFFICULT 3 removes 30 from
             // fCurStageTime, in the same units as fStageTime.
-            MinusTime(eachScore.DIFFICULT * 10);
+            MinusTime(curScore.DIFFICULT * 10);
         }
     }
 
@@ -1366,8 +1366,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     public void OnTimeAttackPlay()
     {
         MusicScoreData curData = SelectScoreUI.instance.GetCurScore();
-        LoadingLockUI loading = null;
-        loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
+        LoadingLockUI loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
         
 
         // Time-attack records use the song ID offset by TIME_ATTACK_SCORE_ADD_IDX. ID 7 becomes
@@ -1390,8 +1389,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                     var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
                     if (response.ContainsKey("result"))
                     {
-                        Dictionary<string, object> obj = response["result"] as Dictionary<string, object>;
-                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(obj);
+                        Dictionary<string, object> userInfo = response["result"] as Dictionary<string, object>;
+                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userInfo);
                     }
 
                     StartCoroutine(this.StartOnTimeAttackPlay());
@@ -1404,8 +1403,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     public void OnPlay()
     {
         MusicScoreData curData = SelectScoreUI.instance.GetCurScore();
-        LoadingLockUI loading = null;
-        loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
+        LoadingLockUI loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
         // With bStartCheat set, play starts without asking the server.
         if(bStartCheat)
         {
@@ -1422,8 +1420,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                     var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
                     if (response.ContainsKey("result"))
                     {
-                        Dictionary<string, object> obj = response["result"] as Dictionary<string, object>;
-                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(obj);
+                        Dictionary<string, object> userInfo = response["result"] as Dictionary<string, object>;
+                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userInfo);
                     }
 
                     StartCoroutine(this.StartOnPlay());
@@ -1580,7 +1578,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                              long.TryParse(item["rank"].ToString(), out rank);
                              // The server rank is zero-based, so 1 is added. A rank that fails to
                              // parse is shown as 1.
-                             callbackFunc((rank + 1));
+                             callbackFunc(rank + 1);
                          }
                      }
                  }
@@ -1614,7 +1612,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             long.TryParse(item["score"].ToString(), out score);
                             long.TryParse(item["id"].ToString(), out id);
                             long.TryParse(item["rank"].ToString(), out rank);
-                            callbackFunc((rank + 1));
+                            callbackFunc(rank + 1);
                         }
                     }
                 }
@@ -1841,10 +1839,10 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     {
         string error = string.Empty;
         LoadedAssetBundle loadedAsset = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);      
-        AssetBundle obj = loadedAsset.m_AssetBundle;
-        if (obj != null)
+        AssetBundle assetBundle = loadedAsset.m_AssetBundle;
+        if (assetBundle != null)
         {
-            GameObject prefab = (GameObject)obj.LoadAsset(assetName);
+            GameObject prefab = (GameObject)assetBundle.LoadAsset(assetName);
             GameObject makeObject = UnityEngine.Object.Instantiate(prefab);
         }
     }
@@ -1884,14 +1882,14 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         {
             return null;
         }
-        AssetBundle obj = loadedAsset.m_AssetBundle;
-        if (obj != null)
+        AssetBundle assetBundle = loadedAsset.m_AssetBundle;
+        if (assetBundle != null)
         {
-            Texture2D prefab = (Texture2D)obj.LoadAsset(assetName);            
+            Texture2D texture = (Texture2D)assetBundle.LoadAsset(assetName);            
             // Dictionary.Add throws if assetName is already cached. Callers must not load the same
             // texture twice through this method.
-            texDic.Add(assetName, prefab);
-            return prefab;
+            texDic.Add(assetName, texture);
+            return texture;
         }
         return null;
     }
@@ -1913,12 +1911,12 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         yield return obj.StartCoroutine(request);
 
         // Get the asset.
-        Texture2D prefab = request.GetAsset<Texture2D>();
+        Texture2D texture = request.GetAsset<Texture2D>();
         
         // Unlike InstantiateTexture, an existing entry is kept and the new load is ignored.
         if (!texDic.ContainsKey(assetName))
         {
-            texDic.Add(assetName, prefab);
+            texDic.Add(assetName, texture);
         }
 
         // Calculate the elapsed time.
