@@ -243,8 +243,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         // Set here and cleared only when the block-load callback in SyncScore finishes, so a
         // second StartGame during loading is ignored.
-        ScoreObject s = Resources.Load<ScoreObject>("MusicScore/" + fileName);
-        StartCoroutine(SyncScore(s.score));
+        ScoreObject scoreObject = Resources.Load<ScoreObject>("MusicScore/" + fileName);
+        StartCoroutine(SyncScore(scoreObject.score));
     }
 
     /// <summary>
@@ -317,12 +317,12 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         if (CurGameMode == GAME_MODE.SINGLE || CurGameMode == GAME_MODE.SINGLE_TIMEATTACK)
         {
-            MusicScoreData d = SelectScoreUI.instance.GetCurScore();
-            if (d != null && d.CUSTOM_TIME > 0)
+            MusicScoreData selectedScore = SelectScoreUI.instance.GetCurScore();
+            if (selectedScore != null && selectedScore.CUSTOM_TIME > 0)
             {
                 // A positive CUSTOM_TIME overrides the measure-based time. Otherwise each measure
                 // gives 4 units, so 32 measures give 128.
-                fStageTime = fCurStageTime = d.CUSTOM_TIME;
+                fStageTime = fCurStageTime = selectedScore.CUSTOM_TIME;
             }
             else
             {
@@ -422,8 +422,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     {
         m_curPlayMusic = MonoSingleton<MusicScoreMgr>.instance.GetScore(fileName);
 
-        ScoreObject s = Resources.Load<ScoreObject>("MusicScore/" + fileName);
-        StartCoroutine(PlayScoreWithoutBlock(s.score));
+        ScoreObject scoreObject = Resources.Load<ScoreObject>("MusicScore/" + fileName);
+        StartCoroutine(PlayScoreWithoutBlock(scoreObject.score));
     }
 
     public int GetQualityScore()
@@ -1177,13 +1177,13 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
     private void CheckAndPlay(int channel)
     {
-        int MaxBarIdx = m_listBmBar.Count;
+        int barCount = m_listBmBar.Count;
         // The bar index is elapsed time divided by bar length, truncated. With barTime 2 and
         // sumTime 5.5 this is bar 2. Past the last bar nothing plays.
         double barTick = sumTime / barTime;
         int curBarIdx = (int)barTick;
 
-        if (curBarIdx >= MaxBarIdx)
+        if (curBarIdx >= barCount)
         {
             return;
         }
