@@ -64,7 +64,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     /// <summary>
     /// 멀티게임 패널티 적용 핵심 변수. 5초가 지나면 미스 처리된다
     /// </summary>
-    private float f_paneltyTime = 0.0f;
+    private float f_penaltyTime = 0.0f;
     private float fCurStageTime = 0.0f;
     public float fSpeed = 1f;
     private bool bPause = false;
@@ -83,7 +83,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     private const int FirstBtnIdx = 11;
     private const int curBtnCnt = 9;
     public const int TIME_ATTACK_SCORE_ADD_IDX = 10000000;
-    private const float MINUS_TIME_MUTI = 5f;
+    private const float MINUS_TIME_MULTI = 5f;
 
     public UnityStandardAssets.Cameras.LookatBlockTarget LookupCamera { get { return m_lookTargetCamera; } }
     public GAME_MODE CurGameMode { get { return m_gameMode; } }
@@ -243,8 +243,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         // Set here and cleared only when the block-load callback in SyncScore finishes, so a
         // second StartGame during loading is ignored.
-        ScoreObject s = Resources.Load<ScoreObject>("MusicScore/" + fileName);
-        StartCoroutine(SyncScore(s.score));
+        ScoreObject scoreObject = Resources.Load<ScoreObject>("MusicScore/" + fileName);
+        StartCoroutine(SyncScore(scoreObject.score));
     }
 
     /// <summary>
@@ -317,12 +317,12 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         if (CurGameMode == GAME_MODE.SINGLE || CurGameMode == GAME_MODE.SINGLE_TIMEATTACK)
         {
-            MusicScoreData d = SelectScoreUI.instance.GetCurScore();
-            if (d != null && d.CUSTOM_TIME > 0)
+            MusicScoreData selectedScore = SelectScoreUI.instance.GetCurScore();
+            if (selectedScore != null && selectedScore.CUSTOM_TIME > 0)
             {
                 // A positive CUSTOM_TIME overrides the measure-based time. Otherwise each measure
                 // gives 4 units, so 32 measures give 128.
-                fStageTime = fCurStageTime = d.CUSTOM_TIME;
+                fStageTime = fCurStageTime = selectedScore.CUSTOM_TIME;
             }
             else
             {
@@ -385,14 +385,14 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             {
                 m_blockMgr.ResizeRange(50);
                 m_blockMgr.MakeRepeatBlocksMulti();
-                m_blockMgr.ChangeSettingMutiBlockColor2();
+                m_blockMgr.ChangeSettingMultiBlockColor2();
             }
             //NOTE: 매직월드 콘서트홀
             else if (CurGameMode == GAME_MODE.MULTI_EVENT)
             {
                 m_blockMgr.ResizeRange(80);
                 m_blockMgr.ResizeRangeMulti();
-                m_blockMgr.ChangeSettingMutiBlockColor();
+                m_blockMgr.ChangeSettingMultiBlockColor();
             }
             m_blockMgr.ConnectBlockObj();
             UpdateShadow();
@@ -400,7 +400,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             SetScoreChecker();
             InitButtonUI();
             SetCamera();
-            ingameUI.SetSytemText(string.Empty);
+            ingameUI.SetSystemText(string.Empty);
 
             // b_init is raised only after blocks, score checker, buttons and camera are ready.
             // Update and IsInitComplete do nothing until then.
@@ -422,8 +422,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     {
         m_curPlayMusic = MonoSingleton<MusicScoreMgr>.instance.GetScore(fileName);
 
-        ScoreObject s = Resources.Load<ScoreObject>("MusicScore/" + fileName);
-        StartCoroutine(PlayScoreWithoutBlock(s.score));
+        ScoreObject scoreObject = Resources.Load<ScoreObject>("MusicScore/" + fileName);
+        StartCoroutine(PlayScoreWithoutBlock(scoreObject.score));
     }
 
     public int GetQualityScore()
@@ -846,7 +846,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             BreakBlock_Multi();
 
                             //패널티 체크 시간 재시작
-                            f_paneltyTime = 0f;
+                            f_penaltyTime = 0f;
                         }
                     }
                     else
@@ -896,7 +896,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         TransformUtil.LocalPositionX(ingameUI.m_glitchMultiEffect.transform, 0f);
         ingameUI.m_glitchMultiEffect.PlayGlitch(0.5f, new Vector3(0f, -40f, 0f), 0f);
     }
-    public void PrintMsgMuti(string text)
+    public void PrintMsgMulti(string text)
     {
         ingameUI.m_multi_miss_label.text = text;
         TransformUtil.LocalPositionX(ingameUI.m_glitchMultiEffect.transform, 0f);
@@ -923,13 +923,13 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
         score_checker.combo_checker.ResetCombo();
 
-        MusicScoreData eachScore = SelectScoreUI.instance.GetCurScore();
+        MusicScoreData curScore = SelectScoreUI.instance.GetCurScore();
 
         if (CurGameMode == GAME_MODE.SINGLE)
         {
             // The time loss scales with song difficulty. DIFFICULT 3 removes 30 from
             // fCurStageTime, in the same units as fStageTime.
-            MinusTime(eachScore.DIFFICULT * 10);
+            MinusTime(curScore.DIFFICULT * 10);
         }
     }
 
@@ -1123,16 +1123,16 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             m_blockMgr.GetFirstBlockColor() == (BLOCK_COLOR)(colorIdx + 1))
                 {
                     //패널티 체크
-                    f_paneltyTime += Time.deltaTime;
+                    f_penaltyTime += Time.deltaTime;
 
                     // After more than five seconds without a correct hit on an own block, a miss
                     // is sent and the timer restarts.
-                    if (f_paneltyTime > 5.0f)
+                    if (f_penaltyTime > 5.0f)
                     {
                         MissBlock_Multi();
                         UI_InstanceMsg miss = ShowUI.InstantiateUI<UI_InstanceMsg>("UI_InstanceMsg");
                         miss.SetTextKey("multi_game_timemiss");
-                        f_paneltyTime = 0;
+                        f_penaltyTime = 0;
                     }
                 }
             }
@@ -1177,13 +1177,13 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
 
     private void CheckAndPlay(int channel)
     {
-        int MaxBarIdx = m_listBmBar.Count;
+        int barCount = m_listBmBar.Count;
         // The bar index is elapsed time divided by bar length, truncated. With barTime 2 and
         // sumTime 5.5 this is bar 2. Past the last bar nothing plays.
         double barTick = sumTime / barTime;
         int curBarIdx = (int)barTick;
 
-        if (curBarIdx >= MaxBarIdx)
+        if (curBarIdx >= barCount)
         {
             return;
         }
@@ -1210,42 +1210,42 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     /// <summary>
     /// Returns on an empty name and otherwise does nothing.
     /// </summary>
-    public void AudioPianoPlay(string idx)
+    public void AudioPianoPlay(string soundName)
     {
-        if (idx == string.Empty || idx == null)
+        if (soundName == string.Empty || soundName == null)
         {
             return;
         }
     }
     public void AudioPlay(int id)
     {
-        string idx = m_parserLoader.GetBMSParser().GetWaveFileName(id);
-        AudioPlay(idx);
+        string soundName = m_parserLoader.GetBMSParser().GetWaveFileName(id);
+        AudioPlay(soundName);
     }
 
 
-    public void AudioPlay(string idx, int partIdx = 0)
+    public void AudioPlay(string soundName, int partIdx = 0)
     {
-        if (string.IsNullOrEmpty(idx))
+        if (string.IsNullOrEmpty(soundName))
         {
             return;
         }
 
         if (InstrumentManager.Instance != null)
         {
-            string idxName = idx;
+            string noteName = soundName;
 
             // The instrument path takes note names without the ".wav" extension. The AudioSource
             // fallback looks up the raw name.
-            if (idxName.Contains(".wav"))
+            if (noteName.Contains(".wav"))
             {
-                idxName = idxName.Replace(".wav", string.Empty);
+                noteName = noteName.Replace(".wav", string.Empty);
             }
-            InstrumentManager.Instance.PlayKeyIngame(idxName, true, 0, partIdx);
+            InstrumentManager.Instance.PlayKeyIngame(noteName, true, 0, partIdx);
         }
         else
         {
-            if (idx == string.Empty || idx == null || dic_Audio == null)
+            if (soundName == string.Empty || soundName == null || dic_Audio == null)
             {
                 return;
             }
@@ -1256,7 +1256,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                 {
                     // A name missing from dic_Audio throws KeyNotFoundException. The exception is
                     // swallowed, so the sound is silently skipped.
-                    sound = dic_Audio[idx];
+                    sound = dic_Audio[soundName];
                 }
                 catch
                 {
@@ -1366,8 +1366,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     public void OnTimeAttackPlay()
     {
         MusicScoreData curData = SelectScoreUI.instance.GetCurScore();
-        LoadingLockUI loading = null;
-        loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
+        LoadingLockUI loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
         
 
         // Time-attack records use the song ID offset by TIME_ATTACK_SCORE_ADD_IDX. ID 7 becomes
@@ -1390,8 +1389,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                     var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
                     if (response.ContainsKey("result"))
                     {
-                        Dictionary<string, object> obj = response["result"] as Dictionary<string, object>;
-                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(obj);
+                        Dictionary<string, object> userInfo = response["result"] as Dictionary<string, object>;
+                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userInfo);
                     }
 
                     StartCoroutine(this.StartOnTimeAttackPlay());
@@ -1404,8 +1403,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     public void OnPlay()
     {
         MusicScoreData curData = SelectScoreUI.instance.GetCurScore();
-        LoadingLockUI loading = null;
-        loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
+        LoadingLockUI loading = ShowUI.InstantiateUI<LoadingLockUI>("LoadingLockUI");
         // With bStartCheat set, play starts without asking the server.
         if(bStartCheat)
         {
@@ -1422,8 +1420,8 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                     var response = MiniJSON.Json.Deserialize(Result) as Dictionary<string, object>;
                     if (response.ContainsKey("result"))
                     {
-                        Dictionary<string, object> obj = response["result"] as Dictionary<string, object>;
-                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(obj);
+                        Dictionary<string, object> userInfo = response["result"] as Dictionary<string, object>;
+                        SingletonTemplate<PlayerInfo>.Instance.SetUserInfoJson(userInfo);
                     }
 
                     StartCoroutine(this.StartOnPlay());
@@ -1580,7 +1578,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                              long.TryParse(item["rank"].ToString(), out rank);
                              // The server rank is zero-based, so 1 is added. A rank that fails to
                              // parse is shown as 1.
-                             callbackFunc((rank + 1));
+                             callbackFunc(rank + 1);
                          }
                      }
                  }
@@ -1614,7 +1612,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
                             long.TryParse(item["score"].ToString(), out score);
                             long.TryParse(item["id"].ToString(), out id);
                             long.TryParse(item["rank"].ToString(), out rank);
-                            callbackFunc((rank + 1));
+                            callbackFunc(rank + 1);
                         }
                     }
                 }
@@ -1662,10 +1660,10 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     }
 
     /// <summary>
-    /// Builds a display tower for the shop in single mode. delegatFunc runs after the blocks are
+    /// Builds a display tower for the shop in single mode. delegateFunc runs after the blocks are
     /// connected and shaded.
     /// </summary>
-    public void MakeObjForShop(int blockIdx, Action delegatFunc = null)
+    public void MakeObjForShop(int blockIdx, Action delegateFunc = null)
     {
         if (this.gameObject.GetComponent<BlockMgr>() == null)
         {
@@ -1679,7 +1677,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             m_blockMgr.ConnectBlockObj();
             m_blockMgr.SetFaceDumpShopBlock();
             UpdateShadow();
-            if (delegatFunc != null) delegatFunc();
+            if (delegateFunc != null) delegateFunc();
 
         }, blockIdx);
     }
@@ -1718,7 +1716,6 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         {
             m_TimeLapObj.Add(blockCnt.ToString(), InGameTimeAttackState.CurTime.ToString());
         }
-        string strLapTimeInfo = MiniJSON.Json.Serialize(m_TimeLapObj);
 
         CompareToMyLapTime(blockCnt);
     }
@@ -1756,9 +1753,9 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         // "00", "-03", "-05", which becomes "-00:03:05". For 2.5 it becomes "+00:02:05".
         string minutes = ((int)timeVal / 60).ToString("00");
         string seconds = Mathf.Floor(timeVal % 60).ToString("00");
-        string milliseconds = ((timeVal * 10) % 10).ToString("00");
+        string tenths = ((timeVal * 10) % 10).ToString("00");
 
-        ingameUI.m_timeLap_label.text = string.Format("{0}:{1}:{2}", minutes, seconds, milliseconds);
+        ingameUI.m_timeLap_label.text = string.Format("{0}:{1}:{2}", minutes, seconds, tenths);
 
         ingameUI.m_timeLap_label.text = ingameUI.m_timeLap_label.text.Replace("-",string.Empty);
         if (timeVal >= 0)
@@ -1793,9 +1790,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
             return string.Empty;
         }
 
-        string strLapTimeInfo = MiniJSON.Json.Serialize(m_TimeLapObj);
-
-        return strLapTimeInfo;
+        return MiniJSON.Json.Serialize(m_TimeLapObj);
     }
     /// <summary>
     /// Only the first result entry's time_lap_info is used. It is a JSON object of block count to
@@ -1844,11 +1839,11 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
     {
         string error = string.Empty;
         LoadedAssetBundle loadedAsset = AssetBundleManager.GetLoadedAssetBundle(assetBundleName, out error);      
-        AssetBundle obj = loadedAsset.m_AssetBundle;
-        if (obj != null)
+        AssetBundle assetBundle = loadedAsset.m_AssetBundle;
+        if (assetBundle != null)
         {
-            GameObject prefab = (GameObject)obj.LoadAsset(assetName);
-            GameObject makeObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject prefab = (GameObject)assetBundle.LoadAsset(assetName);
+            GameObject makeObject = UnityEngine.Object.Instantiate(prefab);
         }
     }
 
@@ -1871,7 +1866,7 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         // Get the asset.
         GameObject prefab = request.GetAsset<GameObject>();
         // Instantiate the prefab.
-        GameObject makeObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject makeObject = UnityEngine.Object.Instantiate(prefab);
 
         // Calculate the elapsed time.
         float elapsedTime = Time.realtimeSinceStartup - startTime;
@@ -1887,14 +1882,14 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         {
             return null;
         }
-        AssetBundle obj = loadedAsset.m_AssetBundle;
-        if (obj != null)
+        AssetBundle assetBundle = loadedAsset.m_AssetBundle;
+        if (assetBundle != null)
         {
-            Texture2D prefab = (Texture2D)obj.LoadAsset(assetName);            
+            Texture2D texture = (Texture2D)assetBundle.LoadAsset(assetName);            
             // Dictionary.Add throws if assetName is already cached. Callers must not load the same
             // texture twice through this method.
-            texDic.Add(assetName, prefab);
-            return prefab;
+            texDic.Add(assetName, texture);
+            return texture;
         }
         return null;
     }
@@ -1916,12 +1911,12 @@ public class InGameManager : SingletonGameObject<InGameManager>, InGameInterface
         yield return obj.StartCoroutine(request);
 
         // Get the asset.
-        Texture2D prefab = request.GetAsset<Texture2D>();
+        Texture2D texture = request.GetAsset<Texture2D>();
         
         // Unlike InstantiateTexture, an existing entry is kept and the new load is ignored.
         if (!texDic.ContainsKey(assetName))
         {
-            texDic.Add(assetName, prefab);
+            texDic.Add(assetName, texture);
         }
 
         // Calculate the elapsed time.
