@@ -290,14 +290,19 @@ public class StageGameTests
         return at < 0 ? null : screen.Substring(at).Split('"')[1];
     }
 
-    /// <summary>A player past both tutorials: logged in once, the tutorials then marked done on the server.</summary>
-    static Game Player(GameServer server)
+    /// <summary>A player past both tutorials: logged in once, the tutorials then marked done on the server; with a picture in the image store if given.</summary>
+    static Game Player(GameServer server, byte[] picture = null)
     {
         var game = new Game(server.Url);
         game.Play("wait 0.5", "click ConfirmButton", "wait 3");
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
         string uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetRawText();
         LoginTests.Api(server, "GAME_REQ_UPDATEUSER", "{\"user\":{\"uuid\":" + uuid + ",\"tutoAllComplete\":3}}");
+        if (picture != null)
+        {
+            LoginTests.Http.PutAsync(server.Url + "/user_pic/" + uuid + ".png", new System.Net.Http.ByteArrayContent(picture)).Wait();
+            LoginTests.Api(server, "GAME_REQ_ADDPHOTO", "{\"uuid\":" + uuid + ",\"profile_image\":\"" + uuid + ".png\"}");
+        }
         return game;
     }
 
@@ -329,17 +334,21 @@ public class StageGameTests
     public void BreakingTheLastBlockClearsTheStageWithItsScoreStarsAndRankingAndOpensTheNextAct()
     {
         using var server = new GameServer().Start();
-        using var game = Player(server);
+        using var game = Player(server, new byte[] { 0xFF, 0xD8, 7, 7 });
 
         var lines = StartLittleStar.Concat(new[] { "wait 4" }).Concat(Clicks(LittleStar))
             .Concat(new[] { "wait 2", "screen", "click RankingButton", "wait 0.5", "screen", "click CloseWndButton", "click NextButton", "wait 2", "screen" });
-        string[] screens = Screens(game.Play(lines.ToArray()));
+        string output = game.Play(lines.ToArray());
+        string[] screens = Screens(output);
 
         Assert.Contains("ClearPanel(Clone)", screens[0]);
         string score = Label(screens[0], "Score");
         Assert.InRange(int.Parse(score), 14 * 20, 14 * 50);
         Assert.Contains("Star1", screens[0]);
         Assert.Equal(score, Label(screens[1].Substring(screens[1].IndexOf("SimpleScoreWnd")), "Score"));
+        // The player's own picture loads into the first rank row.
+        Assert.Contains("Picture", screens[1].Substring(screens[1].IndexOf("Rank1")));
+        Assert.DoesNotContain("EXCEPTION", output);
         Assert.Contains("quest_obj_1(Clone)\n      Body\n      Star1", screens[2]);
         Assert.Contains("quest_obj_2(Clone)\n      Body\n      Particle", screens[2]);
     }
