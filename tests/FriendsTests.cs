@@ -164,8 +164,7 @@ public class FriendsTests
         using var server = new GameServer().Start();
         var bob = Player(server, "Bobby1");
         var picture = new byte[] { 0xFF, 0xD8, 9, 9 };
-        LoginTests.Http.PutAsync(server.Url + "/user_pic/" + bob["uuid"] + ".png", new System.Net.Http.ByteArrayContent(picture)).Wait();
-        Api(server, "GAME_REQ_ADDPHOTO", "{\"uuid\":" + bob["uuid"] + ",\"profile_image\":\"" + bob["uuid"] + ".png\"}");
+        LoginTests.AddPicture(server, bob["uuid"], picture);
         Start(server, Player(server, "Alice1"));
         var profile = ShowUI.InstantiateUI<FriendResultUI>("FriendResultUI").rankProfileFriendObj;
 

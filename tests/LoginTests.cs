@@ -24,6 +24,13 @@ public class LoginTests
         return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
     }
 
+    /// <summary>The player's picture in the server stand-in's image store, named in its user data.</summary>
+    internal static void AddPicture(GameServer server, object uuid, byte[] picture)
+    {
+        Http.PutAsync(server.Url + "/user_pic/" + uuid + ".png", new ByteArrayContent(picture)).Wait();
+        Api(server, "GAME_REQ_ADDPHOTO", "{\"uuid\":" + uuid + ",\"profile_image\":\"" + uuid + ".png\"}");
+    }
+
     static JsonElement Saved(Game game)
     {
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;

@@ -298,11 +298,7 @@ public class StageGameTests
         var prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json"))).RootElement;
         string uuid = JsonDocument.Parse(prefs.GetProperty("saveData").GetString()).RootElement.GetProperty("uuid").GetRawText();
         LoginTests.Api(server, "GAME_REQ_UPDATEUSER", "{\"user\":{\"uuid\":" + uuid + ",\"tutoAllComplete\":3}}");
-        if (picture != null)
-        {
-            LoginTests.Http.PutAsync(server.Url + "/user_pic/" + uuid + ".png", new System.Net.Http.ByteArrayContent(picture)).Wait();
-            LoginTests.Api(server, "GAME_REQ_ADDPHOTO", "{\"uuid\":" + uuid + ",\"profile_image\":\"" + uuid + ".png\"}");
-        }
+        if (picture != null) LoginTests.AddPicture(server, uuid, picture);
         return game;
     }
 
